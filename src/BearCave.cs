@@ -233,15 +233,14 @@ public class BearCave : MonoBehaviour
                         hud.StopBoss2();
                     }
                     break;
-                // While Turok is away the bear heals 5 hp per step up to 1000, so from 0 it is
-                // full after 200 steps.
+                // While Turok is away the bear heals 5 hp per step up to its maxhp.
                 case "beargone":
-                    if (bear.hp < 1000)
+                    if (bear.hp < bear.maxhp)
                     {
                         bear.hp += 5;
-                        if (bear.hp > 1000)
+                        if (bear.hp > bear.maxhp)
                         {
-                            bear.hp = 1000;
+                            bear.hp = bear.maxhp;
                         }
                     }
                     break;

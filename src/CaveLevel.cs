@@ -63,7 +63,7 @@ public class CaveLevel : MonoBehaviour {
 			// side.
 			float aspect = targetaspect / windowaspect;
 			float inset = (1.0f - aspect) / 2f;  
-			Rect rect = new Rect(inset, 0, (1.0f - aspect), 1);
+			Rect rect = new Rect(inset, 0, aspect, 1);
 			cam.rect = rect;
 		}
 	}

@@ -1836,7 +1836,7 @@ public class Deathless : MonoBehaviour
                 {
                     turok.shakecamera = 10;
                 }
-                andar.GetHit();
+                andar.GetHit(-1);
                 
                 if (bigjump)
                 {

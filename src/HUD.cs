@@ -634,9 +634,7 @@ public class HUD : MonoBehaviour {
         } else {
             bosshealth2.gameObject.SetActive(false);
         }
-        // The test compares against bosshudhp, the first boss's trail, not bosshudhp2, so the
-        // second trail moves only while the first one differs from vanishing2.hp.
-        if(vanishing2.hp != bosshudhp) {
+        if(vanishing2.hp != bosshudhp2) {
             if(bosscurrentslowhp2 != vanishing2.hp) {
                 bossyellowwaittime2 = 30;
             }

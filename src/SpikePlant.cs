@@ -117,8 +117,10 @@ public class SpikePlant : MonoBehaviour
     }
     private void OnTriggerStay2D(Collider2D collision)
     {
-        // The collider is not checked here, so any other body that stays in the trigger is passed
-        // to GetComponent<Turok> too.
+        if (collision.gameObject.tag != "Turok")
+        {
+            return;
+        }
         if (attacktime > 20)
         {
             Turok turok = collision.gameObject.GetComponent<Turok>();

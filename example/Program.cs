@@ -1,0 +1,60 @@
+// The start: does the engine's part for the boot scene and the scenes Global loads, then runs a
+// short fixed input run: through the logos, New Game (normal difficulty) on the title screen, and a
+// few seconds of level 1 walking and attacking. It prints what happens.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+	public static int Main()
+	{
+		Host.Reset();
+		Console.WriteLine("save folder: " + Application.persistentDataPath);
+		Global global = Host.Boot();
+		string scene = "";
+		Action report = () =>
+		{
+			string now = SceneManager.GetActiveScene().name;
+			if (now != scene)
+			{
+				scene = now;
+				Console.WriteLine("frame " + Time.frameCount + ": scene '" + scene + "' loaded");
+			}
+		};
+
+		Host.Until(() => { report(); return Object.FindObjectOfType<MainMenu>() != null; }, "the title screen");
+		Engine.Step(10);
+		Host.Press("p1jump", 2);
+		Console.WriteLine("title: New Game chosen");
+		Engine.Step(5);
+		Host.Press("p1jump", 2);
+		Console.WriteLine("title: difficulty " + (Global.difficultylevel) + " chosen");
+		Host.Until(() => { report(); return Object.FindObjectOfType<Turok>() != null && SceneManager.GetActiveScene().name == "newforest"; }, "level 1");
+		report();
+
+		Turok turok = Object.FindObjectOfType<Turok>();
+		Engine.Step(50);
+		Console.WriteLine("level " + Global.levelnum + ": Turok at " + Where(turok) + ", hp " + turok.hp);
+		Input.SetAxis("p1lsh", 1);
+		Engine.Step(100);
+		Input.SetAxis("p1lsh", 0);
+		Console.WriteLine("after walking right for 2 s: Turok at " + Where(turok) + ", hp " + turok.hp);
+		Host.Press("p1normal", 2);
+		Engine.Step(30);
+		Console.WriteLine("after a swing: Turok at " + Where(turok) + ", hp " + turok.hp);
+
+		Global.SavePoint();
+		Engine.Step(2);
+		string save = Path.Combine(Application.persistentDataPath, "TurokSave", "TurokSaveData.dat");
+		Console.WriteLine(File.Exists(save) ? "save written: " + save + " (" + new FileInfo(save).Length + " bytes)" : "no save written");
+		return 0;
+	}
+
+	static string Where(Turok t)
+	{
+		return "(" + t.X.ToString("F2") + ", " + t.Y.ToString("F2") + ")";
+	}
+}
