@@ -40,9 +40,31 @@ public static partial class Host
 		{ typeof(Spidermen), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(ThreeHorn), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(Trigger), new[] { typeof(BoxCollider2D), typeof(PolygonCollider2D) } },
-		{ typeof(Turok), new[] { typeof(PolygonCollider2D) } },
+		{ typeof(Turok), new[] { typeof(CircleCollider2D) } },
 		{ typeof(VanishingHonker), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(LavaLevel), new[] { typeof(UnityEngine.Rendering.PostProcessing.PostProcessVolume) } },
+	};
+
+	/// <summary>The tags that the scripts test, on the objects that carry them.</summary>
+	public static readonly Dictionary<Type, string> Tags = new Dictionary<Type, string>
+	{
+		{ typeof(Turok), "Turok" },
+		{ typeof(Andar), "Andar" },
+		{ typeof(TurokAttack), "TurokAttack" },
+		{ typeof(DinoAttack), "DinoAttack" },
+		{ typeof(Arrow), "Arrow" },
+		{ typeof(Rock), "Rock" },
+		{ typeof(Raft), "Raft" },
+		{ typeof(Log), "Log" },
+		{ typeof(JumpDown), "JumpDown" },
+		{ typeof(Web), "Web" },
+		{ typeof(Caveman), "Enemy" }, { typeof(Sfeh), "Enemy" }, { typeof(Bear), "Enemy" },
+		{ typeof(ThreeHorn), "Enemy" }, { typeof(TurtlePerson), "Enemy" }, { typeof(SawTooth), "Enemy" },
+		{ typeof(MonkeyMen), "Enemy" }, { typeof(Spidermen), "Enemy" }, { typeof(NewKillerHonker), "Enemy" },
+		{ typeof(KillerHonker), "Enemy" }, { typeof(GrassHonker), "Enemy" }, { typeof(FlyingHonker), "Enemy" },
+		{ typeof(BoomerangMen), "Enemy" }, { typeof(Snowman), "Enemy" }, { typeof(LizardMen), "Enemy" },
+		{ typeof(MoonLizard), "Enemy" }, { typeof(Spider), "Enemy" }, { typeof(MistHiddenMen), "Enemy" },
+		{ typeof(VanishingHonker), "Enemy" }, { typeof(Deathless), "Enemy" }, { typeof(OldDeathless), "Enemy" },
 	};
 
 	/// <summary>
@@ -54,6 +76,7 @@ public static partial class Host
 	{
 		Engine.Reset();
 		Engine.PartsOf = t => Parts.TryGetValue(t, out Type[] p) ? p : new Type[0];
+		Engine.TagOf = t => Tags.TryGetValue(t, out string tag) ? tag : null;
 		foreach (Type t in typeof(Global).Assembly.GetTypes())
 		{
 			if (t.TypeInitializer != null && !t.IsGenericTypeDefinition) t.TypeInitializer.Invoke(null, null);

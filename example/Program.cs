@@ -36,8 +36,8 @@ public static class Program
 		report();
 
 		Turok turok = Object.FindObjectOfType<Turok>();
-		Engine.Step(50);
-		Console.WriteLine("level " + Global.levelnum + ": Turok at " + Where(turok) + ", hp " + turok.hp);
+		Host.Until(() => !turok.wakeup, "Turok up");
+		Console.WriteLine("level " + Global.levelnum + ", frame " + Time.frameCount + ", Turok up at " + Where(turok) + ", hp " + turok.hp);
 		Input.SetAxis("p1lsh", 1);
 		Engine.Step(100);
 		Input.SetAxis("p1lsh", 0);

@@ -115,6 +115,11 @@ public class Turok : MonoBehaviour {
 	private int moving;
 	private float startx;
 	private float starty;
+	private float runvx;
+	private float runvy;
+	private float lastrunvx;
+	private float lastrunvy;
+	private int plantcount;
 	private int runcount;
 	private float runframe = 1f;
 	private int standcount;
@@ -172,6 +177,9 @@ public class Turok : MonoBehaviour {
 	private int throwcount;
 
 	Vector3 tpos;
+	/// <summary>
+	/// Fills one reused field, so building a position allocates nothing.
+	/// </summary>
 	Vector3 TPos(float x, float y, float z)
 	{
 		tpos.x = x;
@@ -188,6 +196,10 @@ public class Turok : MonoBehaviour {
 		return tempv;
 	}
 
+	/// <summary>
+	/// Makes the shade, draw, arrow, hitbox and print objects, and takes armour, health and ammo
+	/// from the save.
+	/// </summary>
 	private void Awake()
 	{
 		source = GetComponent<AudioSource>();
@@ -241,6 +253,9 @@ public class Turok : MonoBehaviour {
 		poisonarrows = Global.beatlevel3findpoison;
 	}
 
+	/// <summary>
+	/// Finds the scene objects he reports to.
+	/// </summary>
 	private void Start()
 	{
 		fxpool = FindObjectOfType<FXPOOL>();
@@ -399,6 +414,9 @@ public class Turok : MonoBehaviour {
 		return 0;
 	}
 
+	/// <summary>
+	/// True while the stick is pushed past the dead zone of 0.2 on either axis.
+	/// </summary>
 	private bool Stick()
 	{
 		// Dead zone 0.2 on either axis.
@@ -414,6 +432,9 @@ public class Turok : MonoBehaviour {
 		return !dead && !wakeup && !climbing && !vinetrapped && stuntime <= 0 && !jumping && hitstun <= 0 && !rolling && !swinging && carried == null && throwcount <= 0 && !pickingup;
 	}
 
+	/// <summary>
+	/// One step: input, then the one handler his state allows, then knockback, timers and drawing.
+	/// </summary>
 	private void FixedUpdate()
 	{
 		if (!Global.gamepaused)
@@ -424,6 +445,10 @@ public class Turok : MonoBehaviour {
 			startx = X;
 			starty = Y;
 			running = false;
+			lastrunvx = runvx;
+			lastrunvy = runvy;
+			runvx = 0;
+			runvy = 0;
 			ReadInput();
 			if (hp <= 0 && !dead)
 			{
@@ -494,7 +519,7 @@ public class Turok : MonoBehaviour {
 			}
 			else if (pickingup)
 			{
-				PickingUp();
+				// The pick-up pose holds until CanMove.
 			}
 			else
 			{
@@ -601,17 +626,26 @@ public class Turok : MonoBehaviour {
 			else if (interactpress > 0)
 			{
 				interactpress = 0;
-				Interact();
-				if (!Free())
+				plantcount = 0;
+				if (Interact())
 				{
 					return;
 				}
+				plantcount = 1;
+			}
+			else if (plantcount > 0 && interactheld)
+			{
+				Plant();
 			}
 			if (switchpress > 0)
 			{
 				switchpress = 0;
 				SwitchArrows();
 			}
+		}
+		if (!interactheld || cantcontrol)
+		{
+			plantcount = 0;
 		}
 		if (!cantcontrol && stick && !walked && !swinging)
 		{
@@ -625,8 +659,10 @@ public class Turok : MonoBehaviour {
 			}
 			if (speed > 0)
 			{
-				MoveX(dirx[dir] * speed);
-				MoveY(diry[dir] * speed * yratio);
+				runvx = dirx[dir] * speed;
+				runvy = diry[dir] * speed * yratio;
+				MoveX(runvx);
+				MoveY(runvy);
 				running = true;
 				slowstep = !full;
 				moving = 2;
@@ -712,23 +748,27 @@ public class Turok : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Y/Q does the first thing that applies: climb, gather landed arrows, lift a rock, pick
-	/// berries at the bush, or eat the carried healing plant when hurt.
+	/// Y/Q does the first thing that applies: climb, gather landed arrows, lift a rock or pick
+	/// berries at the bush. False when none applies; holding the button on then eats the healing
+	/// plant (see Plant).
 	/// </summary>
-	private void Interact()
+	private bool Interact()
 	{
 		if (touchingclimb && climbdir >= 0 && climbdir <= 7)
 		{
 			StartClimb();
+			return true;
 		}
-		else if (PickUpArrows())
+		if (PickUpArrows())
 		{
+			return true;
 		}
-		else if (touchingrock && touchedrock != null && !touchedrock.thrown)
+		if (touchingrock && touchedrock != null && !touchedrock.thrown)
 		{
 			PickUpRock();
+			return carried != null;
 		}
-		else if (berrybush != null && berrybush.gameObject.activeInHierarchy && Mathf.Abs(berrybush.transform.position.x - X) + Mathf.Abs(berrybush.transform.position.y - Y) < 2f && (!Global.beatlevel3findpoison || Global.numberries < maxpoisonberries))
+		if (berrybush != null && berrybush.gameObject.activeInHierarchy && Mathf.Abs(berrybush.transform.position.x - X) + Mathf.Abs(berrybush.transform.position.y - Y) < 2f && (!Global.beatlevel3findpoison || Global.numberries < maxpoisonberries))
 		{
 			// The jungle level sees berrypickup, fades out, refills the berries and clears both
 			// flags.
@@ -738,14 +778,29 @@ public class Turok : MonoBehaviour {
 			berrypickup = true;
 			CantMove();
 			Global.PlaySound(source, sounds[6], 0.3f);
+			return true;
 		}
-		else if (Global.healingplant && hp < MaxHP())
+		return false;
+	}
+
+	/// <summary>
+	/// Y/Q held for 30 steps, when it had nothing else to do, eats the carried healing plant if he
+	/// is hurt: full health. A tap, such as one that skips a speech bubble, does not.
+	/// </summary>
+	private void Plant()
+	{
+		plantcount++;
+		if (plantcount >= 30)
 		{
-			hp = MaxHP();
-			Global.healingplant = false;
-			hud.Refresh();
-			Global.PlaySound(source, sounds[6], 0.3f);
-			Global.SavePoint();
+			plantcount = 0;
+			if (Global.healingplant && hp < MaxHP())
+			{
+				hp = MaxHP();
+				Global.healingplant = false;
+				hud.Refresh();
+				Global.PlaySound(source, sounds[6], 0.3f);
+				Global.SavePoint();
+			}
 		}
 	}
 
@@ -833,6 +888,9 @@ public class Turok : MonoBehaviour {
 		return a;
 	}
 
+	/// <summary>
+	/// Returns a free hitbox, or the first one if all four are out.
+	/// </summary>
 	private TurokAttack GetAttack()
 	{
 		for (int i = 0; i < attackpool.Length; i++)
@@ -873,6 +931,9 @@ public class Turok : MonoBehaviour {
 		meleemode = true;
 	}
 
+	/// <summary>
+	/// Counts a held charge and swings when the player lets go.
+	/// </summary>
 	private void Charging()
 	{
 		chargecount++;
@@ -899,6 +960,9 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Starts a swing of strength level (0 to 2).
+	/// </summary>
 	private void Swing(int level)
 	{
 		CancelBow();
@@ -960,6 +1024,9 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Starts a draw, owned by the player's button or by a script.
+	/// </summary>
 	private void StartBow(bool byinput)
 	{
 		CancelMelee();
@@ -1037,6 +1104,9 @@ public class Turok : MonoBehaviour {
 		Global.PlaySound(source, sounds[0], 0.3f);
 	}
 
+	/// <summary>
+	/// Leaves the ground at 0.15 a step.
+	/// </summary>
 	private void StartJump()
 	{
 		jumping = true;
@@ -1044,9 +1114,9 @@ public class Turok : MonoBehaviour {
 		jumpheight = 0;
 		jumpvel = 0.15f;
 		jumpframe = 1f;
-		// Without stick input the jump keeps the last step's movement as its drift.
-		jumpvx = movex;
-		jumpvy = movey;
+		// Without the stick the jump drifts on with the last step's run.
+		jumpvx = lastrunvx;
+		jumpvy = lastrunvy;
 		fxpool.Jumpfx(X, Y, sr.sortingOrder);
 		Global.PlaySound(source, sounds[3], 0.3f);
 	}
@@ -1155,6 +1225,9 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Starts a roll along facing d, invincible from the first step.
+	/// </summary>
 	private void StartRoll(int d)
 	{
 		CancelMelee();
@@ -1241,6 +1314,9 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Ends a climb where he is, body solid and shadow shown again.
+	/// </summary>
 	private void EndClimb()
 	{
 		climbing = false;
@@ -1249,6 +1325,9 @@ public class Turok : MonoBehaviour {
 		shadesr.color = Color.white;
 	}
 
+	/// <summary>
+	/// Lifts the rock he touches; it stays on its grid and marks where it will be thrown.
+	/// </summary>
 	private void PickUpRock()
 	{
 		if (touchedrock.Pickup())
@@ -1326,13 +1405,12 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// The throw pose of 12 steps.
+	/// </summary>
 	private void Throwing()
 	{
 		throwcount--;
-	}
-
-	private void PickingUp()
-	{
 	}
 
 	/// <summary>
@@ -1395,6 +1473,9 @@ public class Turok : MonoBehaviour {
 		stuntime--;
 	}
 
+	/// <summary>
+	/// The hurt pose of 15 steps after getHit, without control.
+	/// </summary>
 	private void Hit()
 	{
 		hitstun--;
@@ -1420,6 +1501,9 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// hp reached 0: every action ends and the death animation starts.
+	/// </summary>
 	private void Die()
 	{
 		CancelAll();
@@ -1444,6 +1528,9 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Ends a charge, a swing and the combo.
+	/// </summary>
 	private void CancelMelee()
 	{
 		charging = false;
@@ -1454,6 +1541,9 @@ public class Turok : MonoBehaviour {
 		combo = 0;
 	}
 
+	/// <summary>
+	/// Lowers the bow without firing.
+	/// </summary>
 	private void CancelBow()
 	{
 		bowdrawing = false;
@@ -1483,6 +1573,10 @@ public class Turok : MonoBehaviour {
 		throwcount = 0;
 	}
 
+	/// <summary>
+	/// Counts down hittime, plays the frame of the current state, places the shade and the raised
+	/// sprite, and sorts.
+	/// </summary>
 	private void Draw()
 	{
 		if (hittime > 0)
@@ -1559,7 +1653,7 @@ public class Turok : MonoBehaviour {
 		}
 		else if (running || walked)
 		{
-			if (slowstep || (walked && slowwalk))
+			if (slowstep)
 			{
 				drawa.Play("turokwalk", 0, (Side(runframe, 6f) / 13f));
 			}
@@ -1598,6 +1692,9 @@ public class Turok : MonoBehaviour {
 		return frame;
 	}
 
+	/// <summary>
+	/// Places him, his shadow and his sprite, and sorts them.
+	/// </summary>
 	private void SetXY(float x, float y)
 	{
 		transform.position = TPos(x, y, transform.position.z);
@@ -1637,13 +1734,16 @@ public class Turok : MonoBehaviour {
 		draw.transform.position = TPos(transform.position.x, transform.position.y + z, transform.position.z);
 	}
 
+	/// <summary>
+	/// Height above the ground, 0 when grounded.
+	/// </summary>
 	public float Jumpheight()
 	{
 		return jumpheight;
 	}
 
 	/// <summary>
-	/// Teleports and faces d. A knockback, jump or roll in progress ends there.
+	/// Teleports and faces d. A knockback, jump, roll or climb in progress ends there.
 	/// </summary>
 	public void SetPosAndDir(float x, float y, int d)
 	{
@@ -1651,6 +1751,10 @@ public class Turok : MonoBehaviour {
 		if (jumping)
 		{
 			StopJump();
+		}
+		if (climbing)
+		{
+			EndClimb();
 		}
 		rolling = false;
 		invincible = false;
@@ -1697,6 +1801,7 @@ public class Turok : MonoBehaviour {
 		MoveY(v.y * speed * yratio);
 		dir = DirFrom(dx, dy / yratio);
 		walked = true;
+		slowstep = slowwalk;
 		moving = 2;
 		return false;
 	}
@@ -1787,6 +1892,9 @@ public class Turok : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// True while the bow is drawn.
+	/// </summary>
 	public bool ChargingBow()
 	{
 		return bowdrawing;

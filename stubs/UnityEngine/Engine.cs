@@ -219,11 +219,15 @@ namespace UnityEngine
 		/// <summary>The parts a scene or prefab gives an object holding a script, beside the script itself.</summary>
 		public static Func<Type, Type[]> PartsOf = t => new Type[0];
 
+		/// <summary>The tag a scene or prefab gives an object holding a script, if any.</summary>
+		public static Func<Type, string> TagOf = t => null;
+
 		/// <summary>
 		/// Creates an object as a scene would hold it: a SpriteRenderer, an Animator, an AudioSource,
-		/// the parts PartsOf gives for the script, a collider if the script answers contacts and has
-		/// none, the script with its blanks filled, then setup (the scene's own references), and only
-		/// then activation, so that Awake sees a filled object.
+		/// the parts PartsOf gives for the script (solid colliders), a box if the script answers
+		/// contacts and has no collider (a trigger box if it answers triggers), the tag TagOf gives,
+		/// the script with its blanks filled, then setup (the scene's own references), and only then
+		/// activation, so that Awake sees a filled object.
 		/// </summary>
 		public static T Create<T>(string name, float x, float y, Action<T> setup = null) where T : Component
 		{
@@ -244,11 +248,8 @@ namespace UnityEngine
 			}
 			bool triggers = Method(script, "OnTriggerEnter2D") != null || Method(script, "OnTriggerStay2D") != null || Method(script, "OnTriggerExit2D") != null;
 			bool contacts = triggers || Method(script, "OnCollisionEnter2D") != null || Method(script, "OnCollisionStay2D") != null || Method(script, "OnMouseEnter") != null;
-			if (contacts && g.GetComponent<Collider2D>() == null) g.AddComponent<BoxCollider2D>();
-			if (triggers)
-			{
-				foreach (Collider2D c in g.GetComponents<Collider2D>()) c.isTrigger = true;
-			}
+			if (contacts && g.GetComponent<Collider2D>() == null) g.AddComponent<BoxCollider2D>().isTrigger = triggers;
+			g.tag = TagOf(script) ?? g.tag;
 			Component s = g.GetComponent(script) ?? g.AddComponent(script);
 			if (s is MonoBehaviour) FillBlanks(s, arraySize, depth);
 			return s;
