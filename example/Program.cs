@@ -37,7 +37,10 @@ public static class Program
 
 		Turok turok = Object.FindObjectOfType<Turok>();
 		Host.Until(() => !turok.wakeup, "Turok up");
-		Console.WriteLine("level " + Global.levelnum + ", frame " + Time.frameCount + ", Turok up at " + Where(turok) + ", hp " + turok.hp);
+		Console.WriteLine("level " + Global.levelnum + ", frame " + Time.frameCount + ", Turok up at " + Where(turok));
+		// The tutorial opens with a talk: interact skips each bubble until Turok may move.
+		Host.Until(() => { Host.Press("p1interact", 2); Engine.Step(10); return !turok.cantcontrol; }, "the opening talk to end", 100);
+		Console.WriteLine("frame " + Time.frameCount + ", the talk is over: Turok at " + Where(turok) + ", hp " + turok.hp);
 		Input.SetAxis("p1lsh", 1);
 		Engine.Step(100);
 		Input.SetAxis("p1lsh", 0);
