@@ -67,6 +67,12 @@ public static partial class Host
 		{ typeof(VanishingHonker), "Enemy" }, { typeof(Deathless), "Enemy" }, { typeof(OldDeathless), "Enemy" },
 	};
 
+	/// <summary>The scripts a scene holds as parts of their owner: menu entries, bars, titles, walls.</summary>
+	public static readonly HashSet<Type> ScenePartTypes = new HashSet<Type>
+	{
+		typeof(HUDIMAGE), typeof(BossHP), typeof(ChapterTitle), typeof(MouseOver), typeof(InvisibleWall), typeof(CampText),
+	};
+
 	/// <summary>
 	/// Starts from a clean engine and a new campaign: every static of the game back to its first
 	/// value, no input, a Steam client and no pad, and saves under dataPath (else the environment's
@@ -77,6 +83,8 @@ public static partial class Host
 		Engine.Reset();
 		Engine.PartsOf = t => Parts.TryGetValue(t, out Type[] p) ? p : new Type[0];
 		Engine.TagOf = t => Tags.TryGetValue(t, out string tag) ? tag : null;
+		Engine.IsScenePart = t => ScenePartTypes.Contains(t);
+		Engine.IsPrefab = t => t == typeof(fx) || t == typeof(Font);
 		foreach (Type t in typeof(Global).Assembly.GetTypes())
 		{
 			if (t.TypeInitializer != null && !t.IsGenericTypeDefinition) t.TypeInitializer.Invoke(null, null);

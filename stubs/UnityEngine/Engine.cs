@@ -164,8 +164,9 @@ namespace UnityEngine
 		/// Fills a script's unset serialized fields (public or [SerializeField]) as a scene would with
 		/// blank placeholders: a GameObject gets a blank prefab (an asset with a SpriteRenderer and an
 		/// Animator); sprites, clips, controllers and materials get blank ones; arrays of these get
-		/// arraySize blanks; a script-typed field gets a blank prefab holding that script. The scene's
-		/// own objects that a field names, and arrays of scripts, are the host's to set first.
+		/// arraySize blanks; a script-typed field gets a blank prefab holding that script, or a live
+		/// object where IsScenePart says the scene holds it; arrays of scripts likewise where they are
+		/// scene parts or prefabs. The scene's other objects that a field names are the host's to set.
 		/// </summary>
 		public static void FillBlanks(Component c, int arraySize = 16)
 		{
@@ -197,9 +198,33 @@ namespace UnityEngine
 				}
 				else if (typeof(Component).IsAssignableFrom(t) && v as Object == null && depth > 0)
 				{
-					f.SetValue(c, AddParts(new GameObject(f.Name, true), t, arraySize, depth - 1));
+					f.SetValue(c, Part(c, t, f.Name, arraySize, depth));
+				}
+				else if (t.IsArray && typeof(Component).IsAssignableFrom(t.GetElementType()) && (v == null || ((Array)v).Length == 0) && depth > 0
+					&& (IsScenePart(t.GetElementType()) || IsPrefab(t.GetElementType()) || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0))
+				{
+					Array a = Array.CreateInstance(t.GetElementType(), arraySize);
+					for (int i = 0; i < a.Length; i++) a.SetValue(Part(c, t.GetElementType(), f.Name + i, arraySize, depth), i);
+					f.SetValue(c, a);
 				}
 			}
+		}
+
+		/// <summary>The script types that a scene holds as parts of their owner (panels, bars, walls): filled live, not as prefabs.</summary>
+		public static Func<Type, bool> IsScenePart = t => false;
+
+		/// <summary>The script types that are always prefabs wherever a field names them (effects, fonts).</summary>
+		public static Func<Type, bool> IsPrefab = t => false;
+
+		static Component Part(Component owner, Type t, string name, int arraySize, int depth)
+		{
+			if (!IsScenePart(t)) return AddParts(new GameObject(name, true), t, arraySize, depth - 1);
+			GameObject g = new GameObject(name);
+			g.activeSelfFlag = false;
+			g.transform.position = owner.transform.position;
+			Component s = AddParts(g, t, arraySize, 2);
+			g.SetActive(true);
+			return s;
 		}
 
 		static bool IsArt(Type t)
