@@ -45,6 +45,8 @@ public static partial class Host
 		{ typeof(LavaLevel), new[] { typeof(UnityEngine.Rendering.PostProcessing.PostProcessVolume) } },
 	};
 
+	static Dictionary<FieldInfo, object> firstValues;
+
 	/// <summary>
 	/// Starts from a clean engine and a new campaign: every static of the game back to its first
 	/// value, no input, a Steam client and no pad, and saves under dataPath (else the environment's
@@ -54,10 +56,15 @@ public static partial class Host
 	{
 		Engine.Reset();
 		Engine.PartsOf = t => Parts.TryGetValue(t, out Type[] p) ? p : new Type[0];
-		foreach (Type t in typeof(Global).Assembly.GetTypes())
+		// Invoking a type initializer again does nothing on .NET (it runs once per process), so the
+		// first values are kept at the first reset and put back at every reset.
+		if (firstValues == null)
 		{
-			if (t.TypeInitializer != null && !t.IsGenericTypeDefinition) t.TypeInitializer.Invoke(null, null);
+			firstValues = typeof(Global).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
 		}
+		foreach (KeyValuePair<FieldInfo, object> first in firstValues) first.Key.SetValue(null, first.Value);
 		Steamworks.SteamClient.Reset();
 		XInputDotNetPure.GamePad.Reset();
 		Debug.quiet = true;
