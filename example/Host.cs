@@ -73,6 +73,8 @@ public static partial class Host
 		typeof(HUDIMAGE), typeof(BossHP), typeof(ChapterTitle), typeof(MouseOver), typeof(InvisibleWall), typeof(CampText),
 	};
 
+	static Dictionary<FieldInfo, object> firstValues;
+
 	/// <summary>
 	/// Starts from a clean engine and a new campaign: every static of the game back to its first
 	/// value, no input, a Steam client and no pad, and saves under dataPath (else the environment's
@@ -85,10 +87,15 @@ public static partial class Host
 		Engine.TagOf = t => Tags.TryGetValue(t, out string tag) ? tag : null;
 		Engine.IsScenePart = t => ScenePartTypes.Contains(t);
 		Engine.IsPrefab = t => t == typeof(fx) || t == typeof(Font);
-		foreach (Type t in typeof(Global).Assembly.GetTypes())
+		// Invoking a type initializer again does nothing on .NET (it runs once per process), so the
+		// first values are kept at the first reset and put back at every reset.
+		if (firstValues == null)
 		{
-			if (t.TypeInitializer != null && !t.IsGenericTypeDefinition) t.TypeInitializer.Invoke(null, null);
+			firstValues = typeof(Global).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
 		}
+		foreach (KeyValuePair<FieldInfo, object> first in firstValues) first.Key.SetValue(null, first.Value);
 		Steamworks.SteamClient.Reset();
 		XInputDotNetPure.GamePad.Reset();
 		Debug.quiet = true;

@@ -50,7 +50,7 @@ public class MissingClassTests : HostTest
 		SnowBossBlock block = Host.Make<SnowBossBlock>("SnowBossBlock", -28 * 0.625f, -28 * 0.375f, b =>
 		{
 			b.gameObject.tag = "BossSnow";
-			b.gameObject.AddComponent<BoxCollider2D>();
+			b.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
 		});
 		Animator look = block.GetComponent<Animator>();
 		GiantFlyingHonker boss = Host.Make<GiantFlyingHonker>("GiantFlyingHonker", 0, 0, g =>
