@@ -322,7 +322,7 @@ namespace UnityEngine
 				}
 				foreach (Component c in g.components.ToList())
 				{
-					if (!c.destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabledFlag)) yield return c;
+					if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
 				}
 			}
 		}
