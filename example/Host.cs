@@ -40,7 +40,7 @@ public static partial class Host
 		{ typeof(Spidermen), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(ThreeHorn), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(Trigger), new[] { typeof(BoxCollider2D), typeof(PolygonCollider2D) } },
-		{ typeof(Turok), new[] { typeof(PolygonCollider2D) } },
+		{ typeof(Turok), new[] { typeof(CircleCollider2D) } },
 		{ typeof(VanishingHonker), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(LavaLevel), new[] { typeof(UnityEngine.Rendering.PostProcessing.PostProcessVolume) } },
 	};

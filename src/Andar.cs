@@ -1428,6 +1428,7 @@ public class Andar : MonoBehaviour {
                 jumping = true;
                 jumpframe = 0f;
                 jumpcount = 0;
+                landjump = false;
             }
             else if (shootbow)
             {

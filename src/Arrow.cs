@@ -779,6 +779,7 @@ public class Arrow : MonoBehaviour
         hitground = false;
         firecircle.gameObject.SetActive(false);
         overwater = false;
+        overlava = false;
         fire = false;
         poison = false;
         hit = false;

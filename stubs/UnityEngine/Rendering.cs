@@ -95,7 +95,8 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Plays clips in name only. A played clip counts as playing until its length has passed in
-	/// fixed steps, unless it loops. One-shots are kept in a list the host can read.
+	/// fixed steps, unless it loops; so does a one-shot, as in the engine. One-shots are kept in a
+	/// list the host can read.
 	/// </summary>
 	public class AudioSource : Behaviour
 	{
@@ -105,11 +106,12 @@ namespace UnityEngine
 		public bool playOnAwake;
 		public float pitch = 1f;
 		internal float played = -1f;
+		[System.NonSerialized] internal float shotLeft;
 		public readonly List<KeyValuePair<AudioClip, float>> oneShots = new List<KeyValuePair<AudioClip, float>>();
 
 		public bool isPlaying
 		{
-			get { return clip != null && played >= 0f && (loop || played < clip.length); }
+			get { return (clip != null && played >= 0f && (loop || played < clip.length)) || shotLeft > 0f; }
 		}
 
 		public float time { get { return played < 0f ? 0f : played; } }
@@ -123,11 +125,17 @@ namespace UnityEngine
 		public void Stop()
 		{
 			played = -1f;
+			shotLeft = 0f;
 		}
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
 			oneShots.Add(new KeyValuePair<AudioClip, float>(clip, volumeScale));
+			if (clip != null && clip.length > shotLeft)
+			{
+				shotLeft = clip.length;
+				Engine.Playing(this);
+			}
 		}
 
 		public void PlayOneShot(AudioClip clip)
@@ -138,6 +146,7 @@ namespace UnityEngine
 		internal void Advance(float seconds)
 		{
 			if (played >= 0f) played += seconds;
+			shotLeft -= seconds;
 		}
 	}
 }
