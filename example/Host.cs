@@ -87,6 +87,7 @@ public static partial class Host
 		Engine.TagOf = t => Tags.TryGetValue(t, out string tag) ? tag : null;
 		Engine.IsScenePart = t => ScenePartTypes.Contains(t);
 		Engine.IsPrefab = t => t == typeof(fx) || t == typeof(Font);
+		Engine.IsSolid = t => t == typeof(Turok);
 		// Invoking a type initializer again does nothing on .NET (it runs once per process), so the
 		// first values are kept at the first reset and put back at every reset.
 		if (firstValues == null)

@@ -17,6 +17,7 @@ namespace UnityEngine
 	{
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<Object> doomed = new List<Object>();
+		static readonly List<GameObject> waking = new List<GameObject>();
 		static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
 		static readonly List<SceneState> scenes = new List<SceneState>();
 		static readonly List<Action> sceneOps = new List<Action>();
@@ -44,6 +45,7 @@ namespace UnityEngine
 		{
 			objects.Clear();
 			doomed.Clear();
+			waking.Clear();
 			scenes.Clear();
 			sceneOps.Clear();
 			sounding.Clear();
@@ -244,15 +246,19 @@ namespace UnityEngine
 		/// <summary>The parts a scene or prefab gives an object holding a script, beside the script itself.</summary>
 		public static Func<Type, Type[]> PartsOf = t => new Type[0];
 
+		/// <summary>The scripts whose body stays solid although they answer triggers (the player's).</summary>
+		public static Func<Type, bool> IsSolid = t => false;
+
 		/// <summary>The tag a scene or prefab gives an object holding a script, if any.</summary>
 		public static Func<Type, string> TagOf = t => null;
 
 		/// <summary>
 		/// Creates an object as a scene would hold it: a SpriteRenderer, an Animator, an AudioSource,
-		/// the parts PartsOf gives for the script (solid colliders), a box if the script answers
-		/// contacts and has no collider (a trigger box if it answers triggers), the tag TagOf gives,
+		/// the parts PartsOf gives for the script, a box if the script answers contacts and has no
+		/// collider, all of them triggers if it answers triggers (unless IsSolid), the tag TagOf gives,
 		/// the script with its blanks filled, then setup (the scene's own references), and only then
-		/// activation, so that Awake sees a filled object.
+		/// activation, so that Awake sees a filled object. While a scene loads, its objects wake
+		/// together once all of them exist, as a loaded scene's do.
 		/// </summary>
 		public static T Create<T>(string name, float x, float y, Action<T> setup = null) where T : Component
 		{
@@ -261,7 +267,14 @@ namespace UnityEngine
 			g.transform.position = new Vector3(x, y, 0);
 			T t = (T)AddParts(g, typeof(T));
 			setup?.Invoke(t);
-			g.SetActive(true);
+			if (building != null)
+			{
+				waking.Add(g);
+			}
+			else
+			{
+				g.SetActive(true);
+			}
 			return t;
 		}
 
@@ -273,7 +286,11 @@ namespace UnityEngine
 			}
 			bool triggers = Method(script, "OnTriggerEnter2D") != null || Method(script, "OnTriggerStay2D") != null || Method(script, "OnTriggerExit2D") != null;
 			bool contacts = triggers || Method(script, "OnCollisionEnter2D") != null || Method(script, "OnCollisionStay2D") != null || Method(script, "OnMouseEnter") != null;
-			if (contacts && g.GetComponent<Collider2D>() == null) g.AddComponent<BoxCollider2D>().isTrigger = triggers;
+			if (contacts && g.GetComponent<Collider2D>() == null) g.AddComponent<BoxCollider2D>();
+			if (triggers && !IsSolid(script))
+			{
+				foreach (Collider2D c in g.GetComponents<Collider2D>()) c.isTrigger = true;
+			}
 			g.tag = TagOf(script) ?? g.tag;
 			Component s = g.GetComponent(script) ?? g.AddComponent(script);
 			if (s is MonoBehaviour) FillBlanks(s, arraySize, depth);
@@ -774,6 +791,9 @@ namespace UnityEngine
 				try
 				{
 					build();
+					List<GameObject> made = waking.ToList();
+					waking.Clear();
+					foreach (GameObject g in made) g.SetActive(true);
 				}
 				finally
 				{
