@@ -100,9 +100,13 @@ namespace UnityEngine
 			return Engine.FindAll(typeof(T)).Cast<T>().ToArray();
 		}
 
+		/// <summary>The array is of the type asked for, so a caller may cast it to that type's array.</summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return Engine.FindAll(type).ToArray();
+			List<Object> found = Engine.FindAll(type).ToList();
+			Object[] a = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(a);
+			return a;
 		}
 	}
 
