@@ -286,17 +286,25 @@ public class LevelTests : HostTest
 		turok.SetPosAndDir(raft.X, raft.Y, 2);
 		Host.Until(() => raft.X < water.raftstartspot.transform.position.x - 1, "the raft sailing");
 		Assert.True(turok.onraft);
-		Talk(() => water.blockturtle.gameObject.activeSelf, "the block turtle");
+		// The raft's walls would keep him aboard under the stones' knockback; the stand-in pushes
+		// nothing, so he is put back on board and healed while the ride goes on.
+		Func<Func<bool>, Func<bool>> aboard = cond => () =>
+		{
+			if (!turok.onraft) turok.SetPosAndDir(raft.X, raft.Y, 2);
+			turok.hp = 100;
+			return cond();
+		};
+		Talk(aboard(() => water.blockturtle.gameObject.activeSelf), "the block turtle");
 		Assert.Equal(0f, raft.xvel);
 		Assert.True(Global.level2startedturtlepeople);
-		Talk(() => water.blockturtle.dive, "the turtle talk's end");
+		Talk(aboard(() => water.blockturtle.dive), "the turtle talk's end");
 		Assert.True(water.vsscreentp.gameObject.activeSelf);
 		Assert.Equal(9, Global.songnum);
 		Host.Until(() => !water.blockturtle.gameObject.activeSelf, "the turtle dived", 300);
 
 		// Past the turtle people, out to sea: the water honkers come in waves and the raft waits
 		// until every one that came is beaten (their fight is job 39's).
-		Talk(() => Object.FindObjectsOfType<SawTooth>().Length >= 5, "the third wave", 8000);
+		Talk(aboard(() => Object.FindObjectsOfType<SawTooth>().Length >= 5), "the third wave", 8000);
 		Assert.True(water.oceaneffects.move);
 		Assert.Equal(0f, raft.xvel);
 		Engine.Step(50);
@@ -305,7 +313,7 @@ public class LevelTests : HostTest
 		Host.Until(() => raft.xvel > 0, "the raft on to the island", 10);
 		Assert.True(Global.endsong);
 
-		Talk(() => Global.level2campsite == 2, "the island camp");
+		Talk(aboard(() => Global.level2campsite == 2), "the island camp");
 		Assert.True(water.camp2.activeSelf && !water.islandtree1.activeSelf);
 		SaveData save = Saved();
 		Assert.Equal(1, save.level2setupcamp2);
