@@ -56,7 +56,13 @@ public static partial class Host
 		Engine.PartsOf = t => Parts.TryGetValue(t, out Type[] p) ? p : new Type[0];
 		foreach (Type t in typeof(Global).Assembly.GetTypes())
 		{
-			if (t.TypeInitializer != null && !t.IsGenericTypeDefinition) t.TypeInitializer.Invoke(null, null);
+			if (t.IsGenericTypeDefinition) continue;
+			// A static without an initializer is not set again by the type initializer.
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			}
+			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
 		}
 		Steamworks.SteamClient.Reset();
 		XInputDotNetPure.GamePad.Reset();

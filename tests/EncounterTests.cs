@@ -1,0 +1,465 @@
+// The encounters of the forest, water and jungle (jobs 33-47): each enemy and its orchestrator
+// made as their scene holds them, with the real Turok, Andar, HUD, camera and effects pool.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public partial class EncounterTests : HostTest
+{
+	Turok turok;
+	Andar andar;
+	HUD hud;
+	CameraControl camerac;
+
+	/// <summary>The level's standing cast: Turok, Andar, the camera, the effects pool, the HUD and the VS sounds.</summary>
+	void Cast(float x = 0, float y = 0, int difficulty = 2)
+	{
+		Global.difficultylevel = difficulty;
+		Global.armornum = 0;
+		turok = Host.Make<Turok>("Turok", x, y, t =>
+		{
+			t.gameObject.tag = "Turok";
+			t.attackprefab.gameObject.tag = "TurokAttack";
+			t.arrowprefab.gameObject.tag = "Arrow";
+		});
+		Host.Make<Camera>("Main Camera");
+		camerac = Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
+		Host.Make<FXPOOL>("FXPOOL");
+		andar = Host.Make<Andar>("Andar", x - 1, y, a => a.gameObject.tag = "Andar");
+		hud = Host.Make<HUD>("HUD", 0, 0, h =>
+		{
+			h.newbosshp = Host.Make<BossHP>("bosshp");
+			h.newbosshp2 = Host.Make<BossHP>("bosshp2");
+			h.newbosshp3 = Host.Make<BossHP>("bosshp3");
+		});
+		Host.Make<VSsounds>("VSsounds");
+		turok.SkipWakup();
+	}
+
+	/// <summary>An enemy hitbox as its prefab holds it: tagged, with a trigger box of the given size (default 1).</summary>
+	static T Armed<T>(T prefab, float w = 1, float h = 1) where T : Component
+	{
+		prefab.gameObject.tag = "DinoAttack";
+		BoxCollider2D box = prefab.GetComponent<BoxCollider2D>() ?? prefab.gameObject.AddComponent<BoxCollider2D>();
+		box.isTrigger = true;
+		box.size = new Vector2(w, h);
+		return prefab;
+	}
+
+	/// <summary>Gives every box and polygon of the object the same w by h rectangle.</summary>
+	static T Sized<T>(T c, float w, float h) where T : Component
+	{
+		foreach (BoxCollider2D b in c.GetComponents<BoxCollider2D>()) b.size = new Vector2(w, h);
+		foreach (PolygonCollider2D p in c.GetComponents<PolygonCollider2D>())
+		{
+			p.points = new[] { new Vector2(-w / 2, -h / 2), new Vector2(w / 2, -h / 2), new Vector2(w / 2, h / 2), new Vector2(-w / 2, h / 2) };
+		}
+		return c;
+	}
+
+	/// <summary>A scene object switched off, as the scene keeps it until its orchestrator shows it.</summary>
+	static T Off<T>(T c) where T : Component
+	{
+		c.gameObject.SetActive(false);
+		return c;
+	}
+
+	/// <summary>n prefab assets holding the script, for the arrays of prefabs a scene fills.</summary>
+	static T[] Prefabs<T>(int n) where T : Component
+	{
+		return Enumerable.Range(0, n).Select(i => Engine.Prefab<T>(typeof(T).Name + i)).ToArray();
+	}
+
+	static VersusScreen Versus() { return Off(Host.Make<VersusScreen>("VS")); }
+
+	static InvisibleWall[] Walls() { return new[] { Host.Make<InvisibleWall>("wall", -50, -50) }; }
+
+	/// <summary>A wall the scene makes solid or passable through its PolygonCollider2D.</summary>
+	static GameObject Door(string name, float x, float y)
+	{
+		GameObject g = Host.Thing(name, x, y);
+		g.AddComponent<PolygonCollider2D>();
+		return g;
+	}
+
+	/// <summary>One blow of Turok's knife of the given charge (1 to 3) landing on (x, y), along d.</summary>
+	TurokAttack Slash(float x, float y, int charge, int d = 7)
+	{
+		TurokAttack a = Host.Make<TurokAttack>("slash", x, y, t => t.gameObject.tag = "TurokAttack");
+		a.Reset();
+		a.SetCharge(charge - 1);
+		a.SetPos(x, y, d);
+		Engine.Step(3);
+		return a;
+	}
+
+	/// <summary>Blows of the given charge on the target until it holds, a few steps apart; the blows struck.</summary>
+	int SlashUntil(Func<Vector2> at, int charge, Func<bool> done, int gap = 25, int limit = 60)
+	{
+		for (int n = 0; n < limit; n++)
+		{
+			if (done()) return n;
+			Vector2 p = at();
+			Slash(p.x, p.y, charge);
+			Engine.Step(gap);
+		}
+		throw new TimeoutException("never fell");
+	}
+
+	/// <summary>One of Turok's arrows of the given strength, shot along d from (x, y).</summary>
+	Arrow Shoot(float x, float y, int d, int strength)
+	{
+		Arrow a = Host.Make<Arrow>("arrow", x, y, t => t.gameObject.tag = "Arrow");
+		a.Reset();
+		a.Add();
+		a.Direction(x, y, d, 50, strength);
+		return a;
+	}
+
+	static object Get(object o, string f) { return o.GetType().GetField(f, System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Instance).GetValue(o); }
+	static Vector2 At(Component c) { return c.transform.position; }
+
+	int hpBefore;
+	void WatchHp() { hpBefore = turok.hp; }
+	bool Hurt() { return turok.hp < hpBefore; }
+
+	// ---- 33. Cavemen -----------------------------------------------------------------------
+
+	[Fact]
+	public void SingleCavemanFightsFleesAndSaves()
+	{
+		Global.beatlevel1singlecaveman = false;
+		Cast(0, 0);
+		SingleCaveman sc = Host.Make<SingleCaveman>("SingleCaveman", 5, 0, s =>
+		{
+			Armed(s.cavemanprefab.attackprefab);
+			s.cavemanprefab.triggerprefabs = Prefabs<Trigger>(4);
+			s.entrance = Door("entrance", 3, 0);
+			s.exit = Door("exit", 20, 0);
+			s.invisiblewalls = Walls();
+			s.vsscreen = Versus();
+		});
+		Caveman cm = UnityEngine.Object.FindObjectsOfType<Caveman>().Single();
+		turok.transform.position = new Vector3(5, 0, 0);
+		Host.Until(() => Global.playsong, "the fight starts");
+		Assert.Equal(12, Global.songnum);
+		Assert.False(cm.pause);
+		Host.Until(() => !Global.gamepaused, "the VS card goes");
+		WatchHp();
+		Host.Until(Hurt, "the caveman hits Turok", 3000);
+		Assert.Equal(4, SlashUntil(() => new Vector2(cm.X, cm.Y), 3, () => cm.dead));
+		Host.Until(() => Global.beatlevel1singlecaveman, "the caveman runs and the talk ends", 3000);
+		Assert.True(Global.newsave);
+		Assert.True(Global.endsong);
+	}
+
+	[Fact]
+	public void CavemanGroupFightsAllFourThenTalksAndSaves()
+	{
+		Global.beatlevel1cavemen = false;
+		Cast(0, 0);
+		GameObject exit = Door("exitdoor", 30, 0);
+		Host.Make<CavemanGroup>("CavemanGroup", 2, 0, g =>
+		{
+			Armed(g.cavemanprefab.attackprefab);
+			g.cavemanprefab.triggerprefabs = Prefabs<Trigger>(4);
+			g.turokspot = Host.Thing("turokspot", 3, 0);
+			g.turokspot2 = Host.Thing("turokspot2", 6, 2);
+			g.andarspot = Host.Thing("andarspot", 2, 1);
+			g.exitdoor = exit;
+			g.invisiblewalls = Walls();
+			g.vsscreen = Versus();
+		});
+		Caveman[] cavemen = UnityEngine.Object.FindObjectsOfType<Caveman>();
+		Assert.Equal(4, cavemen.Length);
+		turok.transform.position = new Vector3(2, 0, 0);
+		Host.Until(() => Global.playsong, "the group's fight starts");
+		Assert.Equal(12, Global.songnum);
+		Assert.False(exit.GetComponent<PolygonCollider2D>().isTrigger);
+		foreach (Caveman cm in cavemen) SlashUntil(() => new Vector2(cm.X, cm.Y), 3, () => cm.dead);
+		Host.Until(() => Global.beatlevel1cavemen, "the cavemen talk", 3000);
+		Assert.True(Global.newsave);
+		Assert.True(exit.GetComponent<PolygonCollider2D>().isTrigger);
+	}
+
+	// ---- 34. Small honkers -----------------------------------------------------------------
+
+	[Fact]
+	public void HallOfSmallSendsTheGroupAndEndsItsSong()
+	{
+		Global.beatlevel1hallofsmall = false;
+		Cast(0, 3);
+		Trigger group = Host.Make<Trigger>("grouptrigger", 0, -6);
+		HallofSmall hall = Host.Make<HallofSmall>("HallofSmall", 0, 0, h =>
+		{
+			Armed(h.sfehprefab.attackprefab);
+			h.grouptrigger = group;
+		});
+		Engine.Step(5);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Sfeh>());
+		turok.transform.position = new Vector3(0, 0, 0);
+		WatchHp();
+		Host.Until(() => UnityEngine.Object.FindObjectsOfType<Sfeh>().Length == 1, "the first honker comes");
+		Sfeh first = UnityEngine.Object.FindObjectOfType<Sfeh>();
+		Host.Until(Hurt, "the honker bites", 3000);
+		SlashUntil(() => At(first), 2, () => first.dead);
+		turok.transform.position = new Vector3(0, -6, 0);
+		Host.Until(() => Global.playsong, "the group comes");
+		Assert.Equal(-9, Global.songnum);
+		Assert.True(Global.beatlevel1hallofsmall);
+		foreach (Sfeh s in UnityEngine.Object.FindObjectsOfType<Sfeh>()) SlashUntil(() => At(s), 2, () => s.dead);
+		Host.Until(() => Global.endsong, "the song ends");
+	}
+
+	// ---- 35. Bear cave ---------------------------------------------------------------------
+
+	Bear bear;
+	Trigger bearexit;
+
+	BearCave Cave()
+	{
+		Global.beatlevel1bear = false;
+		Global.level1startedbear = false;
+		Cast(0, 5);
+		Host.Make<ArmorMaker>("ArmorMaker", 40, 40, a => a.sb = Host.Make<SpeechBubble>("sb", 40, 40));
+		bear = Host.Make<Bear>("Bear", 0, 0, b =>
+		{
+			b.effects = Host.Many<fx>(10, "beareffect", -50, -50);
+			b.attackprefab = Armed(Host.Make<DinoAttack>("bearattack", -50, -50), 4, 3);
+		});
+		bearexit = Host.Make<Trigger>("exittrigger", 0, 12);
+		return Host.Make<BearCave>("BearCave", 0, 2, c =>
+		{
+			c.bear = bear;
+			c.exittrigger = bearexit;
+			c.walkpos = Host.Thing("walkpos", 1, 3);
+			c.telespot = Host.Thing("telespot", 10, 10);
+			c.door = Door("door", 0, 8);
+			c.vsscreen = Versus();
+		});
+	}
+
+	[Fact]
+	public void BearCaveFightWinsTheBearArmor()
+	{
+		Cave();
+		turok.transform.position = new Vector3(0, 2, 0);
+		Host.Until(() => Global.playsong, "the bear fight starts", 3000);
+		Assert.Equal(-2, Global.songnum);
+		Host.Until(() => hud.inboss2, "the boss bar shows");
+		Assert.True(Global.level1startedbear);
+		turok.transform.position = new Vector3(2.9f, 0.4f, 0);
+		WatchHp();
+		Host.Until(Hurt, "the bear hits Turok", 3000);
+		int shots = 0;
+		while (bear.hp > 0 && shots < 40)
+		{
+			Shoot(At(bear).x - 1, At(bear).y, 7, 6);
+			shots++;
+			Engine.Step(10);
+		}
+		Assert.Equal(10, shots);
+		Host.Until(() => Global.beatlevel1bear, "the bear falls and the armor is made", 3000);
+		Assert.Equal(1, Global.armornum);
+		Assert.True(turok.beararmor);
+		Assert.Equal(140, turok.hp);
+		Assert.True(Global.newsave);
+		Assert.Contains("ACHIEV_BEAR", Steamworks.SteamClient.Achievements);
+	}
+
+	// ---- 36. Three-horn boss ---------------------------------------------------------------
+
+	[Fact]
+	public void ThreeHornBossFallsAndSendsTurokToTheWater()
+	{
+		Global.level1beatthreehorn = false;
+		Cast(20, 5);
+		Host.Make<BossThreeHorned>("BossThreeHorned", 20, 0, b =>
+		{
+			b.threehornprefab.attackprefab = Prefabs<DinoAttack>(5).Select(a => Armed(a, 3, 2)).ToArray();
+			b.threehornprefab.triggersprefab = Prefabs<Trigger>(4);
+			// One body shape for each of the four run directions.
+			for (int i = 0; i < 3; i++) b.threehornprefab.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
+			b.door = Door("door", 30, 0);
+			b.door2 = Door("door2", 0, 0);
+			b.invisiblewalls = Walls();
+			b.vsscreen = Versus();
+		});
+		turok.transform.position = new Vector3(20, 0, 0);
+		Host.Until(() => Global.playsong, "the three-horn fight starts", 3000);
+		Assert.Equal(-2, Global.songnum);
+		ThreeHorn th = UnityEngine.Object.FindObjectOfType<ThreeHorn>();
+		WatchHp();
+		Host.Until(Hurt, "the three-horn runs Turok down", 3000);
+		for (int i = 0; i < 5000 && !th.dead; i++)
+		{
+			Engine.Step(1);
+			turok.hp = 100;
+			if ((bool)Get(th, "hitwall")) Slash(th.X, th.Y, 3);
+		}
+		Assert.True(Global.secondhalfsong);
+		Host.Until(() => Global.level1beatthreehorn, "the boss falls and the talk ends", 3000);
+		Assert.Equal(2, Global.gotolevel);
+		Assert.True(Global.newsave);
+		Assert.Contains("ACHIEV_FOREST", Steamworks.SteamClient.Achievements);
+	}
+
+	// ---- 37. Crabs and rocks ---------------------------------------------------------------
+
+	/// <summary>Turok lifts the rock with Y/Q, the aim is put on the cell at (x, y) of the area's grid from (gx, gy), and Y/Q throws it.</summary>
+	void ThrowRock(Rock r, Vector2 at, Vector2 grid)
+	{
+		turok.transform.position = r.transform.position + new Vector3(0.3f, 0, 0);
+		// Out of a knockback, inside the immunity after it, so no nip drops the rock.
+		Host.Until(() => turok.hittime <= 24, "Turok stands");
+		Engine.Step(2);
+		Host.Press("p1interact");
+		Assert.True(r.throwtarget);
+		// The grid of CrabArea: x = gx + 1.25 (cx + cy), y = gy + 0.7475 (cx - cy).
+		float s = (at.x - grid.x) / 1.25f, d = (at.y - grid.y) / (1.25f * 0.598f);
+		r.throwx = Mathf.RoundToInt((s + d) / 2);
+		r.throwy = Mathf.RoundToInt((s - d) / 2);
+		Host.Press("p1interact");
+		Assert.True(r.thrown);
+		Engine.Step(30);
+	}
+
+	[Fact]
+	public void CrabsBounceTheKnifeAndDieUnderThrownRocks()
+	{
+		Global.beatlevel2crabs = false;
+		Cast(0, 0);
+		Trigger start = Host.Make<Trigger>("starttrigger", 0, 0);
+		GameObject grid = Host.Thing("gridpos", 2, 0);
+		Host.Make<CrabArea>("CrabArea", 5, 0, a =>
+		{
+			Armed(a.crabprefab.attackprefab);
+			a.crabprefab.printprefabs = Prefabs<FootPrint>(3);
+			a.rockprefab.gameObject.tag = "Rock";
+			a.starttrigger = start;
+			a.gridpos = grid;
+			a.door = Door("door", 20, 0);
+		});
+		Crab[] crabs = UnityEngine.Object.FindObjectsOfType<Crab>();
+		Rock[] rocks = UnityEngine.Object.FindObjectsOfType<Rock>();
+		Assert.Equal(4, crabs.Length);
+		Assert.Equal(3, rocks.Length);
+		Engine.Step(5);
+		Assert.All(crabs, c => Assert.False(c.stand));
+		Crab first = crabs[0];
+		turok.transform.position = first.transform.position + new Vector3(-1, 0, 0);
+		WatchHp();
+		Host.Until(Hurt, "a crab nips Turok", 3000);
+		Slash(At(first).x, At(first).y, 3);
+		Assert.True(turok.attackbounce);
+		Assert.False(first.dead);
+		foreach (Crab c in crabs)
+		{
+			for (int n = 0; n < 10 && !c.dead; n++) ThrowRock(rocks.First(r => !r.thrown && !r.throwtarget), At(c), grid.transform.position);
+			Assert.True(c.dead);
+		}
+		Host.Until(() => Global.beatlevel2crabs, "the area sees every crab dead", 10);
+	}
+
+	// ---- 38. Turtle people -----------------------------------------------------------------
+
+	Raft raft;
+
+	/// <summary>Turok and Andar on the raft, as the water level holds them.</summary>
+	void OnRaft()
+	{
+		Cast(0, 0);
+		raft = Host.Make<Raft>("Raft", 0, 0, r =>
+		{
+			r.gameObject.tag = "Raft";
+			r.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(4, 3);
+		});
+	}
+
+	[Fact]
+	public void TurtlePersonSurfacesThrowsAtTheRaftAndSinks()
+	{
+		OnRaft();
+		TurtlePerson prefab = Engine.Prefab<TurtlePerson>("turtleperson");
+		TurtlePerson tp = Off(UnityEngine.Object.Instantiate(prefab));
+		Turtle turtle = UnityEngine.Object.FindObjectOfType<Turtle>();
+		tp.gameObject.SetActive(true);
+		tp.SetPos(raft.X - 6, raft.Y + 2.5f, 1);
+		WatchHp();
+		Host.Until(Hurt, "a sling stone hits Turok on the raft", 3000);
+		Assert.Equal(hpBefore - 10, turok.hp);
+		Assert.False(turtle.dive);
+		Slash(At(tp).x, At(tp).y, 3);
+		Host.Until(() => !tp.gameObject.activeSelf, "the turtle person sinks");
+		Assert.True(turtle.dive);
+		Assert.False(turtle.gameObject.activeSelf);
+	}
+
+	// ---- 39. Water honkers -----------------------------------------------------------------
+
+	/// <summary>A pooled enemy as the water level keeps it: instantiated from its prefab, then removed until a wave adds it.</summary>
+	static T Pooled<T>(Action<T> prefab, Action<T> remove) where T : Component
+	{
+		T p = Engine.Prefab<T>(typeof(T).Name);
+		prefab(p);
+		T e = UnityEngine.Object.Instantiate(p);
+		remove(e);
+		return e;
+	}
+
+	[Fact]
+	public void SawToothLungesAtTheRaftAndDiesToOneArrow()
+	{
+		OnRaft();
+		SawTooth st = Pooled<SawTooth>(p => Armed(p.attackprefab, 2, 2), e => e.Remove());
+		st.Add();
+		st.Setpos(raft.X + 30, raft.Y);
+		WatchHp();
+		Host.Until(Hurt, "the sawtooth bites on the raft", 3000);
+		Assert.False(st.dead);
+		Host.Until(() => Mathf.Abs(At(st).x - turok.X) > 3, "the sawtooth swims off");
+		Shoot(At(st).x - 1, At(st).y, 7, 1);
+		Host.Until(() => st.dead, "the arrow kills it", 20);
+	}
+
+	// ---- 40. Mosasaur ----------------------------------------------------------------------
+
+	[Fact]
+	public void MosasaurSurfacesBitesTheRaftAndDiesToOneBlow()
+	{
+		OnRaft();
+		Mosasaur m = Host.Make<Mosasaur>("Mosasaur", 0, -20, s => Armed(s.attackprefab, 4, 3).damage = 2);
+		WatchHp();
+		Host.Until(Hurt, "the mosasaur bites on the raft", 3000);
+		Assert.False(m.dead);
+		Slash(At(m).x, At(m).y, 1);
+		Assert.True(m.dead);
+	}
+
+	// ---- 41. Long-neck boss ----------------------------------------------------------------
+
+	[Fact]
+	public void LongneckStrikesTheRaftAndFallsToBlowsOnItsNeck()
+	{
+		OnRaft();
+		Longneck prefab = Engine.Prefab<Longneck>("longneck");
+		// The neck reaches over the raft.
+		Sized(prefab.a1prefab, 6, 6);
+		Longneck ln = UnityEngine.Object.Instantiate(prefab);
+		ln.SetPos(raft.X + 10, raft.Y + 10, raft.X + 1.3f, raft.Y + 2.8f);
+		Assert.Equal(80, ln.maxhp);
+		WatchHp();
+		Host.Until(Hurt, "the long neck strikes Turok", 3000);
+		int blows = 0;
+		while (!ln.dead && blows < 200)
+		{
+			turok.hp = 100;
+			Slash(ln.transform.position.x - 0.2f, ln.transform.position.y + 0.2f, 3);
+			Engine.Step(5);
+			blows++;
+		}
+		Assert.True(ln.dead);
+		Assert.Equal(0, ln.hp);
+	}
+}
