@@ -20,7 +20,9 @@ public partial class EncounterTests : HostTest
 		turok = Host.Make<Turok>("Turok", x, y, t =>
 		{
 			t.gameObject.tag = "Turok";
+			// His hitbox prefab is a tagged trigger, so it reaches bodies that turn solid.
 			t.attackprefab.gameObject.tag = "TurokAttack";
+			t.attackprefab.GetComponent<Collider2D>().isTrigger = true;
 			t.arrowprefab.gameObject.tag = "Arrow";
 		});
 		Host.Make<Camera>("Main Camera");
@@ -73,6 +75,14 @@ public partial class EncounterTests : HostTest
 
 	static VersusScreen Versus() { return Off(Host.Make<VersusScreen>("VS")); }
 
+	/// <summary>Runs on until the VS card has come and gone.</summary>
+	static void VersusGone()
+	{
+		Host.Until(() => Global.gamepaused, "the VS card pauses the game");
+		Host.Until(() => UnityEngine.Object.FindObjectOfType<VersusScreen>() == null, "the VS card goes");
+		Assert.False(Global.gamepaused);
+	}
+
 	static InvisibleWall[] Walls() { return new[] { Host.Make<InvisibleWall>("wall", -50, -50) }; }
 
 	/// <summary>A wall the scene makes solid or passable through its PolygonCollider2D.</summary>
@@ -86,7 +96,11 @@ public partial class EncounterTests : HostTest
 	/// <summary>One blow of Turok's knife of the given charge (1 to 3) landing on (x, y), along d.</summary>
 	TurokAttack Slash(float x, float y, int charge, int d = 7)
 	{
-		TurokAttack a = Host.Make<TurokAttack>("slash", x, y, t => t.gameObject.tag = "TurokAttack");
+		TurokAttack a = Host.Make<TurokAttack>("slash", x, y, t =>
+		{
+			t.gameObject.tag = "TurokAttack";
+			t.GetComponent<Collider2D>().isTrigger = true;
+		});
 		a.Reset();
 		a.SetCharge(charge - 1);
 		a.SetPos(x, y, d);
@@ -145,7 +159,7 @@ public partial class EncounterTests : HostTest
 		Host.Until(() => Global.playsong, "the fight starts");
 		Assert.Equal(12, Global.songnum);
 		Assert.False(cm.pause);
-		Host.Until(() => !Global.gamepaused, "the VS card goes");
+		VersusGone();
 		WatchHp();
 		Host.Until(Hurt, "the caveman hits Turok", 3000);
 		Assert.Equal(4, SlashUntil(() => new Vector2(cm.X, cm.Y), 3, () => cm.dead));
@@ -461,5 +475,247 @@ public partial class EncounterTests : HostTest
 		}
 		Assert.True(ln.dead);
 		Assert.Equal(0, ln.hp);
+	}
+
+	// ---- 42. Vine village ------------------------------------------------------------------
+
+	[Fact]
+	public void VineVillageTrapsAndarThenFallsWaveByWaveAndOpensTheBridge()
+	{
+		Global.level3andarcaptured = false;
+		Global.andargone = false;
+		Global.beatlevel3monkeymen = false;
+		Cast(0, 0);
+		MonkeyMen[] men = Enumerable.Range(0, 10).Select(i => Host.Make<MonkeyMen>("monkeyman" + i, 4 + i % 5, 3 + i / 5, m => Armed(m.attackprefab))).ToArray();
+		GameObject bridge = Door("bridge", 20, 0);
+		VineVillage vv = Host.Make<VineVillage>("VineVillage", 0, 0, v =>
+		{
+			v.monkeymen = men;
+			v.monkeymenwave2 = new MonkeyMen[0];
+			v.twalkpos = Host.Thing("twalkpos", 2, 0);
+			v.awalkpos = Host.Thing("awalkpos", andar.X, andar.Y);
+			v.andartrappos = Host.Thing("andartrappos", 0, 6);
+			v.door = Door("door", -5, 0);
+			v.bridge = bridge;
+			v.vinetrap = Host.Thing("vinetrap", 0, 20);
+			v.rocks = Host.Thing("rocks", 20, 2);
+			v.invisiblewall = Host.Make<InvisibleWall>("wall", -50, -50);
+			v.vsscreen = Versus();
+		});
+		Host.Until(() => Global.playsong, "the trap springs and the fight starts", 3000);
+		Assert.Equal(12, Global.songnum);
+		Assert.True(Global.level3andarcaptured);
+		Assert.True(Global.andargone);
+		Assert.True(andar.vinetrap);
+		VersusGone();
+		WatchHp();
+		foreach (int i in new[] { 0, 1, 2, 3, 4, 5, 6, 9 })
+		{
+			Host.Until(() => men[i].fight, "monkey man " + i + " joins", 3000);
+			turok.transform.position = men[i].transform.position + new Vector3(-1, 0, 0);
+			SlashUntil(() => At(men[i]), 3, () => men[i].dead, 40);
+		}
+		Assert.True(Hurt());
+		Host.Until(() => Global.beatlevel3monkeymen, "the leader talks", 3000);
+		Assert.True(Global.newsave);
+		Assert.True(bridge.GetComponent<PolygonCollider2D>().isTrigger);
+	}
+
+	// ---- 43. Spider men --------------------------------------------------------------------
+
+	Spidermen Spiderman(int i, bool thrower = false)
+	{
+		return Host.Make<Spidermen>("spiderman" + i, 3 + i, 2 - i % 2, m =>
+		{
+			Armed(m.attackprefab);
+			// The scene has them dig up out of the ground (nothing in code sets digup).
+			m.digup = true;
+			m.throwtype = thrower;
+		});
+	}
+
+	[Fact]
+	public void SpidermenAreaRunsThreeWavesThenSaves()
+	{
+		Global.startedlevel3spidermen = false;
+		Global.beatlevel3spidermen = false;
+		Cast(0, 0);
+		Spidermen[] wave1 = { Spiderman(0, true), Spiderman(1) }, wave2 = { Spiderman(2) }, wave3 = { Spiderman(3), Spiderman(4, true) };
+		GameObject door1 = Door("door1", -4, 0), door2 = Door("door2", 12, 0);
+		Host.Make<SpidermenArea>("SpidermenArea", 0, 0, a =>
+		{
+			a.spidermens = wave1;
+			a.spidermenwave2 = wave2;
+			a.spidermenwave3 = wave3;
+			a.door1 = door1;
+			a.door2 = door2;
+			a.twalkpos = Host.Thing("twalkpos", 1, 0);
+			a.invisiblewalls = Walls();
+			a.vsscreen = Versus();
+		});
+		Host.Until(() => Global.playsong, "the spider men talk and the fight starts", 3000);
+		Assert.Equal(12, Global.songnum);
+		Assert.True(Global.startedlevel3spidermen);
+		Assert.False(door1.GetComponent<PolygonCollider2D>().isTrigger);
+		VersusGone();
+		WatchHp();
+		Host.Until(Hurt, "a spider man hurts Turok", 3000);
+		foreach (Spidermen m in wave1.Concat(wave2).Concat(wave3))
+		{
+			Host.Until(() => m.fight, m.name + " comes", 5000);
+			SlashUntil(() => At(m), 3, () => m.dead, 40);
+		}
+		Host.Until(() => Global.beatlevel3spidermen, "the area is won", 20);
+		Assert.True(Global.newsave);
+		Assert.True(Global.endsong);
+		Assert.True(door2.GetComponent<PolygonCollider2D>().isTrigger);
+	}
+
+	// ---- 44. The killer-honker chase -------------------------------------------------------
+
+	[Fact]
+	public void KillerHonkerChaseCatchesTurokThenEndsAtTheRock()
+	{
+		Global.beatlevel3chase = false;
+		Cast(0, 0);
+		KillerHonker kh = Host.Make<KillerHonker>("KillerHonker", 20, 0, k =>
+		{
+			Armed(k.attackprefab);
+			k.animations = new RuntimeAnimatorController[22];
+			k.attacktrigger = Host.Make<Trigger>("attacktrigger", 20, 0);
+			// The body boxes are children of the boss.
+			k.collisionbox = Sized(Host.Make<Trigger>("collisionbox", 20, 0), 3, 2);
+			k.collisionbox2 = Sized(Host.Make<Trigger>("collisionbox2", 20, 1), 2, 2);
+			k.collisionbox.transform.SetParent(k.transform);
+			k.collisionbox2.transform.SetParent(k.transform);
+		});
+		Trigger reached = Sized(Host.Make<Trigger>("turoktrigger", 24, -2.5f), 6, 3);
+		BossKillerHonker boss = Host.Make<BossKillerHonker>("BossKillerHonker", 0, 0, b =>
+		{
+			b.killerhonker = kh;
+			b.chasestartpos = Host.Thing("chasestartpos", 2, 0);
+			b.rock = Host.Make<BackgroundObject>("rock", 18, 4);
+			b.cameratarget = Host.Thing("cameratarget", 18, 0);
+			b.monkeymen = Host.Many<MonkeyMen>(3, "monkeyman", 22, 4);
+			b.andarpos = Host.Thing("andarpos", 18, 6);
+			b.turoktrigger = reached;
+			b.jmpdn = Host.Make<JumpDown>("jumpdown", 25, 2.5f);
+		});
+		Host.Until(() => kh.chasing, "Andar jumps down and Turok walks in", 3000);
+		Host.Until(() => turok.hp == 1, "the honker runs Turok down");
+		Host.Until(() => Global.beatlevel3chase, "the chase ends at the rock", 3000);
+		Host.Until(() => (string)Get(boss, "gamestate") == "battle", "the monkey men talk", 3000);
+		// Arrows do a fifth of their strength; the last blow lands once it has fallen.
+		Host.Until(() =>
+		{
+			turok.hp = 100;
+			if (kh.hp > 0) Shoot(At(kh).x - 1, At(kh).y, 7, 11);
+			else Slash(At(kh.collisionbox).x, At(kh.collisionbox).y, 3);
+			return kh.dead;
+		}, "the honker falls", 5000);
+		Host.Until(() => Global.gotomainmenu, "the chapter ends", 800);
+	}
+
+	// ---- 45. Jungle boss -------------------------------------------------------------------
+
+	[Fact]
+	public void JungleBossStepsTheSongFreesAndarAndSendsTurokToTheCave()
+	{
+		Global.level3beatkillerhonker = false;
+		Global.andargone = true;
+		Cast(0, 0);
+		andar.vinetrap = true;
+		NewKillerHonker kh = Host.Make<NewKillerHonker>("NewKillerHonker", 8, 0, k => Armed(k.attackprefab, 3, 2));
+		GameObject door = Door("doorwall", -3, 0), exit = Door("exitwall", 20, 0);
+		Host.Make<NewJungleBoss>("NewJungleBoss", 0, 0, b =>
+		{
+			b.twalkpos = Host.Thing("twalkpos", 2, 0);
+			b.doorwall = door;
+			b.exitwall = exit;
+			b.invisiblewalls = Walls();
+			b.monkeymen = Host.Many<MonkeyMen>(4, "monkeyman", 4, 8);
+			b.vsscreen = Versus();
+		});
+		Host.Until(() => Global.playsong, "Turok walks in and the fight starts", 3000);
+		Assert.Equal(-5, Global.songnum);
+		Assert.False(door.GetComponent<PolygonCollider2D>().isTrigger);
+		VersusGone();
+		Engine.Step(2);
+		Assert.True(hud.inboss);
+		Assert.Equal(120, kh.maxhp);
+		turok.transform.position = new Vector3(8, 0, 0);
+		WatchHp();
+		Host.Until(Hurt, "the honker hurts Turok", 3000);
+		int steps = 0, songsteps = 0;
+		Host.Until(() =>
+		{
+			turok.hp = 100;
+			if (Global.songstep) songsteps++;
+			Global.songstep = false;
+			if (++steps % 6 == 0) Shoot(At(kh).x - 1, At(kh).y, 7, 6);
+			return kh.gamestate == "dead";
+		}, "the honker falls to arrows", 5000);
+		// One step of the song at each fifth of its health lost.
+		Assert.Equal(4, songsteps);
+		Assert.True(Global.endsong);
+		Host.Until(() => Global.level3beatkillerhonker, "the monkey men and Andar talk", 3000);
+		Assert.False(andar.vinetrap);
+		Assert.False(Global.andargone);
+		Assert.True(Global.newsave);
+		Host.Until(() => Global.gotolevel == 5, "Turok heads for the cave", 1000);
+		Assert.Contains("ACHIEV_JUNGLE", Steamworks.SteamClient.Achievements);
+		Assert.True(exit.GetComponent<PolygonCollider2D>().isTrigger);
+	}
+
+	// ---- 46. Grass honkers -----------------------------------------------------------------
+
+	[Fact]
+	public void GrassHonkersWakeWhenTurokEntersLeapAtHimAndFall()
+	{
+		Cast(0, 6);
+		GrassHonker gh = Host.Make<GrassHonker>("GrassHonker", 6, 0);
+		Host.Make<GrassHonkerArea>("GrassHonkerArea", 0, 0, a => a.grasshonkers = new[] { gh });
+		Engine.Step(100);
+		Assert.Equal(new Vector2(6, 0), At(gh));
+		turok.transform.position = Vector3.zero;
+		Host.Until(() => turok.hittime > 0, "the honker leaps into Turok", 3000);
+		Assert.Equal(34, SlashUntil(() => At(gh), 3, () => gh == null || (bool)Get(gh, "dead"), 2, 60));
+		Host.Until(() => gh == null, "the dead honker is removed", 30);
+	}
+
+	// ---- 47. Flying honkers ----------------------------------------------------------------
+
+	[Fact]
+	public void FlyingHonkerDivesAtTurokAndDiesToOneBlowOnTheGround()
+	{
+		Cast(0, 0);
+		FlyingHonker fh = Host.Make<FlyingHonker>("FlyingHonker", 10, 5);
+		WatchHp();
+		Host.Until(Hurt, "the honker dives into Turok", 3000);
+		Assert.Equal(hpBefore - 10, turok.hp);
+		Host.Until(() =>
+		{
+			turok.hp = 100;
+			Slash(At(fh).x, At(fh).y, 1);
+			return fh.dead;
+		}, "a blow lands while it is low", 3000);
+		Host.Until(() => !fh.gameObject.activeSelf, "the dead honker falls away");
+	}
+
+	[Fact]
+	public void FlyingHonkerAreaSendsTheBirdsBackToTheirPerches()
+	{
+		Cast(0, 0);
+		FlyingHonker fh = Host.Make<FlyingHonker>("FlyingHonker", 10, 5);
+		Host.Make<FlyingHonkerArea>("FlyingHonkerArea", -40, 0);
+		Host.Until(() => Mathf.Abs(At(fh).x - 10) + Mathf.Abs(At(fh).y - 5) > 1, "the honker takes off");
+		turok.transform.position = new Vector3(-40, 0, 0);
+		Engine.Step(2);
+		Assert.True(fh.gobacktostart);
+		Host.Until(() => Mathf.Abs(At(fh).x - 10) + Mathf.Abs(At(fh).y - 5) < 0.5f, "the honker is back on its perch", 3000);
+		Assert.False(fh.gobacktostart);
+		Vector2 perch = At(fh);
+		Engine.Step(100);
+		Assert.Equal(perch, At(fh));
 	}
 }
