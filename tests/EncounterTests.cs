@@ -17,6 +17,8 @@ public partial class EncounterTests : HostTest
 	{
 		Global.difficultylevel = difficulty;
 		Global.armornum = 0;
+		// The effects pool comes first: Turok's pooled arrows look it up as they are made.
+		Host.Make<FXPOOL>("FXPOOL");
 		turok = Host.Make<Turok>("Turok", x, y, t =>
 		{
 			t.gameObject.tag = "Turok";
@@ -27,7 +29,6 @@ public partial class EncounterTests : HostTest
 		});
 		Host.Make<Camera>("Main Camera");
 		camerac = Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
-		Host.Make<FXPOOL>("FXPOOL");
 		andar = Host.Make<Andar>("Andar", x - 1, y, a => a.gameObject.tag = "Andar");
 		hud = Host.Make<HUD>("HUD", 0, 0, h =>
 		{
@@ -145,7 +146,7 @@ public partial class EncounterTests : HostTest
 	{
 		Global.beatlevel1singlecaveman = false;
 		Cast(0, 0);
-		SingleCaveman sc = Host.Make<SingleCaveman>("SingleCaveman", 5, 0, s =>
+		Host.Make<SingleCaveman>("SingleCaveman", 5, 0, s =>
 		{
 			Armed(s.cavemanprefab.attackprefab);
 			s.cavemanprefab.triggerprefabs = Prefabs<Trigger>(4);
@@ -205,7 +206,7 @@ public partial class EncounterTests : HostTest
 		Global.beatlevel1hallofsmall = false;
 		Cast(0, 3);
 		Trigger group = Host.Make<Trigger>("grouptrigger", 0, -6);
-		HallofSmall hall = Host.Make<HallofSmall>("HallofSmall", 0, 0, h =>
+		Host.Make<HallofSmall>("HallofSmall", 0, 0, h =>
 		{
 			Armed(h.sfehprefab.attackprefab);
 			h.grouptrigger = group;
@@ -231,17 +232,22 @@ public partial class EncounterTests : HostTest
 	Bear bear;
 	Trigger bearexit;
 
-	BearCave Cave()
+	/// <summary>The bear with its effects and its attack, which are children of it in the scene.</summary>
+	static Bear Bear(float x, float y)
 	{
-		Global.beatlevel1bear = false;
-		Global.level1startedbear = false;
-		Cast(0, 5);
-		Host.Make<ArmorMaker>("ArmorMaker", 40, 40, a => a.sb = Host.Make<SpeechBubble>("sb", 40, 40));
-		bear = Host.Make<Bear>("Bear", 0, 0, b =>
+		return Host.Make<Bear>("Bear", x, y, b =>
 		{
 			b.effects = Host.Many<fx>(10, "beareffect", -50, -50);
 			b.attackprefab = Armed(Host.Make<DinoAttack>("bearattack", -50, -50), 4, 3);
+			b.paused = true;
 		});
+	}
+
+	/// <summary>The bear's cave with its armor maker; the cast comes first.</summary>
+	BearCave Cave()
+	{
+		Host.Make<ArmorMaker>("ArmorMaker", 40, 40, a => a.sb = Host.Make<SpeechBubble>("sb", 40, 40));
+		bear = Bear(0, 0);
 		bearexit = Host.Make<Trigger>("exittrigger", 0, 12);
 		return Host.Make<BearCave>("BearCave", 0, 2, c =>
 		{
@@ -257,6 +263,8 @@ public partial class EncounterTests : HostTest
 	[Fact]
 	public void BearCaveFightWinsTheBearArmor()
 	{
+		Global.beatlevel1bear = false;
+		Cast(0, 5);
 		Cave();
 		turok.transform.position = new Vector3(0, 2, 0);
 		Host.Until(() => Global.playsong, "the bear fight starts", 3000);
@@ -284,22 +292,28 @@ public partial class EncounterTests : HostTest
 
 	// ---- 36. Three-horn boss ---------------------------------------------------------------
 
-	[Fact]
-	public void ThreeHornBossFallsAndSendsTurokToTheWater()
+	/// <summary>The three-horn's arena, its trigger at (x, 0): the boss comes from its prefab when Turok enters.</summary>
+	static BossThreeHorned ThreeHornArena(float x)
 	{
-		Global.level1beatthreehorn = false;
-		Cast(20, 5);
-		Host.Make<BossThreeHorned>("BossThreeHorned", 20, 0, b =>
+		return Host.Make<BossThreeHorned>("BossThreeHorned", x, 0, b =>
 		{
 			b.threehornprefab.attackprefab = Prefabs<DinoAttack>(5).Select(a => Armed(a, 3, 2)).ToArray();
 			b.threehornprefab.triggersprefab = Prefabs<Trigger>(4);
 			// One body shape for each of the four run directions.
 			for (int i = 0; i < 3; i++) b.threehornprefab.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
-			b.door = Door("door", 30, 0);
-			b.door2 = Door("door2", 0, 0);
+			b.door = Door("door", x + 10, 0);
+			b.door2 = Door("door2", x - 20, 0);
 			b.invisiblewalls = Walls();
 			b.vsscreen = Versus();
 		});
+	}
+
+	[Fact]
+	public void ThreeHornBossFallsAndSendsTurokToTheWater()
+	{
+		Global.level1beatthreehorn = false;
+		Cast(20, 5);
+		ThreeHornArena(20);
 		turok.transform.position = new Vector3(20, 0, 0);
 		Host.Until(() => Global.playsong, "the three-horn fight starts", 3000);
 		Assert.Equal(-2, Global.songnum);
@@ -309,6 +323,7 @@ public partial class EncounterTests : HostTest
 		for (int i = 0; i < 5000 && !th.dead; i++)
 		{
 			Engine.Step(1);
+			// Turok is kept alive through the long fights.
 			turok.hp = 100;
 			if ((bool)Get(th, "hitwall")) Slash(th.X, th.Y, 3);
 		}
@@ -321,7 +336,7 @@ public partial class EncounterTests : HostTest
 
 	// ---- 37. Crabs and rocks ---------------------------------------------------------------
 
-	/// <summary>Turok lifts the rock with Y/Q, the aim is put on the cell at (x, y) of the area's grid from (gx, gy), and Y/Q throws it.</summary>
+	/// <summary>Turok lifts the rock with Y/Q, the aim is put on the cell under the point at (the stick's part), and Y/Q throws it.</summary>
 	void ThrowRock(Rock r, Vector2 at, Vector2 grid)
 	{
 		turok.transform.position = r.transform.position + new Vector3(0.3f, 0, 0);
@@ -339,22 +354,26 @@ public partial class EncounterTests : HostTest
 		Engine.Step(30);
 	}
 
+	/// <summary>The crab area with its start trigger at (x, 0) and its grid from (x + 2, 0).</summary>
+	static CrabArea CrabField(float x)
+	{
+		return Host.Make<CrabArea>("CrabArea", x + 5, 0, a =>
+		{
+			Armed(a.crabprefab.attackprefab);
+			a.crabprefab.printprefabs = Prefabs<FootPrint>(3);
+			a.rockprefab.gameObject.tag = "Rock";
+			a.starttrigger = Host.Make<Trigger>("starttrigger", x, 0);
+			a.gridpos = Host.Thing("gridpos", x + 2, 0);
+			a.door = Door("door", x + 20, 0);
+		});
+	}
+
 	[Fact]
 	public void CrabsBounceTheKnifeAndDieUnderThrownRocks()
 	{
 		Global.beatlevel2crabs = false;
 		Cast(0, 0);
-		Trigger start = Host.Make<Trigger>("starttrigger", 0, 0);
-		GameObject grid = Host.Thing("gridpos", 2, 0);
-		Host.Make<CrabArea>("CrabArea", 5, 0, a =>
-		{
-			Armed(a.crabprefab.attackprefab);
-			a.crabprefab.printprefabs = Prefabs<FootPrint>(3);
-			a.rockprefab.gameObject.tag = "Rock";
-			a.starttrigger = start;
-			a.gridpos = grid;
-			a.door = Door("door", 20, 0);
-		});
+		GameObject grid = CrabField(0).gridpos;
 		Crab[] crabs = UnityEngine.Object.FindObjectsOfType<Crab>();
 		Rock[] rocks = UnityEngine.Object.FindObjectsOfType<Rock>();
 		Assert.Equal(4, crabs.Length);
@@ -381,9 +400,9 @@ public partial class EncounterTests : HostTest
 	Raft raft;
 
 	/// <summary>Turok and Andar on the raft, as the water level holds them.</summary>
-	void OnRaft()
+	void OnRaft(int difficulty = 2)
 	{
-		Cast(0, 0);
+		Cast(0, 0, difficulty);
 		raft = Host.Make<Raft>("Raft", 0, 0, r =>
 		{
 			r.gameObject.tag = "Raft";
@@ -395,8 +414,7 @@ public partial class EncounterTests : HostTest
 	public void TurtlePersonSurfacesThrowsAtTheRaftAndSinks()
 	{
 		OnRaft();
-		TurtlePerson prefab = Engine.Prefab<TurtlePerson>("turtleperson");
-		TurtlePerson tp = Off(UnityEngine.Object.Instantiate(prefab));
+		TurtlePerson tp = Pooled<TurtlePerson>(p => { }, e => e.gameObject.SetActive(false));
 		Turtle turtle = UnityEngine.Object.FindObjectOfType<Turtle>();
 		tp.gameObject.SetActive(true);
 		tp.SetPos(raft.X - 6, raft.Y + 2.5f, 1);
@@ -443,6 +461,7 @@ public partial class EncounterTests : HostTest
 	public void MosasaurSurfacesBitesTheRaftAndDiesToOneBlow()
 	{
 		OnRaft();
+		// Its code never sets the bite's damage: the prefab carries it.
 		Mosasaur m = Host.Make<Mosasaur>("Mosasaur", 0, -20, s => Armed(s.attackprefab, 4, 3).damage = 2);
 		WatchHp();
 		Host.Until(Hurt, "the mosasaur bites on the raft", 3000);
@@ -488,7 +507,7 @@ public partial class EncounterTests : HostTest
 		Cast(0, 0);
 		MonkeyMen[] men = Enumerable.Range(0, 10).Select(i => Host.Make<MonkeyMen>("monkeyman" + i, 4 + i % 5, 3 + i / 5, m => Armed(m.attackprefab))).ToArray();
 		GameObject bridge = Door("bridge", 20, 0);
-		VineVillage vv = Host.Make<VineVillage>("VineVillage", 0, 0, v =>
+		Host.Make<VineVillage>("VineVillage", 0, 0, v =>
 		{
 			v.monkeymen = men;
 			v.monkeymenwave2 = new MonkeyMen[0];
@@ -523,7 +542,22 @@ public partial class EncounterTests : HostTest
 
 	// ---- 43. Spider men --------------------------------------------------------------------
 
-	Spidermen Spiderman(int i, bool thrower = false)
+	static SpidermenArea SpiderPit(float x, Spidermen[] wave1, Spidermen[] wave2, Spidermen[] wave3)
+	{
+		return Host.Make<SpidermenArea>("SpidermenArea", x, 0, a =>
+		{
+			a.spidermens = wave1;
+			a.spidermenwave2 = wave2;
+			a.spidermenwave3 = wave3;
+			a.door1 = Door("door1", x - 4, 0);
+			a.door2 = Door("door2", x + 12, 0);
+			a.twalkpos = Host.Thing("twalkpos", x + 1, 0);
+			a.invisiblewalls = Walls();
+			a.vsscreen = Versus();
+		});
+	}
+
+	static Spidermen Spiderman(int i, bool thrower = false)
 	{
 		return Host.Make<Spidermen>("spiderman" + i, 3 + i, 2 - i % 2, m =>
 		{
@@ -541,18 +575,8 @@ public partial class EncounterTests : HostTest
 		Global.beatlevel3spidermen = false;
 		Cast(0, 0);
 		Spidermen[] wave1 = { Spiderman(0, true), Spiderman(1) }, wave2 = { Spiderman(2) }, wave3 = { Spiderman(3), Spiderman(4, true) };
-		GameObject door1 = Door("door1", -4, 0), door2 = Door("door2", 12, 0);
-		Host.Make<SpidermenArea>("SpidermenArea", 0, 0, a =>
-		{
-			a.spidermens = wave1;
-			a.spidermenwave2 = wave2;
-			a.spidermenwave3 = wave3;
-			a.door1 = door1;
-			a.door2 = door2;
-			a.twalkpos = Host.Thing("twalkpos", 1, 0);
-			a.invisiblewalls = Walls();
-			a.vsscreen = Versus();
-		});
+		SpidermenArea area = SpiderPit(0, wave1, wave2, wave3);
+		GameObject door1 = area.door1, door2 = area.door2;
 		Host.Until(() => Global.playsong, "the spider men talk and the fight starts", 3000);
 		Assert.Equal(12, Global.songnum);
 		Assert.True(Global.startedlevel3spidermen);
