@@ -40,10 +40,12 @@ public static partial class Host
 		{ typeof(Spidermen), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(ThreeHorn), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(Trigger), new[] { typeof(BoxCollider2D), typeof(PolygonCollider2D) } },
-		{ typeof(Turok), new[] { typeof(PolygonCollider2D) } },
+		{ typeof(Turok), new[] { typeof(CircleCollider2D) } },
 		{ typeof(VanishingHonker), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(LavaLevel), new[] { typeof(UnityEngine.Rendering.PostProcessing.PostProcessVolume) } },
 	};
+
+	static Dictionary<FieldInfo, object> firstStatics;
 
 	/// <summary>
 	/// Starts from a clean engine and a new campaign: every static of the game back to its first
@@ -54,10 +56,17 @@ public static partial class Host
 	{
 		Engine.Reset();
 		Engine.PartsOf = t => Parts.TryGetValue(t, out Type[] p) ? p : new Type[0];
-		foreach (Type t in typeof(Global).Assembly.GetTypes())
+		// A type initializer cannot be run again on .NET 10, so the first values are kept once and put back.
+		if (firstStatics == null)
 		{
-			if (t.TypeInitializer != null && !t.IsGenericTypeDefinition) t.TypeInitializer.Invoke(null, null);
+			firstStatics = new Dictionary<FieldInfo, object>();
+			foreach (Type t in typeof(Global).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+			{
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly)) firstStatics[f] = f.GetValue(null);
+			}
 		}
+		foreach (KeyValuePair<FieldInfo, object> s in firstStatics) s.Key.SetValue(null, s.Value is Array a ? a.Clone() : s.Value);
 		Steamworks.SteamClient.Reset();
 		XInputDotNetPure.GamePad.Reset();
 		Debug.quiet = true;

@@ -1,0 +1,210 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The snow, cave and volcano encounters, the hazards and the legacy scripts, run on the stand-in
+/// host with the real Turok: each enemy and its orchestrator made as their scene holds them.
+/// </summary>
+public abstract class BossHost : HostTest
+{
+	protected Turok turok;
+	protected Andar andar;
+	protected HUD hud;
+	TurokAttack hitbox;
+
+	/// <summary>Enemy hitboxes (DinoAttack) carry a box and their tag, as the scene's prefabs do.</summary>
+	protected BossHost()
+	{
+		Func<Type, Type[]> parts = Engine.PartsOf;
+		Engine.PartsOf = t => t == typeof(DinoAttack) ? new[] { typeof(BoxCollider2D), typeof(DinoTag) } : parts(t);
+	}
+
+	public class DinoTag : MonoBehaviour
+	{
+		void Awake()
+		{
+			tag = "DinoAttack";
+		}
+	}
+
+	/// <summary>The level's standing parts (effects pool, HUD, Turok awake and tagged, Andar if asked), one step run.</summary>
+	protected Turok Hero(float x, float y, bool withAndar = false, int level = 1)
+	{
+		Global.armornum = 0;
+		Global.levelnum = level;
+		Host.Make<FXPOOL>("FXPOOL");
+		hud = Host.Make<HUD>("HUD");
+		turok = Host.Make<Turok>("Turok", x, y, t =>
+		{
+			t.tag = "Turok";
+			t.attackprefab.tag = "TurokAttack";
+			t.attackprefab.GetComponent<Collider2D>().isTrigger = true;
+			t.arrowprefab.tag = "Arrow";
+		});
+		turok.SkipWakup();
+		Assert.Equal(100, turok.hp);
+		if (withAndar) andar = Host.Make<Andar>("Andar", x - 1, y, a => a.tag = "Andar");
+		Engine.Step(1);
+		return turok;
+	}
+
+	protected CameraControl Camera()
+	{
+		Host.Make<Camera>("Main Camera");
+		return Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
+	}
+
+	/// <summary>Turok's hitbox of the given charge (1 to 3) laid on the target, then the steps it lives and wait more.</summary>
+	protected void Strike(Component target, int charge = 1, int wait = 10, float dy = 0)
+	{
+		if (hitbox == null) hitbox = Object.Instantiate(turok.attackprefab);
+		hitbox.Reset();
+		hitbox.SetCharge(charge - 1);
+		hitbox.SetPos(target.transform.position.x, target.transform.position.y + dy, 7);
+		hitbox.gameObject.SetActive(true);
+		Engine.Step(2 + wait);
+	}
+
+	/// <summary>Strikes until the target is dead (at most 200 blows); the number of blows it took.</summary>
+	protected int Kill(Component target, Func<bool> dead, int charge = 1, int wait = 10, float dy = 0)
+	{
+		int n = 0;
+		while (!dead() && n < 200)
+		{
+			Strike(target, charge, wait, dy);
+			n++;
+		}
+		return n;
+	}
+
+	protected static T Get<T>(object o, string field)
+	{
+		return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+	}
+
+	protected static GameObject Wall(string name, float x, float y)
+	{
+		GameObject g = Host.Thing(name, x, y);
+		g.AddComponent<PolygonCollider2D>();
+		return g;
+	}
+}
+
+public class BossTests : BossHost
+{
+	[Fact]
+	public void BoomerangMenFightInWavesAndTheWinSaves()
+	{
+		Hero(0, -6, true);
+		BoomerangMen[] jumpin = Enumerable.Range(0, 6).Select(i => Host.Make<BoomerangMen>("jumpin" + i, 10 + i, 10, b => b.tag = "Enemy")).ToArray();
+		BoomerangGroup group = Host.Make<BoomerangGroup>("BoomerangGroup", 0, 0, g =>
+		{
+			g.boomerangprefab = Engine.Prefab<BoomerangMen>("boomerangmen");
+			g.boomerangprefab2 = Engine.Prefab<BoomerangMen>("boomerangmen2");
+			g.boomerangprefab3 = Engine.Prefab<BoomerangMen>("boomerangmen3");
+			g.entrance = Wall("entrance", 0, -8);
+			g.exit = Wall("exit", 0, 8);
+			g.jumpinmen = jumpin;
+			g.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(0, 0, 7);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(12, Global.songnum);
+		Host.Until(() => turok.hp < 100, "a boomerang hits Turok");
+		Assert.Equal(90, turok.hp);
+		BoomerangMen first = Object.FindObjectsOfType<BoomerangMen>().First(b => b.fight && !jumpin.Contains(b));
+		Assert.Equal(5, Kill(first, () => first.dead, 2));
+		while (!Global.beatlevel4boomerangmen)
+		{
+			turok.hp = 100;
+			foreach (BoomerangMen b in Object.FindObjectsOfType<BoomerangMen>().Where(b => b.fight && !b.dead)) Kill(b, () => b.dead, 3);
+			Engine.Step(20);
+		}
+		Assert.True(Global.newsave);
+		Assert.True(Global.endsong);
+	}
+
+	[Fact]
+	public void SnowmanRisesForTheFightAndThrownSnowballsHurt()
+	{
+		Global.difficultylevel = 2;
+		Hero(-20, 0, true);
+		Camera();
+		SnowmanGroup group = Host.Make<SnowmanGroup>("SnowmanGroup", 0, 0, g =>
+		{
+			g.snowmanprefab = Engine.Prefab<Snowman>("snowman");
+			g.entrance = Wall("entrance", 0, -8);
+			g.exit = Wall("exit", 0, 8);
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(0, 0, 7);
+		Host.Until(() => Global.level4snowmenstart, "the fight starts");
+		Snowman snowman = Object.FindObjectOfType<Snowman>();
+		Assert.True(snowman.fight);
+		Host.Until(() => turok.hp < 100, "the snowman's lunge lands");
+		Assert.Equal(90, turok.hp);
+		Assert.Equal(5, Kill(snowman, () => snowman.dead, 2));
+
+		turok.SetPosAndDir(-20, -20, 7);
+		Engine.Step(50);
+		Host.Make<Snowthrower>("Snowthrower", -10, -14, t => { t.startdelay = -1; t.snowballprefab = Engine.Prefab<Snowball>("snowball"); });
+		Host.Until(() => turok.hp < 90, "a snowball rolls into Turok", 800);
+		Assert.Equal(50, turok.hp);
+	}
+
+	[Fact]
+	public void GiantFlyerSnowsWindsAndDiesOnlyLanded()
+	{
+		Hero(0, -8, true, 4);
+		Camera();
+		SnowBossBlock block = Host.Make<SnowBossBlock>("SnowBossBlock", 10, 6, b => { b.tag = "BossSnow"; b.gameObject.AddComponent<BoxCollider2D>(); });
+		GiantFlyingHonker gfh = Host.Make<GiantFlyingHonker>("GiantFlyingHonker", 28, 17, g =>
+		{
+			g.attackprefabs = Enumerable.Range(0, 5).Select(i => Engine.Prefab<DinoAttack>("attack" + i)).ToArray();
+			g.bossmiddle = Host.Thing("bossmiddle", 0, 0);
+			g.windtrigger = Host.Make<Trigger>("windtrigger", 28, 17, t => t.transform.localScale = new Vector3(10, 10, 1));
+			g.windtrigger.transform.parent = g.transform;
+			g.wtrigs = Host.Many<Trigger>(4, "wtrig", 28, 17);
+		});
+		hud.giantflying = gfh;
+		BossGiantFlying boss = Host.Make<BossGiantFlying>("BossGiantFlying", 0, -4, b =>
+		{
+			b.entrance = Wall("entrance", 0, -20);
+			b.exit = Wall("exit", 0, 20);
+			b.lookoutspot = Host.Thing("lookout", 5, 30);
+			b.intropos = Host.Thing("intropos", 0, 0);
+			b.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(0, -4, 5);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(-3, Global.songnum);
+		Assert.True(Global.startedgiantflying && turok.snowjumper);
+		Host.Until(() => turok.hp < 100, "a low pass hurts Turok");
+		Assert.Equal(80, turok.hp);
+		Host.Until(() => Get<int>(block, "snow") > 0, "the low pass snows on the block");
+		turok.SetPosAndDir(3, 0, 3);
+		Host.Until(() => gfh.gamestate == "standing", "the boss lands");
+		Assert.Equal(0, Get<int>(block, "snow"));
+		Assert.True(turok.X > 5, "the landing wind pushes Turok away: " + turok.X);
+		int blows = 0;
+		while (!gfh.dead)
+		{
+			turok.hp = 100;
+			if (gfh.gamestate != "standing")
+			{
+				Engine.Step(1);
+				continue;
+			}
+			blows++;
+			Strike(gfh, 3, 4);
+		}
+		Assert.Equal(40, blows);
+		Host.Until(() => Global.beatlevel4giantflying, "the talk after the win", 3000);
+		Assert.True(boss.endlevel && Global.newsave && Global.endsong);
+	}
+}
