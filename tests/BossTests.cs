@@ -58,23 +58,28 @@ public abstract class BossHost : HostTest
 	}
 
 	/// <summary>Turok's hitbox of the given charge (1 to 3) laid on the target, then the steps it lives and wait more.</summary>
-	protected void Strike(Component target, int charge = 1, int wait = 10, float dy = 0)
+	protected void Strike(Component target, int charge = 1, int wait = 10)
 	{
 		if (hitbox == null) hitbox = Object.Instantiate(turok.attackprefab);
 		hitbox.Reset();
 		hitbox.SetCharge(charge - 1);
-		hitbox.SetPos(target.transform.position.x, target.transform.position.y + dy, 7);
+		hitbox.SetPos(target.transform.position.x, target.transform.position.y, 7);
 		hitbox.gameObject.SetActive(true);
 		Engine.Step(2 + wait);
 	}
 
-	/// <summary>Strikes until the target is dead (at most 200 blows); the number of blows it took.</summary>
-	protected int Kill(Component target, Func<bool> dead, int charge = 1, int wait = 10, float dy = 0)
+	/// <summary>Strikes while ready (by default always) until the target is dead, at most 300 blows; the blows struck.</summary>
+	protected int Kill(Component target, Func<bool> dead, int charge = 1, int wait = 10, Func<bool> ready = null)
 	{
 		int n = 0;
-		while (!dead() && n < 200)
+		while (!dead() && n < 300)
 		{
-			Strike(target, charge, wait, dy);
+			if (ready != null && !ready())
+			{
+				Engine.Step(1);
+				continue;
+			}
+			Strike(target, charge, wait);
 			n++;
 		}
 		return n;
@@ -191,20 +196,150 @@ public class BossTests : BossHost
 		Host.Until(() => gfh.gamestate == "standing", "the boss lands");
 		Assert.Equal(0, Get<int>(block, "snow"));
 		Assert.True(turok.X > 5, "the landing wind pushes Turok away: " + turok.X);
-		int blows = 0;
-		while (!gfh.dead)
-		{
-			turok.hp = 100;
-			if (gfh.gamestate != "standing")
-			{
-				Engine.Step(1);
-				continue;
-			}
-			blows++;
-			Strike(gfh, 3, 4);
-		}
-		Assert.Equal(40, blows);
+		Assert.Equal(40, Kill(gfh, () => gfh.dead, 3, 4, () => gfh.gamestate == "standing"));
 		Host.Until(() => Global.beatlevel4giantflying, "the talk after the win", 3000);
 		Assert.True(boss.endlevel && Global.newsave && Global.endsong);
+	}
+
+	[Fact]
+	public void LizardMenLockTheRoomUntilBothDie()
+	{
+		Global.difficultylevel = 2;
+		Hero(0, -10, false, 5);
+		Camera();
+		LizardMen[] lizards = Enumerable.Range(0, 4).Select(i => Host.Make<LizardMen>("lizard" + i, -2 + i * 4, i < 2 ? 4 : 30, l => l.stand = true)).ToArray();
+		InvisibleWall[] walls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
+		FirstLizardMen first = Host.Make<FirstLizardMen>("FirstLizardMen", 0, 0, f =>
+		{
+			f.lizard1 = lizards[0];
+			f.lizard2 = lizards[1];
+			f.door = Wall("door", -8, 0).GetComponent<PolygonCollider2D>();
+			f.door2 = Wall("door2", 8, 0).GetComponent<PolygonCollider2D>();
+			f.door3 = Wall("door3", 0, 8).GetComponent<PolygonCollider2D>();
+			f.invisiblewalls = walls;
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(0, -1, 5);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(-8, Global.songnum);
+		Assert.False(first.door.isTrigger);
+		Assert.True(walls[0].active);
+		Host.Until(() => turok.hp < 100, "a lizard's lunge lands");
+		Assert.Equal(90, turok.hp);
+		Assert.Equal(5, Kill(lizards[0], () => lizards[0].dead, 2));
+		Kill(lizards[1], () => lizards[1].dead, 3);
+		Engine.Step(2);
+		Assert.True(Global.level5beatfirstlizardmen && Global.newsave && Global.endsong);
+		Assert.True(first.door.isTrigger && !walls[0].active);
+
+		Global.playsong = Global.endsong = false;
+		LizardMenGroup group = Host.Make<LizardMenGroup>("LizardMenGroup", 4, 34, g =>
+		{
+			g.lizardmen = new[] { lizards[2], lizards[3] };
+			g.door = Wall("gdoor", -4, 40);
+			g.door2 = Wall("gdoor2", 12, 40);
+			g.door3 = null;
+			g.invisiblewalls = new InvisibleWall[0];
+		});
+		Engine.Step(1);
+		turok.SetPosAndDir(4, 34, 5);
+		Engine.Step(2);
+		Assert.True(Global.playsong && lizards[2].fight && !group.door.GetComponent<PolygonCollider2D>().isTrigger);
+		foreach (LizardMen l in group.lizardmen) Kill(l, () => l.dead, 3);
+		Engine.Step(2);
+		Assert.True(Global.endsong && group.door2.GetComponent<PolygonCollider2D>().isTrigger);
+	}
+
+	[Fact]
+	public void MoonLizardBitesCallsLizardsAndFreesAndar()
+	{
+		Hero(0, -10, true, 5);
+		Camera();
+		Global.andargone = true;
+		MoonLizard ml = Host.Make<MoonLizard>("MoonLizard", 0, 0, m =>
+		{
+			for (int i = 0; i < 3; i++) m.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
+			m.seetriggers = Host.Many<Trigger>(4, "see", 0, 0);
+			m.attacktrigger = Host.Make<Trigger>("attacktrigger");
+		});
+		LizardMen[] reinforcements = Enumerable.Range(0, 8).Select(i => Host.Make<LizardMen>("lizard" + i, 5 + i, 20)).ToArray();
+		BossMoonLizard boss = Host.Make<BossMoonLizard>("BossMoonLizard", 13.6f, 0.1f, b =>
+		{
+			b.moonlizard = ml;
+			b.door = Wall("door", 0, -15);
+			b.door2 = Wall("door2", 30, -15);
+			b.lizardmen = reinforcements;
+			b.afterfightspot = Host.Thing("afterfight", 10, 0);
+			b.runtocamp = Host.Thing("runtocamp", 10, -3);
+			b.camp2 = Host.Thing("camp2", 8, -6);
+			b.andartrapped = Host.Thing("andartrapped", 20, 8);
+			b.andarpole = Host.Thing("andarpole", 20, 8);
+			b.talkpos = Host.Thing("talkpos", 20, 8);
+			b.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(13.6f, 0.1f, 5);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(-2, Global.songnum);
+		Assert.Same(ml, hud.moonlizard);
+		Assert.False(boss.door.GetComponent<PolygonCollider2D>().isTrigger);
+		Host.Until(() =>
+		{
+			if (Time.frameCount % 60 == 0) turok.SetPosAndDir(ml.attacktrigger.transform.position.x, ml.attacktrigger.transform.position.y, 3);
+			return turok.hp < 100;
+		}, "the moon lizard's bite lands");
+		Assert.Equal(90, turok.hp);
+		Assert.Equal(20, Kill(ml, () => ml.hp <= 0, 3, 4));
+		Host.Until(() => Global.level5beatmoonlizard, "the talk and the walk to camp", 3000);
+		Assert.True(Global.newsave && !Global.andargone && !andar.trappedbylizardmen);
+		Assert.True(boss.door.GetComponent<PolygonCollider2D>().isTrigger);
+	}
+
+	[Fact]
+	public void SpiderWebsBurnFromFireArrowsAndItsDeathOpensTheWay()
+	{
+		Hero(20, -10, false, 5);
+		Camera();
+		Spider spider = Host.Make<Spider>("Spider", 0, 0, sp =>
+		{
+			for (int i = 0; i < 3; i++) sp.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
+			sp.topleft = Host.Thing("topleft", -2, 0);
+			sp.webprefab.tag = "Web";
+		});
+		hud.spider = spider;
+		BossSpider boss = Host.Make<BossSpider>("BossSpider", 7.5f, -1, b =>
+		{
+			b.spider = spider;
+			b.door = Wall("door", 0, -15);
+			b.door2 = Wall("door2", 30, -15);
+			b.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(7.5f, -1, 5);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(-7, Global.songnum);
+		Host.Until(() => Object.FindObjectOfType<Web>() != null, "a web ball lands as a web");
+		Web web = Object.FindObjectOfType<Web>();
+		Host.Until(() => turok.hp < 100, "the spider lands on Turok");
+		Assert.Equal(90, turok.hp);
+
+		// A draw of 25 flies 0.172 a step for 50 steps before it lands: 5.375 along x.
+		bool left = spider.transform.position.x < web.transform.position.x;
+		turok.SetPosAndDir(web.transform.position.x + (left ? 5.375f : -5.375f), web.transform.position.y, left ? 3 : 7);
+		turok.arrowtype = 2;
+		Engine.Step(20);
+		for (int i = 0; i < 25; i++)
+		{
+			turok.Bow(left ? 3 : 7);
+			Engine.Step(1);
+		}
+		turok.BowShoot();
+		Host.Until(() => web.onfire, "the fire arrow lights the web", 100);
+		Host.Until(() => !web.gameObject.activeSelf, "the web burns away", 100);
+
+		Assert.Equal(54, Kill(spider, () => spider.dead, 3, 4, () => Get<int>(spider, "jumpframe") < 7 || Get<int>(spider, "jumpframe") > 11));
+		Host.Until(() => Global.level5beatspider, "the talk after the win", 1000);
+		Assert.Equal(4, Global.gotolevel);
+		Assert.True(Global.newsave && Global.endsong);
 	}
 }
