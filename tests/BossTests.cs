@@ -342,4 +342,118 @@ public class BossTests : BossHost
 		Assert.Equal(4, Global.gotolevel);
 		Assert.True(Global.newsave && Global.endsong);
 	}
+
+	[Fact]
+	public void PalePeopleCannotDieAndTheirTouchKillsUnlessLit()
+	{
+		Hero(0, 0, false, 6);
+		PalePeople pale = Host.Make<PalePeople>("PalePeople", 12, 0);
+		GameObject light = Host.Thing("light", 12, 0);
+		light.tag = "Light";
+		light.AddComponent<BoxCollider2D>().size = new Vector2(3, 3);
+		Engine.Step(2);
+		Strike(pale, 3, 1);
+		Assert.True(Get<bool>(pale, "hit"));
+		Assert.Equal(300, Kill(pale, () => Get<bool>(pale, "dead"), 3, 4));
+		turok.SetPosAndDir(12, 0, 3);
+		Engine.Step(5);
+		Assert.Equal(100, turok.hp);
+		light.SetActive(false);
+		turok.SetPosAndDir(pale.transform.position.x + 4, 0, 3);
+		Host.Until(() => turok.hp <= 0, "the pale one reaches Turok", 300);
+		Assert.Equal(0, turok.hp);
+	}
+
+	[Fact]
+	public void MistHiddenMenComeInFiveWavesAndTheMistThickens()
+	{
+		Global.beatlevel6misthidden = false;
+		Hero(0, -10, true, 6);
+		Camera();
+		MistHiddenMen[] men = Enumerable.Range(0, 9).Select(i => Host.Make<MistHiddenMen>("hidden" + i, -4 + i, 3)).ToArray();
+		Mist[] mist = Enumerable.Range(0, 2).Select(i => Host.Make<Mist>("mist" + i, i * 4, 0, m => m.middle = true)).ToArray();
+		MistHiddenGroup group = Host.Make<MistHiddenGroup>("MistHiddenGroup", 0, 0, g =>
+		{
+			g.door1 = Wall("door1", -10, 0);
+			g.door2 = Wall("door2", 10, 0);
+			g.twalkpos = Host.Thing("twalkpos", 0, -2);
+			g.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
+			g.hiddenmen = men;
+			g.middlemist = mist;
+		});
+		Engine.Step(2);
+		Assert.False(men[0].gameObject.activeSelf);
+		turok.SetPosAndDir(0, 0, 5);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(-8, Global.songnum);
+		Assert.True(men[0].fight && !men[1].gameObject.activeSelf);
+		Host.Until(() => turok.hp < 100, "a hidden man's spear lands");
+		Assert.Equal(90, turok.hp);
+		Assert.Equal(6, Kill(men[0], () => men[0].dead, 2));
+		Engine.Step(2);
+		Assert.True(men[1].fight && men[2].fight);
+		while (Get<string>(group, "gamestate").StartsWith("fight"))
+		{
+			turok.hp = 100;
+			foreach (MistHiddenMen m in men.Where(m => m.fight && !m.dead && m.gameObject.activeSelf)) Kill(m, () => m.dead, 3);
+			Engine.Step(2);
+		}
+		Assert.False(men[5].fight);
+		Assert.True(mist[0].nexta == 1f && group.door1.GetComponent<PolygonCollider2D>().isTrigger && Global.endsong);
+		Host.Until(() => Global.beatlevel6misthidden, "the talk after the win", 1000);
+		Assert.True(Global.newsave);
+	}
+
+	[Fact]
+	public void VanishingHonkersFadeFightAndBothMustDie()
+	{
+		Global.level6beatvanishing = false;
+		Hero(-10, -10, true, 6);
+		Camera();
+		VanishingHonker[] pair = new VanishingHonker[2];
+		for (int i = 0; i < 2; i++)
+		{
+			int n = i;
+			pair[i] = Host.Make<VanishingHonker>("vanishing" + i, 0, 0, v =>
+			{
+				v.lizardnum = n + 1;
+				v.seetriggers = Host.Many<Trigger>(4, "see" + n, 0, 0);
+				v.attacktrigger = Host.Make<Trigger>("attacktrigger" + n);
+			});
+		}
+		pair[0].otherlizard = pair[1];
+		pair[1].otherlizard = pair[0];
+		hud.vanishing1 = pair[0];
+		hud.vanishing2 = pair[1];
+		VanishingArea area = Host.Make<VanishingArea>("VanishingArea", 10, 0, a =>
+		{
+			a.door = Wall("door", 0, -15);
+			a.door2 = Wall("door2", 30, -15);
+			a.lizard1 = pair[0];
+			a.lizard2 = pair[1];
+			a.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(10, 0, 5);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(-2, Global.songnum);
+		Assert.True(pair[0].ready && pair[1].ready && pair[0].newalpha == 0);
+		Host.Until(() => pair[0].gamestate != "wait", "the fight starts");
+		Assert.False(area.door.GetComponent<PolygonCollider2D>().isTrigger);
+		Host.Until(() =>
+		{
+			if (Time.frameCount % 60 == 0) turok.SetPosAndDir(pair[0].attacktrigger.transform.position.x, pair[0].attacktrigger.transform.position.y, 3);
+			return turok.hp < 100;
+		}, "a vanishing honker's bite lands");
+		Assert.Equal(80, turok.hp);
+		turok.SetPosAndDir(-10, -10, 3);
+		Assert.Equal(20, Kill(pair[0], () => pair[0].hp <= 0, 3, 4));
+		Engine.Step(50);
+		Assert.True(pair[1].hp > 0 && area.door.GetComponent<PolygonCollider2D>().isTrigger == false);
+		Kill(pair[1], () => pair[1].hp <= 0, 3, 4);
+		Engine.Step(2);
+		Assert.True(Global.endsong && area.door2.GetComponent<PolygonCollider2D>().isTrigger);
+		Host.Until(() => Global.level6beatvanishing, "the talk after the win", 1000);
+		Assert.True(Global.newsave);
+	}
 }
