@@ -27,10 +27,14 @@ public abstract class BossHost : HostTest
 		void Awake()
 		{
 			tag = "DinoAttack";
+			GetComponent<Collider2D>().isTrigger = true;
 		}
 	}
 
-	/// <summary>The level's standing parts (effects pool, HUD, Turok awake and tagged, Andar if asked), one step run.</summary>
+	/// <summary>
+	/// The level's standing parts, one step run: the effects pool, the HUD, Turok awake, tagged, with
+	/// his solid body and his tagged hitbox and arrows, and Andar if asked.
+	/// </summary>
 	protected Turok Hero(float x, float y, bool withAndar = false, int level = 1)
 	{
 		Global.armornum = 0;
@@ -40,6 +44,7 @@ public abstract class BossHost : HostTest
 		turok = Host.Make<Turok>("Turok", x, y, t =>
 		{
 			t.tag = "Turok";
+			t.GetComponent<CircleCollider2D>().isTrigger = false;
 			t.attackprefab.tag = "TurokAttack";
 			t.attackprefab.GetComponent<Collider2D>().isTrigger = true;
 			t.arrowprefab.tag = "Arrow";
@@ -74,11 +79,7 @@ public abstract class BossHost : HostTest
 		int n = 0;
 		while (!dead() && n < 300)
 		{
-			if (ready != null && !ready())
-			{
-				Engine.Step(1);
-				continue;
-			}
+			if (ready != null) Host.Until(ready, "a moment to strike " + target.name);
 			Strike(target, charge, wait);
 			n++;
 		}
@@ -455,5 +456,123 @@ public class BossTests : BossHost
 		Assert.True(Global.endsong && area.door2.GetComponent<PolygonCollider2D>().isTrigger);
 		Host.Until(() => Global.level6beatvanishing, "the talk after the win", 1000);
 		Assert.True(Global.newsave);
+	}
+
+	[Fact]
+	public void LavaBlocksCrumbleInAChainAndTheCrossingEndsInCamp()
+	{
+		Hero(0, -6, true, 6);
+		Camera();
+		LavaBlock[] blocks = new[] { 20f, 21.5f, 23f, 27f }.Select(x => Host.Make<LavaBlock>("block" + x, x, 0)).ToArray();
+		LavaFall[] falls = new[] { 20f, 25f }.Select(x => Host.Make<LavaFall>("fall" + x, x, 0)).ToArray();
+		GameObject camp2 = Host.Thing("camp2", 40, 0, false);
+		LavaArea area = Host.Make<LavaArea>("LavaArea", 10, 0, a =>
+		{
+			a.andarrunpos = Host.Thing("andarrunpos", 30, 0);
+			a.yellpos = Host.Thing("yellpos", 30, 1);
+			a.andaracrosspos = Host.Thing("andaracrosspos", 30, 0);
+			a.crosstrigger = Host.Make<Trigger>("crosstrigger", 32, 0);
+			a.camp2 = camp2;
+		});
+		Engine.Step(2);
+		Assert.False(falls[0].gameObject.activeSelf);
+		Assert.True(falls[1].gameObject.activeSelf);
+
+		turok.SetPosAndDir(10, 0, 7);
+		Host.Until(() => Global.level6startedlava, "Andar crosses first", 3000);
+		Assert.False(turok.cantcontrol);
+		turok.SetPosAndDir(20, 0, 7);
+		Engine.Step(2);
+		turok.SetPosAndDir(26, -4, 7);
+		Engine.Step(99);
+		Assert.True(blocks[2].gameObject.activeSelf);
+		Engine.Step(2);
+		Assert.True(blocks.Take(3).All(b => !b.gameObject.activeSelf && Get<GameObject>(b, "fall").activeSelf) && blocks[3].gameObject.activeSelf);
+
+		turok.hp = 30;
+		turok.SetPosAndDir(32, 0, 7);
+		Host.Until(() => Global.newsave, "the camp after the crossing", 1000);
+		Assert.True(Global.level6setupcamp && camp2.activeSelf && turok.hp == 100);
+		Assert.Equal(2, Global.level6campsite);
+		Assert.Equal(new Vector3(40, 0, 0), turok.transform.position);
+	}
+
+	[Fact]
+	public void DeathlessLosesItsCoatInTheGeysersAndItsDeathRollsTheCredits()
+	{
+		Hero(-10, -10, true, 6);
+		Camera();
+		Deathless deathless = Host.Make<Deathless>("Deathless", 0, 0, d =>
+		{
+			for (int i = 0; i < 3; i++) d.gameObject.AddComponent<PolygonCollider2D>();
+			foreach (PolygonCollider2D c in d.GetComponents<PolygonCollider2D>()) c.isTrigger = false;
+			d.diagshockprefabs = Enumerable.Range(0, 4).Select(i => Engine.Prefab<Shockwave>("diagshock" + i)).ToArray();
+			d.quakefx = new fx[0];
+		});
+		hud.deathless = deathless;
+		Engine.Step(1);
+		GeyserHole[] holes = Get<Vector2[]>(deathless, "spots").Select((p, i) => Host.Make<GeyserHole>("geyser" + i, p.x, p.y, g => g.explodetrigger = Host.Thing("explode" + i, p.x, p.y))).ToArray();
+		BossDeathless boss = Host.Make<BossDeathless>("BossDeathless", -4, 0, b =>
+		{
+			b.door = Wall("door", -20, 0);
+			b.door2 = Wall("door2", 30, 0);
+			b.geyserholes = holes;
+			b.invisiblewall = Host.Make<InvisibleWall>("wall");
+			b.invisiblewall2 = Host.Make<InvisibleWall>("wall2");
+			b.campos = Host.Thing("campos", 8, 0);
+			b.endpos = Host.Thing("endpos", 30, 10);
+			b.exitpos = Host.Thing("exitpos", 40, 10);
+			b.walkpos = Host.Thing("walkpos", -4, 0);
+			b.endtrigger = Host.Make<Trigger>("endtrigger", 26, 10);
+		});
+		Engine.Step(2);
+		turok.SetPosAndDir(-4, 0, 7);
+		Host.Until(() => Global.playsong, "the fight's song", 3000);
+		Assert.Equal(-6, Global.songnum);
+		Assert.True(deathless.covered && holes.All(h => h.startwater) && boss.invisiblewall.active);
+		Func<bool> grounded = () => Get<float>(deathless, "jumpheight") <= 0.2f;
+		Host.Until(grounded, "the boss on the ground");
+		Strike(deathless, 3, 0);
+		Assert.True(turok.attackbounce);
+		Assert.Equal(120, deathless.hp);
+		Vector2 middle = Get<Vector2[]>(deathless, "spots")[5];
+		turok.SetPosAndDir(middle.x, middle.y, 7);
+		int before = turok.hp;
+		Host.Until(() => turok.hp < before, "a shockwave or charge hurts Turok");
+		Assert.Equal(20, before - turok.hp);
+		Host.Until(() => !deathless.covered, "a geyser washes the coat off", 3000);
+		Host.Until(() => Global.level6seedeathless, "Turok sees the coat gone", 1000);
+		Assert.Equal(40, Kill(deathless, () => deathless.hp <= 0, 3, 4, () => !deathless.covered && grounded()));
+		Host.Until(() => Global.beatlevel6deathless, "the talk after the win", 2000);
+		Assert.True(boss.door.GetComponent<PolygonCollider2D>().isTrigger && !boss.invisiblewall.active);
+		turok.SetPosAndDir(26, 10, 7);
+		Host.Until(() => Global.gotocredits, "the walk out to the credits", 3000);
+		Assert.True(Global.gamecredits && Global.endsong);
+	}
+
+	[Fact]
+	public void OldDeathlessBouncesBlowsWhileCoveredAndChargesTurok()
+	{
+		Global.difficultylevel = 2;
+		Hero(-10, -10, true, 6);
+		OldDeathless old = Host.Make<OldDeathless>("OldDeathless", 0, 0, d =>
+		{
+			d.GetComponent<PolygonCollider2D>().isTrigger = false;
+			d.quakefx = new fx[0];
+		});
+		Engine.Step(1);
+		old.gamestate = "start";
+		Vector2 middle = Get<Vector2[]>(old, "spots")[5];
+		turok.SetPosAndDir(middle.x, middle.y, 7);
+		Func<bool> grounded = () => Get<float>(old, "jumpheight") <= 0.2f;
+		Host.Until(() => turok.hp < 100, "the old boss's charge hurts Turok");
+		Assert.Equal(90, turok.hp);
+		Host.Until(grounded, "the boss on the ground");
+		Strike(old, 3, 0);
+		Assert.True(turok.attackbounce);
+		Assert.Equal(140, old.hp);
+		old.covered = false;
+		Assert.Equal(47, Kill(old, () => old.hp <= 0, 3, 4, () => grounded() && !old.covered));
+		Host.Until(() => old.gamestate == "dead", "the old boss falls");
 	}
 }
