@@ -575,4 +575,72 @@ public class BossTests : BossHost
 		Assert.Equal(47, Kill(old, () => old.hp <= 0, 3, 4, () => grounded() && !old.covered));
 		Host.Until(() => old.gamestate == "dead", "the old boss falls");
 	}
+
+	[Fact]
+	public void HazardsSprayArmAndPushTurokBack()
+	{
+		Hero(0, 0);
+		Geyser geyser = Host.Make<Geyser>("Geyser", 0, 0, g => g.waterprefab = Engine.Prefab<GeyserWater>("water"));
+		Func<int> drops = () => Object.FindObjectsOfType<GeyserWater>().Length;
+		int made = Time.frameCount;
+		Host.Until(() => drops() > 0, "the geyser sprays");
+		Assert.Equal(61, Time.frameCount - made);
+		Assert.Equal(2, drops());
+		Engine.Step(29);
+		Assert.Equal(60, drops());
+		Host.Until(() => drops() == 0, "the drops land", 200);
+		Assert.True(turok.hittime == 0 && turok.hp == 100);
+
+		SpikePlant plant = Host.Make<SpikePlant>("SpikePlant", 10, 0);
+		turok.SetPosAndDir(10.3f, 0, 3);
+		Engine.Step(20);
+		Assert.Equal(0, turok.hittime);
+		Assert.Equal(10.3f, turok.X);
+		Host.Until(() => turok.hittime > 0, "the thorns come out", 5);
+		Assert.Equal(16, Get<System.Collections.Generic.List<GameObject>>(plant, "spikes").Count);
+		Engine.Step(10);
+		Assert.True(turok.X > 10.6f, "the thorns push him back: " + turok.X);
+		Assert.Equal(100, turok.hp);
+
+		Host.Make<ThornBarrier>("ThornBarrier", 20, 0);
+		turok.SetPosAndDir(19.2f, 0, 7);
+		Engine.Step(40);
+		Input.SetAxis("p1lsh", 1);
+		Host.Until(() => turok.hittime > 0, "Turok runs into the thorn barrier", 30);
+		Input.SetAxis("p1lsh", 0);
+		Engine.Step(5);
+		Assert.True(turok.X < 19.5f, "the barrier pushes him back: " + turok.X);
+	}
+
+	[Fact]
+	public void SwordGuyRunsOnItsOwnPadAndRectanglesTouchAndDraw()
+	{
+		SwordGuy guy = Host.Make<SwordGuy>("SwordGuy", 0, 0, g => g.controldevice = 1);
+		Input.SetAxis("p1lsh", -1);
+		Engine.Step(5);
+		Assert.Equal(Vector3.zero, guy.transform.position);
+		Input.SetAxis("p2lsh", 1);
+		Input.SetAxis("p2lsv", 1);
+		Engine.Step(10);
+		Assert.Equal(1f, guy.transform.position.x, 3);
+		Assert.Equal(-1f, guy.transform.position.y, 3);
+		Assert.Equal(60, guy.GetComponent<SpriteRenderer>().sortingOrder);
+		Animator anim = guy.GetComponent<Animator>();
+		Assert.Equal("knight", anim.playing);
+		Assert.Equal(6 / 72f, anim.normalizedTime, 4);
+
+		Rectangle a = ScriptableObject.CreateInstance<Rectangle>(), b = ScriptableObject.CreateInstance<Rectangle>();
+		a.Set(0, 0, 1, 1);
+		b.Set(1, 1, 2, 2);
+		Assert.True(a.Intersects(b) && b.Intersects(a));
+		b.Set(1.01f, 0, 1, 1);
+		Assert.False(a.Intersects(b) || b.Intersects(a));
+		a.Draw();
+		Func<LineRenderer[]> lines = () => Object.FindObjectsOfType<LineRenderer>();
+		Engine.Step(9);
+		Assert.Equal(4, lines().Length);
+		Assert.True(lines().All(l => l.startColor == Color.red));
+		Engine.Step(1);
+		Assert.Empty(lines());
+	}
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
 	{
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<Object> doomed = new List<Object>();
+		static readonly List<(Object, float)> later = new List<(Object, float)>();
 		static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
 		static readonly List<SceneState> scenes = new List<SceneState>();
 		static readonly List<Action> sceneOps = new List<Action>();
@@ -44,6 +45,7 @@ namespace UnityEngine
 		{
 			objects.Clear();
 			doomed.Clear();
+			later.Clear();
 			scenes.Clear();
 			sceneOps.Clear();
 			sounding.Clear();
@@ -135,6 +137,11 @@ namespace UnityEngine
 			}
 			Time.now += Time.fixedDeltaTime;
 			fixedSteps++;
+			foreach (var due in later.Where(d => d.Item2 <= Time.now + 1e-4f).ToList())
+			{
+				later.Remove(due);
+				Destroy(due.Item1);
+			}
 			Contacts();
 			EndOfStep();
 		}
@@ -428,6 +435,13 @@ namespace UnityEngine
 		internal static void Destroy(Object o)
 		{
 			if (!ReferenceEquals(o, null) && !o.destroyed && !doomed.Contains(o)) doomed.Add(o);
+		}
+
+		/// <summary>Destroys once t seconds of game time have passed (at the end of that step).</summary>
+		internal static void Destroy(Object o, float t)
+		{
+			if (t <= 0f) Destroy(o);
+			else if (!ReferenceEquals(o, null)) later.Add((o, Time.now + t));
 		}
 
 		static void DestroyNow(Object o)

@@ -80,7 +80,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj, float t)
 		{
-			Engine.Destroy(obj);
+			Engine.Destroy(obj, t);
 		}
 
 		public static void DontDestroyOnLoad(Object target) { }
