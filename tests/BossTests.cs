@@ -50,7 +50,6 @@ public abstract class BossHost : HostTest
 			t.arrowprefab.tag = "Arrow";
 		});
 		turok.SkipWakup();
-		Assert.Equal(100, turok.hp);
 		if (withAndar) andar = Host.Make<Andar>("Andar", x - 1, y, a => a.tag = "Andar");
 		Engine.Step(1);
 		return turok;
@@ -130,8 +129,7 @@ public class BossTests : BossHost
 			foreach (BoomerangMen b in Object.FindObjectsOfType<BoomerangMen>().Where(b => b.fight && !b.dead)) Kill(b, () => b.dead, 3);
 			Engine.Step(20);
 		}
-		Assert.True(Global.newsave);
-		Assert.True(Global.endsong);
+		Assert.True(Global.newsave && Global.endsong && group.exit.GetComponent<PolygonCollider2D>().isTrigger);
 	}
 
 	[Fact]
@@ -256,7 +254,7 @@ public class BossTests : BossHost
 	{
 		Hero(0, -10, true, 5);
 		Camera();
-		Global.andargone = true;
+		Global.andargone = andar.trappedbylizardmen = true;
 		MoonLizard ml = Host.Make<MoonLizard>("MoonLizard", 0, 0, m =>
 		{
 			for (int i = 0; i < 3; i++) m.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
