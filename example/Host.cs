@@ -62,7 +62,7 @@ public static partial class Host
 		{ typeof(ThreeHorn), "Enemy" }, { typeof(TurtlePerson), "Enemy" }, { typeof(SawTooth), "Enemy" },
 		{ typeof(MonkeyMen), "Enemy" }, { typeof(Spidermen), "Enemy" }, { typeof(NewKillerHonker), "Enemy" },
 		{ typeof(KillerHonker), "Enemy" }, { typeof(GrassHonker), "Enemy" }, { typeof(FlyingHonker), "Enemy" },
-		{ typeof(BoomerangMen), "Enemy" }, { typeof(Snowman), "Enemy" }, { typeof(LizardMen), "Enemy" },
+		{ typeof(Snowman), "Enemy" }, { typeof(LizardMen), "Enemy" },
 		{ typeof(MoonLizard), "Enemy" }, { typeof(Spider), "Enemy" }, { typeof(MistHiddenMen), "Enemy" },
 		{ typeof(VanishingHonker), "Enemy" }, { typeof(Deathless), "Enemy" }, { typeof(OldDeathless), "Enemy" },
 	};
@@ -73,7 +73,7 @@ public static partial class Host
 		typeof(HUDIMAGE), typeof(BossHP), typeof(ChapterTitle), typeof(MouseOver), typeof(InvisibleWall), typeof(CampText),
 	};
 
-	static Dictionary<FieldInfo, object> firstValues;
+	static Dictionary<FieldInfo, object> firstStatics;
 
 	/// <summary>
 	/// Starts from a clean engine and a new campaign: every static of the game back to its first
@@ -88,15 +88,17 @@ public static partial class Host
 		Engine.IsScenePart = t => ScenePartTypes.Contains(t);
 		Engine.IsPrefab = t => t == typeof(fx) || t == typeof(Font);
 		Engine.IsSolid = t => t == typeof(Turok);
-		// Invoking a type initializer again does nothing on .NET (it runs once per process), so the
-		// first values are kept at the first reset and put back at every reset.
-		if (firstValues == null)
+		// A type initializer cannot be run again on .NET 10, so the first values are kept once and put back.
+		if (firstStatics == null)
 		{
-			firstValues = typeof(Global).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
-				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+			firstStatics = new Dictionary<FieldInfo, object>();
+			foreach (Type t in typeof(Global).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+			{
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly)) firstStatics[f] = f.GetValue(null);
+			}
 		}
-		foreach (KeyValuePair<FieldInfo, object> first in firstValues) first.Key.SetValue(null, first.Value);
+		foreach (KeyValuePair<FieldInfo, object> s in firstStatics) s.Key.SetValue(null, s.Value is Array a ? a.Clone() : s.Value);
 		Steamworks.SteamClient.Reset();
 		XInputDotNetPure.GamePad.Reset();
 		Debug.quiet = true;
