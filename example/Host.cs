@@ -41,6 +41,8 @@ public static partial class Host
 		{ typeof(ThreeHorn), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(Trigger), new[] { typeof(BoxCollider2D), typeof(PolygonCollider2D) } },
 		{ typeof(Turok), new[] { typeof(CircleCollider2D) } },
+		{ typeof(TurokAttack), new[] { typeof(BoxCollider2D) } },
+		{ typeof(DinoAttack), new[] { typeof(BoxCollider2D) } },
 		{ typeof(VanishingHonker), new[] { typeof(PolygonCollider2D) } },
 		{ typeof(LavaLevel), new[] { typeof(UnityEngine.Rendering.PostProcessing.PostProcessVolume) } },
 	};
@@ -87,7 +89,8 @@ public static partial class Host
 		Engine.TagOf = t => Tags.TryGetValue(t, out string tag) ? tag : null;
 		Engine.IsScenePart = t => ScenePartTypes.Contains(t);
 		Engine.IsPrefab = t => t == typeof(fx) || t == typeof(Font);
-		Engine.IsSolid = t => t == typeof(Turok);
+		// The player's body is solid; the swing's and the enemies' hitboxes are triggers.
+		Engine.TriggerOf = t => t == typeof(Turok) ? false : t == typeof(TurokAttack) || t == typeof(DinoAttack) ? true : (bool?)null;
 		// A type initializer cannot be run again on .NET 10, so the first values are kept once and put back.
 		if (firstStatics == null)
 		{

@@ -42,8 +42,7 @@ public static partial class Host
 	}
 
 	/// <summary>
-	/// A level: the effects pool (first: the player's arrows look it up as they wake), the player
-	/// (tagged, with a solid body and his hitbox and arrow tagged), the camera and its control, the
+	/// A level: the effects pool, the player, the camera and its control, the
 	/// companion, the HUD, the versus sounds, the bone pile, then the level's own script with the
 	/// scene objects that it and what its Start looks up need. Where the scene's place for an object
 	/// matters (the tutorial's ground, the raft, the maze, a second camp away from the first, the
@@ -53,17 +52,11 @@ public static partial class Host
 	{
 		row = 0;
 		Make<FXPOOL>("FXPOOL", 0, 0);
-		Turok turok = Make<Turok>("Turok", 0, 0, t =>
-		{
-			t.tag = "Turok";
-			t.GetComponent<Collider2D>().isTrigger = false;
-			t.arrowprefab.tag = "Arrow";
-			t.attackprefab.tag = "TurokAttack";
-			t.attackprefab.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-		});
+		// Snow prints are left only where the snow level's prefab is set.
+		Turok turok = Make<Turok>("Turok", 0, 0, t => t.snowprintprefab = levelnum == 4 ? t.snowprintprefab : null);
 		Make<Camera>("Main Camera", 0, 0);
 		CameraControl camerac = Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
-		Make<Andar>("Andar", -1, 0, a => a.tag = "Andar");
+		Make<Andar>("Andar", -1, 0, a => a.snowprintprefab = levelnum == 4 ? a.snowprintprefab : null);
 		HUD hud = Make<HUD>("HUD", 0, 0);
 		Make<VSsounds>("VSsounds", 0, 0);
 		Make<BonePile>("BonePile", 0, -20);

@@ -15,28 +15,15 @@ public abstract class BossHost : HostTest
 	protected HUD hud;
 	TurokAttack hitbox;
 
-	/// <summary>Enemy hitboxes (DinoAttack) carry a box and their tag, as the scene's prefabs do; the enemies go untagged.</summary>
+	/// <summary>The enemies go untagged here: Andar's arrows at "Enemy" men can hit Turok too, and these tests keep them out of Turok's fights.</summary>
 	protected BossHost()
 	{
-		Func<Type, Type[]> parts = Engine.PartsOf;
-		Engine.PartsOf = t => t == typeof(DinoAttack) ? new[] { typeof(BoxCollider2D), typeof(DinoTag) } : parts(t);
-		// Untagged enemies keep Andar's arrows (which can hit Turok too) out of Turok's fights here.
 		Func<Type, string> tags = Engine.TagOf;
 		Engine.TagOf = t => tags(t) == "Enemy" ? null : tags(t);
 	}
 
-	public class DinoTag : MonoBehaviour
-	{
-		void Awake()
-		{
-			tag = "DinoAttack";
-			GetComponent<Collider2D>().isTrigger = true;
-		}
-	}
-
 	/// <summary>
-	/// The level's standing parts, one step run: the effects pool, the HUD, Turok awake, tagged, with
-	/// his solid body and his tagged hitbox and arrows, and Andar if asked.
+	/// The level's standing parts, one step run: the effects pool, the HUD, Turok awake, and Andar if asked.
 	/// </summary>
 	protected Turok Hero(float x, float y, bool withAndar = false, int level = 1)
 	{
@@ -44,14 +31,7 @@ public abstract class BossHost : HostTest
 		Global.levelnum = level;
 		Host.Make<FXPOOL>("FXPOOL");
 		hud = Host.Make<HUD>("HUD");
-		turok = Host.Make<Turok>("Turok", x, y, t =>
-		{
-			t.tag = "Turok";
-			t.GetComponent<CircleCollider2D>().isTrigger = false;
-			t.attackprefab.tag = "TurokAttack";
-			t.attackprefab.GetComponent<Collider2D>().isTrigger = true;
-			t.arrowprefab.tag = "Arrow";
-		});
+		turok = Host.Make<Turok>("Turok", x, y);
 		turok.SkipWakup();
 		if (withAndar) andar = Host.Make<Andar>("Andar", x - 1, y, a => a.tag = "Andar");
 		Engine.Step(1);

@@ -8,9 +8,11 @@ using Object = UnityEngine.Object;
 /// <summary>The classes written from their callers (issue 4), each run by the real scripts that use it.</summary>
 public class MissingClassTests : HostTest
 {
+	/// <summary>Turok with the HUD that every level gives him.</summary>
 	static Turok MakeTurok(float x, float y)
 	{
-		return Host.Make<Turok>("Turok", x, y, t => t.gameObject.tag = "Turok");
+		Host.Make<HUD>("HUD");
+		return Host.Make<Turok>("Turok", x, y);
 	}
 
 	/// <summary>Runs until the object is switched off, keeping the dive frames its animator shows meanwhile.</summary>

@@ -253,8 +253,8 @@ namespace UnityEngine
 		/// <summary>The parts a scene or prefab gives an object holding a script, beside the script itself.</summary>
 		public static Func<Type, Type[]> PartsOf = t => new Type[0];
 
-		/// <summary>The scripts whose body stays solid although they answer triggers (the player's).</summary>
-		public static Func<Type, bool> IsSolid = t => false;
+		/// <summary>Whether a script's colliders are triggers, where the scene says otherwise than "if it answers triggers".</summary>
+		public static Func<Type, bool?> TriggerOf = t => null;
 
 		/// <summary>The tag a scene or prefab gives an object holding a script, if any.</summary>
 		public static Func<Type, string> TagOf = t => null;
@@ -262,7 +262,7 @@ namespace UnityEngine
 		/// <summary>
 		/// Creates an object as a scene would hold it: a SpriteRenderer, an Animator, an AudioSource,
 		/// the parts PartsOf gives for the script, a box if the script answers contacts and has no
-		/// collider, all of them triggers if it answers triggers (unless IsSolid), the tag TagOf gives,
+		/// collider, all of them triggers if it answers triggers (or as TriggerOf says), the tag TagOf gives,
 		/// the script with its blanks filled, then setup (the scene's own references), and only then
 		/// activation, so that Awake sees a filled object. While a scene loads, its objects wake
 		/// together once all of them exist, as a loaded scene's do.
@@ -294,7 +294,7 @@ namespace UnityEngine
 			bool triggers = Method(script, "OnTriggerEnter2D") != null || Method(script, "OnTriggerStay2D") != null || Method(script, "OnTriggerExit2D") != null;
 			bool contacts = triggers || Method(script, "OnCollisionEnter2D") != null || Method(script, "OnCollisionStay2D") != null || Method(script, "OnMouseEnter") != null;
 			if (contacts && g.GetComponent<Collider2D>() == null) g.AddComponent<BoxCollider2D>();
-			if (triggers && !IsSolid(script))
+			if (TriggerOf(script) ?? triggers)
 			{
 				foreach (Collider2D c in g.GetComponents<Collider2D>()) c.isTrigger = true;
 			}
