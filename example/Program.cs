@@ -1,6 +1,7 @@
 // The start: does the engine's part for the boot scene and the scenes Global loads, then runs a
 // short fixed input run: through the logos, New Game (normal difficulty) on the title screen, and a
-// few seconds of level 1 walking and attacking. It prints what happens.
+// few seconds of level 1: the opening talk, walking to the training ground and a swing at a dummy.
+// It prints what happens.
 using System;
 using System.IO;
 using UnityEngine;
@@ -27,6 +28,7 @@ public static class Program
 
 		Host.Until(() => { report(); return Object.FindObjectOfType<MainMenu>() != null; }, "the title screen");
 		Engine.Step(10);
+		report();
 		Host.Press("p1jump", 2);
 		Console.WriteLine("title: New Game chosen");
 		Engine.Step(5);
@@ -42,12 +44,19 @@ public static class Program
 		Host.Until(() => { Host.Press("p1interact", 2); Engine.Step(10); return !turok.cantcontrol; }, "the opening talk to end", 100);
 		Console.WriteLine("frame " + Time.frameCount + ", the talk is over: Turok at " + Where(turok) + ", hp " + turok.hp);
 		Input.SetAxis("p1lsh", 1);
-		Engine.Step(100);
+		Engine.Step(50);
+		Console.WriteLine("after walking right for 1 s: Turok at " + Where(turok) + ", hp " + turok.hp);
+		// Down and right to the training mark; the tutorial then walks him to the first dummy.
+		Input.SetAxis("p1lsh", -1);
+		Input.SetAxis("p1lsv", 1);
+		Host.Until(() => turok.cannormal, "the attack lesson", 1000);
 		Input.SetAxis("p1lsh", 0);
-		Console.WriteLine("after walking right for 2 s: Turok at " + Where(turok) + ", hp " + turok.hp);
+		Input.SetAxis("p1lsv", 0);
+		Console.WriteLine("frame " + Time.frameCount + ", at the training dummies: Turok at " + Where(turok));
+		trainingdummy dummy = Object.FindObjectOfType<NewTutorial>().dummies[0];
 		Host.Press("p1normal", 2);
 		Engine.Step(30);
-		Console.WriteLine("after a swing: Turok at " + Where(turok) + ", hp " + turok.hp);
+		Console.WriteLine("after a swing: the first dummy is " + (dummy.broken ? "broken" : "standing") + ", Turok at " + Where(turok) + ", hp " + turok.hp);
 
 		Global.SavePoint();
 		Engine.Step(2);
