@@ -238,13 +238,8 @@ public class BossRuleTests : BossHost
 		Global.difficultylevel = 3;
 		Hero(0, -10, true, 5);
 		Camera();
-		MoonLizard ml = Host.Make<MoonLizard>("MoonLizard", 0, 0, m =>
-		{
-			for (int i = 0; i < 3; i++) m.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
-			m.seetriggers = Host.Many<Trigger>(4, "see", 0, 0);
-			m.attacktrigger = Host.Make<Trigger>("attacktrigger");
-		});
-		LizardMen[] lizards = Enumerable.Range(0, 8).Select(i => Host.Make<LizardMen>("lizard" + i, 5 + i, 20)).ToArray();
+		MoonLizard ml = MoonLizard();
+		LizardMen[] lizards = Reinforcements();
 		BossMoonLizard boss = Host.Make<BossMoonLizard>("BossMoonLizard", 13.6f, 0.1f, b =>
 		{
 			b.moonlizard = ml;

@@ -38,6 +38,23 @@ public abstract class BossHost : HostTest
 		return turok;
 	}
 
+	/// <summary>The moon lizard with a body for each of its facings, its sight triggers and its bite.</summary>
+	protected static MoonLizard MoonLizard()
+	{
+		return Host.Make<MoonLizard>("MoonLizard", 0, 0, m =>
+		{
+			for (int i = 0; i < 3; i++) m.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
+			m.seetriggers = Host.Many<Trigger>(4, "see", 0, 0);
+			m.attacktrigger = Host.Make<Trigger>("attacktrigger");
+		});
+	}
+
+	/// <summary>The eight lizard men the moon lizard calls in, waiting off to the side.</summary>
+	protected static LizardMen[] Reinforcements()
+	{
+		return Enumerable.Range(0, 8).Select(i => Host.Make<LizardMen>("lizard" + i, 5 + i, 20)).ToArray();
+	}
+
 	protected CameraControl Camera()
 	{
 		Host.Make<Camera>("Main Camera");
@@ -238,13 +255,8 @@ public class BossTests : BossHost
 		Hero(0, -10, true, 5);
 		Camera();
 		Global.andargone = andar.trappedbylizardmen = true;
-		MoonLizard ml = Host.Make<MoonLizard>("MoonLizard", 0, 0, m =>
-		{
-			for (int i = 0; i < 3; i++) m.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
-			m.seetriggers = Host.Many<Trigger>(4, "see", 0, 0);
-			m.attacktrigger = Host.Make<Trigger>("attacktrigger");
-		});
-		LizardMen[] reinforcements = Enumerable.Range(0, 8).Select(i => Host.Make<LizardMen>("lizard" + i, 5 + i, 20)).ToArray();
+		MoonLizard ml = MoonLizard();
+		LizardMen[] reinforcements = Reinforcements();
 		BossMoonLizard boss = Host.Make<BossMoonLizard>("BossMoonLizard", 13.6f, 0.1f, b =>
 		{
 			b.moonlizard = ml;
