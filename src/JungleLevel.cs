@@ -418,7 +418,7 @@ public class JungleLevel : MonoBehaviour
 					if (endcount > 100)
 					{
 						Global.gotolevel = 5;
-						Global.level2campsite = 1;
+						Global.level5campsite = 1;
 					}
 				}
 				if (turok.berrypickup)

@@ -373,8 +373,11 @@ public class LevelTests : HostTest
 		Put(turok, jungle.camp2, 3, 0);
 		Talk(() => Global.level3campsite == 2, "camp 2");
 		Assert.Equal(2, Saved().level3campsite);
+		// The exit leads to the cave's start, even after a rest at the cave's second camp.
+		Global.level5campsite = 2;
 		Put(turok, jungle.endlevel.gameObject);
 		Host.Until(() => Loaded("cave"), "level 5");
+		Assert.Equal(1, Global.level5campsite);
 	}
 
 	// ---- job 28 --------------------------------------------------------------------------------
