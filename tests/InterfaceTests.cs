@@ -427,7 +427,7 @@ public class InterfaceTests : HostTest
 		Engine.Step(1);
 		Assert.Equal(0.25f, cam.transform.position.x, 3);
 		Engine.Step(200);
-		Assert.True(Vector3.Distance(new Vector3(5, 2, 0), cam.transform.position) < 0.001f);
+		Assert.True((new Vector3(5, 2, 0) - cam.transform.position).magnitude < 0.001f);
 		Assert.Equal(120, Application.targetFrameRate);
 		cam.slowcam = true;
 		turok.SetPosAndDir(12, 2, 7);

@@ -30,8 +30,6 @@ namespace UnityEngine
 		static SceneState building;
 		static float fixedDebt;
 		static int handles;
-		public static bool quit;
-		public static int fixedSteps;
 
 		/// <summary>Where the host points the mouse, in world units (the stand-in has no camera ray).</summary>
 		public static Vector2? mouseWorld;
@@ -58,8 +56,6 @@ namespace UnityEngine
 			scenes.Add(activeScene);
 			building = null;
 			fixedDebt = 0f;
-			fixedSteps = 0;
-			quit = false;
 			mouseWorld = null;
 			Time.timeScale = 1f;
 			Time.now = 0f;
@@ -138,7 +134,6 @@ namespace UnityEngine
 				if (Alive(m)) Send(m, "FixedUpdate");
 			}
 			Time.now += Time.fixedDeltaTime;
-			fixedSteps++;
 			foreach (var due in later.Where(d => d.Item2 <= Time.now + 1e-4f).ToList())
 			{
 				later.Remove(due);
@@ -165,7 +160,6 @@ namespace UnityEngine
 		/// <summary>Sends OnApplicationQuit to every live script, as Unity does on closing.</summary>
 		public static void Quit()
 		{
-			quit = true;
 			foreach (MonoBehaviour m in Live()) Send(m, "OnApplicationQuit");
 		}
 

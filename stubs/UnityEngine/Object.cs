@@ -83,8 +83,6 @@ namespace UnityEngine
 			Engine.Destroy(obj, t);
 		}
 
-		public static void DontDestroyOnLoad(Object target) { }
-
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			return (T)FindObjectOfType(typeof(T));
@@ -213,29 +211,11 @@ namespace UnityEngine
 			return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			T mine = GetComponent<T>();
-			if (mine != null) return mine;
-			foreach (Transform child in transform)
-			{
-				T t = child.gameObject.GetComponentInChildren<T>();
-				if (t != null) return t;
-			}
-			return default(T);
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Engine.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 
-		public static GameObject Find(string name)
-		{
-			return Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-		}
-
-		public bool CompareTag(string t) { return tag == t; }
 	}
 
 	public class Component : Object
@@ -260,8 +240,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public bool CompareTag(string t) { return go.tag == t; }
 	}
 
 	public class Behaviour : Component
@@ -294,10 +272,6 @@ namespace UnityEngine
 			if (routine.MoveNext()) coroutines.Add(routine);
 			return new Coroutine();
 		}
-
-		public void StopAllCoroutines() { coroutines?.Clear(); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Coroutine { }

@@ -37,8 +37,6 @@ namespace UnityEngine
 			while (a < -180f) a += 360f;
 			return a;
 		}
-
-		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 	}
 
 	[Serializable]
@@ -48,7 +46,6 @@ namespace UnityEngine
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
-		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? new Vector3(x / m, y / m, z / m) : zero; } }
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -63,7 +60,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 		public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
 		{
@@ -93,8 +89,6 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
 		public static Color cyan { get { return new Color(0, 1, 1, 1); } }
-		public static Color black { get { return new Color(0, 0, 0, 1); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
 		public override bool Equals(object o) { return o is Color c && this == c; }
@@ -121,7 +115,6 @@ namespace UnityEngine
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
@@ -129,14 +122,7 @@ namespace UnityEngine
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Floor(float f) { return (float)Math.Floor(f); }
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 	}
 
 	public static class Random
@@ -155,8 +141,6 @@ namespace UnityEngine
 			return min + (float)rng.NextDouble() * (max - min);
 		}
 
-		public static float value { get { return (float)rng.NextDouble(); } }
-
 		public static void InitState(int seed) { rng = new System.Random(seed); }
 	}
 
@@ -167,7 +151,6 @@ namespace UnityEngine
 		internal static float now;
 		internal static int frames;
 		public static float time { get { return now; } }
-		public static float deltaTime { get { return fixedDeltaTime * timeScale; } }
 		public static int frameCount { get { return frames; } }
 	}
 
@@ -215,12 +198,9 @@ namespace UnityEngine
 				Console.WriteLine(s);
 			}
 		}
-
-		public static void LogWarning(object message) { Log(message); }
-		public static void LogError(object message) { Log(message); }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	/// <summary>Input values set by the host: axes by name, buttons by name, keys and mouse buttons.</summary>
 	public static class Input
@@ -236,7 +216,6 @@ namespace UnityEngine
 			return axes.TryGetValue(axisName, out v) ? v : 0f;
 		}
 
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static bool GetButton(string buttonName) { return buttons.Contains(buttonName); }
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetMouseButton(int button) { return mouse.Contains(button); }
