@@ -242,7 +242,6 @@ public class ShellTests : HostTest
 		Assert.Empty(SteamClient.Achievements);
 		SteamManager.SetRunning(true);
 		BootAndLoad();
-		SteamClient.RunCallbacks();
 		Assert.Contains(Debug.lines, l => l.StartsWith("[1101 - UserStatsReceived] - 480"));
 	}
 

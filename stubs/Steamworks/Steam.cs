@@ -1,25 +1,19 @@
 // Stand-in for the Steam client and the Steamworks.NET binding: no Steam client runs here. It acts
 // as a running client on this machine for one user: it keeps the achievements that are set, stores
-// them on StoreStats, and answers a stats request through the registered callbacks.
+// them on StoreStats, and answers a stats request through the registered callbacks, which the
+// engine stand-in delivers once a frame.
 using System;
 using System.Collections.Generic;
 
 namespace Steamworks
 {
-	public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
+	public enum EResult { k_EResultOK = 1 }
 
 	public struct CSteamID
 	{
 		public ulong m_SteamID;
 		public CSteamID(ulong id) { m_SteamID = id; }
 		public override string ToString() { return m_SteamID.ToString(); }
-	}
-
-	public struct CGameID
-	{
-		public ulong m_GameID;
-		public CGameID(ulong id) { m_GameID = id; }
-		public override string ToString() { return m_GameID.ToString(); }
 	}
 
 	public struct UserStatsReceived_t
@@ -32,9 +26,9 @@ namespace Steamworks
 	/// <summary>The client: its user, its achievements and the callbacks it has to answer.</summary>
 	public static class SteamClient
 	{
-		public static string PersonaName = "Player";
-		public static ulong AppID = 480;
-		public static ulong UserID = 76561197960265728UL;
+		internal const string PersonaName = "Player";
+		internal const ulong AppID = 480;
+		internal const ulong UserID = 76561197960265728UL;
 		internal static readonly HashSet<string> set = new HashSet<string>();
 		internal static readonly HashSet<string> stored = new HashSet<string>();
 		internal static readonly List<Delegate> callbacks = new List<Delegate>();
@@ -43,8 +37,8 @@ namespace Steamworks
 		public static IEnumerable<string> Achievements { get { return set; } }
 		public static IEnumerable<string> StoredAchievements { get { return stored; } }
 
-		/// <summary>Delivers the answers waiting for their callbacks, as SteamAPI.RunCallbacks does.</summary>
-		public static void RunCallbacks()
+		/// <summary>Delivers the answers waiting for their callbacks, as SteamAPI.RunCallbacks does each frame.</summary>
+		internal static void RunCallbacks()
 		{
 			while (pending.Count > 0)
 			{
@@ -110,14 +104,10 @@ namespace Steamworks
 	public class Callback<T>
 	{
 		public delegate void DispatchDelegate(T param);
-		readonly DispatchDelegate func;
-
-		Callback(DispatchDelegate f) { func = f; }
-
 		public static Callback<T> Create(DispatchDelegate func)
 		{
 			SteamClient.callbacks.Add(func);
-			return new Callback<T>(func);
+			return new Callback<T>();
 		}
 	}
 }

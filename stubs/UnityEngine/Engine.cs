@@ -106,6 +106,8 @@ namespace UnityEngine
 			{
 				if (Alive(m)) Send(m, "Update");
 			}
+			// A running Steam client's answers reach their callbacks once a frame.
+			Steamworks.SteamClient.RunCallbacks();
 			foreach (MonoBehaviour m in Live())
 			{
 				if (Alive(m) && m.coroutines != null)
