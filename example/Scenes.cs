@@ -117,6 +117,7 @@ public static partial class Host
 					w.crabarea1 = Make<CrabArea>("CrabArea", 0, 40, c =>
 					{
 						c.crabprefab.printprefabs = Enumerable.Range(0, 3).Select(i => Engine.Prefab<FootPrint>("print" + i)).ToArray();
+						c.door = Wall("crabdoor", -8, 40);
 						Hold(c);
 					});
 					w.oceaneffects = Make<OceanEffects>("OceanEffects", 0, 0, o => Hold(o));
@@ -141,7 +142,7 @@ public static partial class Host
 			case 4:
 				Make<SnowLevel>("SnowLevel", 0, 0, s =>
 				{
-					s.bgf = Make<BossGiantFlying>("BossGiantFlying", 0, 200, b => b.vsscreen = Off<VersusScreen>("vsscreen"));
+					s.bgf = GiantFlyerArena(0, 200, hud);
 					s.throwers = Many<Snowthrower>(2, "snowthrower", 0, 210);
 					s.camp2 = Thing("camp2", 0, 60);
 					s.camp2bed = Thing("camp2bed", 2, 60);
@@ -149,11 +150,7 @@ public static partial class Host
 				});
 				break;
 			case 5:
-				Make<BossMoonLizard>("BossMoonLizard", 0, 200, b =>
-				{
-					b.lizardmen = new LizardMen[0];
-					b.vsscreen = Off<VersusScreen>("vsscreen");
-				});
+				MoonLizardDen(0, 200, new LizardMen[0]);
 				Make<CaveLevel>("CaveLevel", 0, 0, c => Hold(c));
 				break;
 			default:
@@ -167,6 +164,69 @@ public static partial class Host
 				break;
 		}
 		LevelExtras?.Invoke(levelnum);
+	}
+
+	/// <summary>
+	/// The moon lizard's den around the lizard's place (x, y): the lizard with a body for each of its
+	/// facings, its sight triggers and its bite; the den's trigger 13.6 to its right; its two doors;
+	/// the spots of the talk and the walk to camp; and the lizard men it calls in.
+	/// </summary>
+	public static BossMoonLizard MoonLizardDen(float x, float y, LizardMen[] lizardmen)
+	{
+		MoonLizard ml = Make<MoonLizard>("MoonLizard", x, y, m =>
+		{
+			for (int i = 0; i < 3; i++) m.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
+			m.seetriggers = Many<Trigger>(4, "see", x, y);
+			m.attacktrigger = Make<Trigger>("attacktrigger", x, y);
+		});
+		return Make<BossMoonLizard>("BossMoonLizard", x + 13.6f, y + 0.1f, b =>
+		{
+			b.moonlizard = ml;
+			b.door = Wall("door", x, y - 15);
+			b.door2 = Wall("door2", x + 30, y - 15);
+			b.lizardmen = lizardmen;
+			b.afterfightspot = Thing("afterfight", x + 10, y);
+			b.runtocamp = Thing("runtocamp", x + 10, y - 3);
+			b.camp2 = Thing("camp2", x + 8, y - 6);
+			b.andartrapped = Thing("andartrapped", x + 20, y + 8);
+			b.andarpole = Thing("andarpole", x + 20, y + 8);
+			b.talkpos = Thing("talkpos", x + 20, y + 8);
+			b.invisiblewalls = Many<InvisibleWall>(2, "wall", x - 5, y + 5);
+			b.vsscreen = Off<VersusScreen>("vsscreen");
+		});
+	}
+
+	/// <summary>
+	/// The giant flyer's arena around its trigger at (x, y): the entrance below and the exit above,
+	/// the middle where Turok walks in and the flyer lands, the lookout, and the flyer waiting off
+	/// to the side with its landing wind and its four pass winds; the HUD's boss bar follows it.
+	/// </summary>
+	public static BossGiantFlying GiantFlyerArena(float x, float y, HUD hud)
+	{
+		hud.giantflying = Make<GiantFlyingHonker>("GiantFlyingHonker", x + 28, y + 21, g =>
+		{
+			g.bossmiddle = Thing("bossmiddle", x, y + 4);
+			g.windtrigger = Make<Trigger>("windtrigger", x + 28, y + 21, t => t.transform.localScale = new Vector3(10, 10, 1));
+			g.windtrigger.transform.parent = g.transform;
+			g.wtrigs = Many<Trigger>(4, "wtrig", x + 28, y + 21);
+		});
+		return Make<BossGiantFlying>("BossGiantFlying", x, y, b =>
+		{
+			b.entrance = Wall("entrance", x, y - 16);
+			b.exit = Wall("exit", x, y + 24);
+			b.intropos = Thing("intropos", x, y + 4);
+			b.lookoutspot = Thing("lookout", x + 5, y + 34);
+			b.invisiblewalls = Many<InvisibleWall>(2, "wall", x - 5, y + 9);
+			b.vsscreen = Off<VersusScreen>("vsscreen");
+		});
+	}
+
+	/// <summary>A door, gate or wall: a marker with the solid outline that its script makes passable.</summary>
+	public static GameObject Wall(string name, float x, float y)
+	{
+		GameObject g = Thing(name, x, y);
+		g.AddComponent<PolygonCollider2D>();
+		return g;
 	}
 
 	static int row;

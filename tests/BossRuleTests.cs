@@ -92,7 +92,7 @@ public class BossRuleTests : BossHost
 		Engine.Step(5);
 		Assert.Equal(90, turok.hp);
 		Shockwave stopped = wave(-4, 7);
-		Wall("wall", -2, 0).tag = "Wall";
+		Host.Wall("wall", -2, 0).tag = "Wall";
 		Engine.Step(3);
 		Assert.False(stopped.gameObject.activeSelf);
 		Shockwave spent = wave(-40, 5);
@@ -200,7 +200,7 @@ public class BossRuleTests : BossHost
 		Snowball ball = Object.Instantiate(Engine.Prefab<Snowball>("snowball"));
 		Func<string, float, GameObject> mark = (tag, x) =>
 		{
-			GameObject g = Wall(tag, x, -x * 0.6f);
+			GameObject g = Host.Wall(tag, x, -x * 0.6f);
 			g.tag = tag;
 			return g;
 		};
@@ -238,16 +238,8 @@ public class BossRuleTests : BossHost
 		Global.difficultylevel = 3;
 		Hero(0, -10, true, 5);
 		Camera();
-		MoonLizard ml = MoonLizard();
 		LizardMen[] lizards = Reinforcements();
-		BossMoonLizard boss = Host.Make<BossMoonLizard>("BossMoonLizard", 13.6f, 0.1f, b =>
-		{
-			b.moonlizard = ml;
-			b.lizardmen = lizards;
-			b.invisiblewalls = new InvisibleWall[0];
-			b.door = Wall("door", 0, -15);
-			b.door2 = Wall("door2", 30, -15);
-		});
+		MoonLizard ml = Host.MoonLizardDen(0, 0, lizards).moonlizard;
 		Func<string> up = () => string.Concat(lizards.Select(l => l.gameObject.activeSelf ? "1" : "0"));
 		Engine.Step(2);
 		turok.SetPosAndDir(13.6f, 0.1f, 5);

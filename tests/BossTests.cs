@@ -23,30 +23,20 @@ public abstract class BossHost : HostTest
 	}
 
 	/// <summary>
-	/// The level's standing parts, one step run: the effects pool, the HUD, Turok awake, and Andar if asked.
+	/// The level's standing parts, one step run: the effects pool, the versus sounds, the HUD, Turok awake, and Andar if asked.
 	/// </summary>
 	protected Turok Hero(float x, float y, bool withAndar = false, int level = 1)
 	{
 		Global.armornum = 0;
 		Global.levelnum = level;
 		Host.Make<FXPOOL>("FXPOOL");
+		Host.Make<VSsounds>("VSsounds");
 		hud = Host.Make<HUD>("HUD");
 		turok = Host.Make<Turok>("Turok", x, y);
 		turok.SkipWakup();
 		if (withAndar) andar = Host.Make<Andar>("Andar", x - 1, y, a => a.tag = "Andar");
 		Engine.Step(1);
 		return turok;
-	}
-
-	/// <summary>The moon lizard with a body for each of its facings, its sight triggers and its bite.</summary>
-	protected static MoonLizard MoonLizard()
-	{
-		return Host.Make<MoonLizard>("MoonLizard", 0, 0, m =>
-		{
-			for (int i = 0; i < 3; i++) m.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
-			m.seetriggers = Host.Many<Trigger>(4, "see", 0, 0);
-			m.attacktrigger = Host.Make<Trigger>("attacktrigger");
-		});
 	}
 
 	/// <summary>The eight lizard men the moon lizard calls in, waiting off to the side.</summary>
@@ -89,13 +79,6 @@ public abstract class BossHost : HostTest
 	{
 		return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
 	}
-
-	protected static GameObject Wall(string name, float x, float y)
-	{
-		GameObject g = Host.Thing(name, x, y);
-		g.AddComponent<PolygonCollider2D>();
-		return g;
-	}
 }
 
 public class BossTests : BossHost
@@ -110,8 +93,8 @@ public class BossTests : BossHost
 			g.boomerangprefab = Engine.Prefab<BoomerangMen>("boomerangmen");
 			g.boomerangprefab2 = Engine.Prefab<BoomerangMen>("boomerangmen2");
 			g.boomerangprefab3 = Engine.Prefab<BoomerangMen>("boomerangmen3");
-			g.entrance = Wall("entrance", 0, -8);
-			g.exit = Wall("exit", 0, 8);
+			g.entrance = Host.Wall("entrance", 0, -8);
+			g.exit = Host.Wall("exit", 0, 8);
 			g.jumpinmen = jumpin;
 			g.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
 		});
@@ -141,8 +124,8 @@ public class BossTests : BossHost
 		SnowmanGroup group = Host.Make<SnowmanGroup>("SnowmanGroup", 0, 0, g =>
 		{
 			g.snowmanprefab = Engine.Prefab<Snowman>("snowman");
-			g.entrance = Wall("entrance", 0, -8);
-			g.exit = Wall("exit", 0, 8);
+			g.entrance = Host.Wall("entrance", 0, -8);
+			g.exit = Host.Wall("exit", 0, 8);
 		});
 		Engine.Step(2);
 		turok.SetPosAndDir(0, 0, 7);
@@ -166,23 +149,8 @@ public class BossTests : BossHost
 		Hero(0, -8, true, 4);
 		Camera();
 		SnowBossBlock block = Host.Make<SnowBossBlock>("SnowBossBlock", 10, 6, b => { b.tag = "BossSnow"; b.gameObject.AddComponent<BoxCollider2D>(); });
-		GiantFlyingHonker gfh = Host.Make<GiantFlyingHonker>("GiantFlyingHonker", 28, 17, g =>
-		{
-			g.attackprefabs = Enumerable.Range(0, 5).Select(i => Engine.Prefab<DinoAttack>("attack" + i)).ToArray();
-			g.bossmiddle = Host.Thing("bossmiddle", 0, 0);
-			g.windtrigger = Host.Make<Trigger>("windtrigger", 28, 17, t => t.transform.localScale = new Vector3(10, 10, 1));
-			g.windtrigger.transform.parent = g.transform;
-			g.wtrigs = Host.Many<Trigger>(4, "wtrig", 28, 17);
-		});
-		hud.giantflying = gfh;
-		BossGiantFlying boss = Host.Make<BossGiantFlying>("BossGiantFlying", 0, -4, b =>
-		{
-			b.entrance = Wall("entrance", 0, -20);
-			b.exit = Wall("exit", 0, 20);
-			b.lookoutspot = Host.Thing("lookout", 5, 30);
-			b.intropos = Host.Thing("intropos", 0, 0);
-			b.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
-		});
+		BossGiantFlying boss = Host.GiantFlyerArena(0, -4, hud);
+		GiantFlyingHonker gfh = hud.giantflying;
 		Engine.Step(2);
 		turok.SetPosAndDir(0, -4, 5);
 		Host.Until(() => Global.playsong, "the fight's song");
@@ -212,9 +180,9 @@ public class BossTests : BossHost
 		{
 			f.lizard1 = lizards[0];
 			f.lizard2 = lizards[1];
-			f.door = Wall("door", -8, 0).GetComponent<PolygonCollider2D>();
-			f.door2 = Wall("door2", 8, 0).GetComponent<PolygonCollider2D>();
-			f.door3 = Wall("door3", 0, 8).GetComponent<PolygonCollider2D>();
+			f.door = Host.Wall("door", -8, 0).GetComponent<PolygonCollider2D>();
+			f.door2 = Host.Wall("door2", 8, 0).GetComponent<PolygonCollider2D>();
+			f.door3 = Host.Wall("door3", 0, 8).GetComponent<PolygonCollider2D>();
 			f.invisiblewalls = walls;
 		});
 		Engine.Step(2);
@@ -235,8 +203,8 @@ public class BossTests : BossHost
 		LizardMenGroup group = Host.Make<LizardMenGroup>("LizardMenGroup", 4, 34, g =>
 		{
 			g.lizardmen = new[] { lizards[2], lizards[3] };
-			g.door = Wall("gdoor", -4, 40);
-			g.door2 = Wall("gdoor2", 12, 40);
+			g.door = Host.Wall("gdoor", -4, 40);
+			g.door2 = Host.Wall("gdoor2", 12, 40);
 			g.door3 = null;
 			g.invisiblewalls = new InvisibleWall[0];
 		});
@@ -255,22 +223,8 @@ public class BossTests : BossHost
 		Hero(0, -10, true, 5);
 		Camera();
 		Global.andargone = andar.trappedbylizardmen = true;
-		MoonLizard ml = MoonLizard();
-		LizardMen[] reinforcements = Reinforcements();
-		BossMoonLizard boss = Host.Make<BossMoonLizard>("BossMoonLizard", 13.6f, 0.1f, b =>
-		{
-			b.moonlizard = ml;
-			b.door = Wall("door", 0, -15);
-			b.door2 = Wall("door2", 30, -15);
-			b.lizardmen = reinforcements;
-			b.afterfightspot = Host.Thing("afterfight", 10, 0);
-			b.runtocamp = Host.Thing("runtocamp", 10, -3);
-			b.camp2 = Host.Thing("camp2", 8, -6);
-			b.andartrapped = Host.Thing("andartrapped", 20, 8);
-			b.andarpole = Host.Thing("andarpole", 20, 8);
-			b.talkpos = Host.Thing("talkpos", 20, 8);
-			b.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
-		});
+		BossMoonLizard boss = Host.MoonLizardDen(0, 0, Reinforcements());
+		MoonLizard ml = boss.moonlizard;
 		Engine.Step(2);
 		turok.SetPosAndDir(13.6f, 0.1f, 5);
 		Host.Until(() => Global.playsong, "the fight's song");
@@ -304,8 +258,8 @@ public class BossTests : BossHost
 		BossSpider boss = Host.Make<BossSpider>("BossSpider", 7.5f, -1, b =>
 		{
 			b.spider = spider;
-			b.door = Wall("door", 0, -15);
-			b.door2 = Wall("door2", 30, -15);
+			b.door = Host.Wall("door", 0, -15);
+			b.door2 = Host.Wall("door2", 30, -15);
 			b.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
 		});
 		Engine.Step(2);
@@ -368,8 +322,8 @@ public class BossTests : BossHost
 		Mist[] mist = Enumerable.Range(0, 2).Select(i => Host.Make<Mist>("mist" + i, i * 4, 0, m => m.middle = true)).ToArray();
 		MistHiddenGroup group = Host.Make<MistHiddenGroup>("MistHiddenGroup", 0, 0, g =>
 		{
-			g.door1 = Wall("door1", -10, 0);
-			g.door2 = Wall("door2", 10, 0);
+			g.door1 = Host.Wall("door1", -10, 0);
+			g.door2 = Host.Wall("door2", 10, 0);
 			g.twalkpos = Host.Thing("twalkpos", 0, -2);
 			g.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
 			g.hiddenmen = men;
@@ -421,8 +375,8 @@ public class BossTests : BossHost
 		hud.vanishing2 = pair[1];
 		VanishingArea area = Host.Make<VanishingArea>("VanishingArea", 10, 0, a =>
 		{
-			a.door = Wall("door", 0, -15);
-			a.door2 = Wall("door2", 30, -15);
+			a.door = Host.Wall("door", 0, -15);
+			a.door2 = Host.Wall("door2", 30, -15);
 			a.lizard1 = pair[0];
 			a.lizard2 = pair[1];
 			a.invisiblewalls = Host.Many<InvisibleWall>(2, "wall", -5, 5);
@@ -507,8 +461,8 @@ public class BossTests : BossHost
 		GeyserHole[] holes = Get<Vector2[]>(deathless, "spots").Select((p, i) => Host.Make<GeyserHole>("geyser" + i, p.x, p.y, g => g.explodetrigger = Host.Thing("explode" + i, p.x, p.y))).ToArray();
 		BossDeathless boss = Host.Make<BossDeathless>("BossDeathless", -4, 0, b =>
 		{
-			b.door = Wall("door", -20, 0);
-			b.door2 = Wall("door2", 30, 0);
+			b.door = Host.Wall("door", -20, 0);
+			b.door2 = Host.Wall("door2", 30, 0);
 			b.geyserholes = holes;
 			b.invisiblewall = Host.Make<InvisibleWall>("wall");
 			b.invisiblewall2 = Host.Make<InvisibleWall>("wall2");

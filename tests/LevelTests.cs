@@ -320,17 +320,18 @@ public class LevelTests : HostTest
 		Assert.Equal(1, save.beatlevel2beforeboss);
 	}
 
-	/// <summary>A return to the island camp with the Longneck beaten sails on to the exit without the fight.</summary>
+	/// <summary>A return to the island camp with the crabs and the Longneck beaten sails on to the exit without the fight.</summary>
 	[Fact]
 	public void Water_AReturnToTheIslandCampWithTheBossBeaten_SailsToLevel3()
 	{
 		Turok turok = Enter(2, () =>
 		{
-			Global.startedlevel2 = Global.level2setupcamp2 = Global.beatlongneck = true;
+			Global.startedlevel2 = Global.beatlevel2crabs = Global.level2setupcamp2 = Global.beatlongneck = true;
 			Global.level2campsite = 2;
 		});
 		WaterLevel water = Object.FindObjectOfType<WaterLevel>();
 		Engine.Step(2);
+		Assert.True(water.crabarea1.done && water.crabarea1.door.GetComponent<PolygonCollider2D>().isTrigger);
 		Assert.Equal(water.camp2pos.transform.position.x - 0.5f, turok.X, 3);
 		Assert.True(water.camp2bed.activeSelf && !water.islandtree2.activeSelf);
 		Engine.Step(50);
@@ -420,6 +421,23 @@ public class LevelTests : HostTest
 		Assert.True(snow.bigtree.activeSelf);
 	}
 
+	/// <summary>Walking into the snow scene's own arena shuts its doors, walks Turok in and starts the giant flyer's fight.</summary>
+	[Fact]
+	public void Snow_WalkingIntoTheArenaStartsTheGiantFlyersFight()
+	{
+		Turok turok = Enter(4, () => Global.startedlevel4 = true);
+		BossGiantFlying arena = Object.FindObjectOfType<SnowLevel>().bgf;
+		HUD hud = Object.FindObjectOfType<HUD>();
+		Engine.Step(2);
+		Put(turok, arena.gameObject);
+		Engine.Step(2);
+		Assert.True(turok.snowjumper && !arena.exit.GetComponent<PolygonCollider2D>().isTrigger);
+		Host.Until(() => Global.playsong, "the fight's song");
+		Assert.Equal(-3, Global.songnum);
+		Assert.NotEqual("wait", hud.giantflying.gamestate);
+		Host.Until(() => hud.inboss, "the boss bar after the versus card");
+	}
+
 	// ---- job 29 --------------------------------------------------------------------------------
 
 	[Fact]
@@ -440,6 +458,17 @@ public class LevelTests : HostTest
 		Talk(() => Global.level5campsite == 2, "camp 2");
 		Assert.True(cave.camp2.activeSelf);
 		Assert.Equal(2, Saved().level5campsite);
+
+		// A death after the win reloads the cave at camp 2 with the den open and its lizard gone.
+		Global.level5beatmoonlizard = true;
+		turok.hp = 0;
+		Host.Until(() => Object.FindObjectOfType<Turok>() != turok && Loaded("cave"), "the restart at camp 2");
+		Engine.Step(2);
+		turok = Object.FindObjectOfType<Turok>();
+		cave = Object.FindObjectOfType<CaveLevel>();
+		Assert.Equal(100, turok.hp);
+		Assert.False(cave.bml.moonlizard.gameObject.activeSelf);
+		Assert.True(cave.bml.door.GetComponent<PolygonCollider2D>().isTrigger);
 
 		Put(turok, cave.endlevel.gameObject);
 		Host.Until(() => Loaded("Snow"), "level 4");
