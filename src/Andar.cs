@@ -1426,7 +1426,7 @@ public class Andar : MonoBehaviour {
                 jump = false;
                 jumpvel = 0.15f;
                 jumping = true;
-                jumpframe = 0f;
+                jumpframe = 1f;
                 jumpcount = 0;
                 landjump = false;
             }
