@@ -824,12 +824,12 @@ public class BoomerangMen : MonoBehaviour
         {
             if (dir <= 2)
             {
-                drawa.Play("boomerangmenattack", 0, attackframe / 8);
+                drawa.Play("boomerangmenattack", 0, attackframe / 8f);
 
             }
             else
             {
-                drawa.Play("boomerangmenattackback", 0, attackframe / 8);
+                drawa.Play("boomerangmenattackback", 0, attackframe / 8f);
 
             }
         }
