@@ -108,10 +108,9 @@ public class BossSpider : MonoBehaviour
 
                     if(count > 100)
                     {
-                        // The fight goes straight to "waitfortalk"; no line in this class sets
-                        // "waitfordark", so the doors, teleport and bossFinish there do not run
-                        // from here.
-                        gamestate = "waitfortalk";
+                        // The fight moves on to "waitfordark", where the doors, teleport and
+                        // bossFinish run before the talk.
+                        gamestate = "waitfordark";
                         turok.CantMove();
                         count = 0;
                     }

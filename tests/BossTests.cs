@@ -289,6 +289,8 @@ public class BossTests : BossHost
 		Host.Until(() => Global.level5beatspider, "the talk after the win", 1000);
 		Assert.Equal(4, Global.gotolevel);
 		Assert.True(Global.newsave && Global.endsong);
+		Assert.True(boss.door.GetComponent<PolygonCollider2D>().isTrigger && boss.door2.GetComponent<PolygonCollider2D>().isTrigger);
+		Assert.False(hud.newbosshp.gameObject.activeSelf);
 	}
 
 	[Fact]
