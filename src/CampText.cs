@@ -69,9 +69,13 @@ public class CampText : MonoBehaviour
 		
 		char[] TextChange = text.ToCharArray();
 		
+		for (int i = TextChange.Length; i < fontpool.Length; i++)
+		{
+			fontpool[i].gameObject.SetActive(false);
+		}
 		for (int i = 0; i < TextChange.Length; i++)
 		{
-			// Letters beyond the new text length stay active with their old characters.
+			// Letters beyond the new text length are switched off before this loop.
 			fontpool[i].gameObject.SetActive(true);
 
 			if (fontpool[i].gameObject.activeSelf == true)
