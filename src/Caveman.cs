@@ -1411,6 +1411,8 @@ public class Caveman : MonoBehaviour
                 }
             }
 
+            framenum = stunframe;
+
             addx = hitv.x * hitvel;
             addy = hitv.y * hitvel;
 
@@ -3261,9 +3263,10 @@ public class Caveman : MonoBehaviour
     /// </summary>
     public bool Fall(int d)
     {
-        if (!falling)
+        if (!falling && !onground)
         {
             falling = true;
+            falltime = 0;
             dir = d;
             return false;
         }
