@@ -690,6 +690,7 @@ public class Global : MonoBehaviour {
 				playingsplitsong = true;
 				endsong = false;
 			} else {
+				playingsplitsong = false;
 				source.clip = songs [songnum];
 				if (songnum == 3) {
 					// Song 3 uses .02 per step instead of .05, so setting 5 gives .1.
@@ -1332,10 +1333,9 @@ public class Global : MonoBehaviour {
 			}
 		} catch {
 			// Any failure while reading, such as a damaged file or a type the binder rejects,
-			// resets all progress to new-game values. SavePoint then makes the next FixedUpdate
-			// overwrite the save file with that reset state.
+			// resets all progress to new-game values. The save file is left as it is until the next
+			// save point.
 			NewGame ();
-			SavePoint ();
 		}
 	}
 

@@ -25,11 +25,6 @@ public class ShellTests : HostTest
 		return g;
 	}
 
-	static SaveData ReadSave(string path)
-	{
-		using (FileStream f = File.OpenRead(path)) return (SaveData)new BinaryFormatter().Deserialize(f);
-	}
-
 	// ---- job 2: save and load ---------------------------------------------------------------
 
 	[Fact]
@@ -65,7 +60,7 @@ public class ShellTests : HostTest
 	}
 
 	[Fact]
-	public void DamagedSaveResetsToANewGameAndIsSavedOver()
+	public void DamagedSaveResetsToANewGameAndIsNotSavedOver()
 	{
 		Directory.CreateDirectory(Path.GetDirectoryName(SaveFile));
 		File.WriteAllBytes(SaveFile, new byte[] { 0, 1, 2, 3, 4, 5 });
@@ -74,9 +69,7 @@ public class ShellTests : HostTest
 		Assert.False(Global.beatlevel1tutorial || Global.level1clearedclimb);
 		Assert.Equal(1, Global.gotolevel);
 		Engine.Step(1);
-		SaveData now = ReadSave(SaveFile);
-		Assert.Equal(0, now.beatlevel1tutorial);
-		Assert.Equal(0, now.armornum);
+		Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 5 }, File.ReadAllBytes(SaveFile));
 	}
 
 	[Serializable]
@@ -94,11 +87,12 @@ public class ShellTests : HostTest
 		Gadget.built = false;
 		Directory.CreateDirectory(Path.GetDirectoryName(SaveFile));
 		using (FileStream f = File.Create(SaveFile)) new BinaryFormatter().Serialize(f, new Gadget());
+		byte[] kept = File.ReadAllBytes(SaveFile);
 		BootAndLoad();
 		Assert.False(Gadget.built);
 		Assert.False(Global.beatlevel1tutorial);
 		Engine.Step(1);
-		Assert.Equal(0, ReadSave(SaveFile).beatlevel1tutorial);
+		Assert.Equal(kept, File.ReadAllBytes(SaveFile));
 	}
 
 	// ---- job 3: music -----------------------------------------------------------------------
@@ -131,6 +125,16 @@ public class ShellTests : HostTest
 		Assert.False(src.loop);
 		Global.endsong = true;
 		Assert.Equal(new[] { 5 }, Parts(src, g.BM1, 2, 30));
+
+		// A plain song started while a part song plays is not chained when it ends.
+		Global.songnum = -2;
+		Global.playsong = true;
+		Engine.Step(2);
+		g.songs[2].length = .1f;
+		Global.songnum = 2;
+		Global.playsong = true;
+		Engine.Step(30);
+		Assert.Same(g.songs[2], src.clip);
 	}
 
 	[Fact]
