@@ -39,6 +39,8 @@ public class LizardMenGroup : MonoBehaviour
     {
         cdoor.isTrigger = true;
         cdoor2.isTrigger = true;
+        if (door3 != null)
+            cdoor3.isTrigger = true;
         start = true;
         for (int i = 0; i < lizardmen.Length; i++)
         {
