@@ -378,6 +378,7 @@ public class MistHiddenMen : MonoBehaviour
             if (hitframe > 5)
             {
                 hit = false;
+                hitframe = 1f;
 
                 attacking = false;
                 attackcount = 0;
