@@ -125,6 +125,7 @@ public class MoonLizard : MonoBehaviour
             maxhp = 60;
             attack.damage = 1;
             faststartspeed = .06f;
+            SetFastSpeed();
         }
         else if (Global.difficultylevel == 2)
         {
@@ -132,7 +133,7 @@ public class MoonLizard : MonoBehaviour
             maxhp = 80;
             attack.damage = 3;
             faststartspeed = .1f;
-
+            SetFastSpeed();
         }
         else if (Global.difficultylevel == 3)
         {
@@ -140,6 +141,7 @@ public class MoonLizard : MonoBehaviour
             maxhp = 80;
             attack.damage = 3;
             faststartspeed = .12f;
+            SetFastSpeed();
         }
     }
 
