@@ -372,7 +372,7 @@ public class Mosasaur : MonoBehaviour {
 		draw.transform.position = form.position;
 	}
 	void OnTriggerEnter2D(Collider2D collision) {
-		if (collision.gameObject.tag == "TurokAttack" && hittime <= 0) {
+		if (collision.gameObject.tag == "TurokAttack" && hittime <= 0 && !below) {
 			// While swimming it can be struck only at frame 14, the frame where it turns toward
 			// the raft.
 			if (!swimming || swimframe == 14) {
@@ -389,7 +389,7 @@ public class Mosasaur : MonoBehaviour {
 				}
 			}
 		}
-		if (collision.gameObject.tag == "Arrow" && hittime <= 0) {
+		if (collision.gameObject.tag == "Arrow" && hittime <= 0 && !below) {
 			if (!swimming || swimframe == 14) {
 				Arrow ta = collision.gameObject.GetComponent<Arrow>();
 				if (!ta.hit) {
@@ -407,7 +407,7 @@ public class Mosasaur : MonoBehaviour {
 	}
 	void OnCollisionEnter2D(Collision2D collision) {
 		// Unlike the trigger path, a solid TurokAttack collision hits whatever the swim state.
-		if (collision.gameObject.tag == "TurokAttack" && hittime <= 0) {
+		if (collision.gameObject.tag == "TurokAttack" && hittime <= 0 && !below) {
 			TurokAttack ta = collision.gameObject.GetComponent<TurokAttack>();
 			if (!ta.hit) {
 				hit = true;
@@ -419,7 +419,7 @@ public class Mosasaur : MonoBehaviour {
 				gotoraft = false;
 			}
 		}
-		if (collision.gameObject.tag == "Arrow" && hittime <= 0) {
+		if (collision.gameObject.tag == "Arrow" && hittime <= 0 && !below) {
 			if (!swimming || swimframe == 14) {
 				Arrow ta = collision.gameObject.GetComponent<Arrow>();
 				if (!ta.hit) {
