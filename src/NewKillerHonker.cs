@@ -744,6 +744,13 @@ public class NewKillerHonker : MonoBehaviour
             if (turndir != dir)
             {
                 chaseturn++;
+                // With no chase steps left, Turn side-jumps, and that jump starts from the cell
+                // the boss stands on.
+                if (chasecount <= 0)
+                {
+                    gamestate = "turn";
+                    return;
+                }
             }
             if (turndir == 0)
             {
