@@ -143,8 +143,8 @@ public class OldDeathless : MonoBehaviour
         }
         else if(Global.difficultylevel == 2)
         {
-            hp = 140;
-            maxhp = 140;
+            hp = 1400;
+            maxhp = 1400;
             runspeed = 0.17f;
             dinoattack.damage = 2;
             decidetime = 5;

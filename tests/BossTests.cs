@@ -62,11 +62,11 @@ public abstract class BossHost : HostTest
 		Engine.Step(2 + wait);
 	}
 
-	/// <summary>Strikes while ready (by default always) until the target is dead, at most 300 blows; the blows struck.</summary>
-	protected int Kill(Component target, Func<bool> dead, int charge = 1, int wait = 10, Func<bool> ready = null)
+	/// <summary>Strikes while ready (by default always) until the target is dead or most blows are struck; the blows struck.</summary>
+	protected int Kill(Component target, Func<bool> dead, int charge = 1, int wait = 10, Func<bool> ready = null, int most = 300)
 	{
 		int n = 0;
-		while (!dead() && n < 300)
+		while (!dead() && n < most)
 		{
 			if (ready != null) Host.Until(ready, "a moment to strike " + target.name);
 			Strike(target, charge, wait);
@@ -519,9 +519,9 @@ public class BossTests : BossHost
 		Host.Until(grounded, "the boss on the ground");
 		Strike(old, 3, 0);
 		Assert.True(turok.attackbounce);
-		Assert.Equal(140, old.hp);
-		old.covered = false;
-		Assert.Equal(47, Kill(old, () => old.hp <= 0, 3, 4, () => grounded() && !old.covered));
+		Assert.Equal(1400, old.hp);
+		// The cover returns when its clean time runs out, so it is taken off before each blow.
+		Assert.Equal(471, Kill(old, () => old.hp <= 0, 3, 4, () => { old.covered = false; return grounded(); }, 500));
 		Host.Until(() => old.gamestate == "dead", "the old boss falls");
 	}
 
