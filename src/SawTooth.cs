@@ -907,11 +907,11 @@ public class SawTooth : MonoBehaviour
             // Directions 4 and 6 face away and use the back animations.
             if (attackdir > 2)
             {
-                danimator.Play("sawtoothdeathback", 0, attackframe / 4f);
+                danimator.Play("sawtoothdeathback", 0, deadframe / 4f);
             }
             else
             {
-                danimator.Play("sawtoothdeath", 0, attackframe / 4f);
+                danimator.Play("sawtoothdeath", 0, deadframe / 4f);
 
             }
         }
