@@ -1239,7 +1239,7 @@ public class Sfeh : MonoBehaviour {
 		} else if (camo > 0) {
 			// As camo runs out, a living thornhonker turns solid again one step before the tint
 			// clears.
-			if (hp > 0 && camo == 1)
+			if (hp > 0 && camo == 1 && !maze)
 				GetComponent<BoxCollider2D>().isTrigger	= false;
 			camo--;
 			if ( camo > 0) {
