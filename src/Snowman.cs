@@ -870,6 +870,8 @@ public class Snowman : MonoBehaviour
         }
         else if (waiting)
         {
+            movex = 0;
+            movey = 0;
             Stand();
         }
         else if (insnow)
