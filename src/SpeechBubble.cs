@@ -278,7 +278,7 @@ public class SpeechBubble : MonoBehaviour
                 if (bubbletext != null)
                 {
                     bubbletext.transform.position = transform.position;
-                    sr.sortingOrder = GetComponent<SpriteRenderer>().sortingOrder + 5;
+                    bubbletext.GetComponent<SpriteRenderer>().sortingOrder = sr.sortingOrder + 1;
                 }
 
             }
