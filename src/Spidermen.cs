@@ -458,6 +458,7 @@ public class Spidermen : MonoBehaviour{
                                 hitframe = 1;
                             }
                         }
+                        framenum = hitframe;
                     }else if(!jumping){
                         //New Throw Type on the ground
                         if(throwtype){     
