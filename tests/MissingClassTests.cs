@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The classes written from their callers (issue 4), each run by the real scripts that use it.</summary>
+/// <summary>The classes written from their callers, each run by the real scripts that use it.</summary>
 public class MissingClassTests : HostTest
 {
 	/// <summary>Turok with the HUD that every level gives him.</summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The four slips of issue 6, each seen through the real scripts.</summary>
+/// <summary>Slips in the given scripts that gave a wrong result, each seen through the real scripts.</summary>
 public class SlipTests : HostTest
 {
 	static Turok MakeTurok(float x, float y)
