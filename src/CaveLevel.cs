@@ -150,8 +150,6 @@ public class CaveLevel : MonoBehaviour {
 	private Vector2 tempv;
 	private Vector3 tpos;
 
-	private static Dictionary<string, int> am;
-
 	private Camera cam;
 
 	void FixedUpdate () {

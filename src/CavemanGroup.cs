@@ -26,7 +26,6 @@ public class CavemanGroup : MonoBehaviour
 	private int wait;
 	public VersusScreen vsscreen;
 	private HUD hud;
-	private static Dictionary<string, int> an;
 	private Color acolor = Color.white;
 	private List<Vector2> points;
 	public InvisibleWall[] invisiblewalls;

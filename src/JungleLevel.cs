@@ -45,7 +45,6 @@ public class JungleLevel : MonoBehaviour
 	private Sfeh[] sfehs;
 	private int endcount;
 	private bool sfehsong;
-	private static Dictionary<string, int> ap;
 
 	private Vector3 tpos;
 	/// <summary>

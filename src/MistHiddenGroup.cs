@@ -26,8 +26,6 @@ public class MistHiddenGroup : MonoBehaviour {
   public Mist[] middlemist;
 
 
-  static Dictionary<string, int> ar;
-
   private Vector3 TPos(float x, float y, float z) {
     tpos.x = x; tpos.y = y; tpos.z = z;
     return tpos;

@@ -508,6 +508,4 @@ public class SnowLevel : MonoBehaviour
 
     private Vector3 tpos;
     private Vector2 tempv;
-
-    private static Dictionary<string, int> av;
 }
