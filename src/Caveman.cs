@@ -538,17 +538,16 @@ public class Caveman : MonoBehaviour
             }
             else
             {
-                // This is the Manhattan distance still left to travel, not an angle.
-                float jumpangle = Mathf.Abs(X - nextpos.x) + Mathf.Abs(Y - nextpos.y);
-                if (jumpangle > halfway)
+                float distleft = Mathf.Abs(X - nextpos.x) + Mathf.Abs(Y - nextpos.y);
+                if (distleft > halfway)
                 {
                     // Triangle arc peaking at 2 units. For example, with a total distance of 4
                     // (halfway = 2) and 3 left, height = 2 - (3-2)/2*2 = 1.
-                    jumpheight = 2 - (jumpangle - halfway) / halfway * 2;
+                    jumpheight = 2 - (distleft - halfway) / halfway * 2;
                 }
                 else
                 {
-                    jumpheight = (jumpangle / halfway) * 2;
+                    jumpheight = (distleft / halfway) * 2;
                 }
 
                 float movex = nextpos.x - X;

@@ -187,16 +187,16 @@ public class KillerHonker : MonoBehaviour
     private int TurokClosestSpot()
     {
         float comp = 100;
-        int dir = 0;
+        int closest = 0;
         for (int i = 0; i < blockpositions.Count; i++)
         {
             if (Mathf.Abs(blockpositions[i].x - turok.X) + Mathf.Abs(blockpositions[i].y - turok.Y) < comp)
             {
                 comp = Mathf.Abs(blockpositions[i].x - turok.X) + Mathf.Abs(blockpositions[i].y - turok.Y);
-                dir = i;
+                closest = i;
             }
         }
-        return dir;
+        return closest;
 
     }
 
@@ -666,25 +666,25 @@ public class KillerHonker : MonoBehaviour
                     }
                 }
 
-                float dristx = 0;
-                float dristy = 0;
+                float driftx = 0;
+                float drifty = 0;
                 if (dir == 2)
                 {
                     flip = true;
                     framenum = jumpupframe;
-                    dristx = -bounceback;
-                    dristy = -bounceback * yratio;
+                    driftx = -bounceback;
+                    drifty = -bounceback * yratio;
                 }
                 else if (dir == 0)
                 {
                     flip = false;
                     framenum = jumpupframe;
-                    dristx = bounceback;
-                    dristy = -bounceback * yratio;
+                    driftx = bounceback;
+                    drifty = -bounceback * yratio;
                 }
-                MoveX(dristx);
+                MoveX(driftx);
                 // Vertical drift is halved, so the hop rises less steeply than a run step.
-                MoveY(dristy * 0.5f);
+                MoveY(drifty * 0.5f);
             }
             else if (hit)
             {
@@ -1204,41 +1204,41 @@ public class KillerHonker : MonoBehaviour
                         turning = false;
                     }
                 }
-                float dristx = 0;
-                float dristy = 0;
+                float driftx = 0;
+                float drifty = 0;
                 if (attacking)
                 {
                     if (dir == 0) //right
                     {
                         framenum = 1 + attackframe;
                         flip = true;
-                        dristx = bounceback;
-                        dristy = -bounceback * yratio;
+                        driftx = bounceback;
+                        drifty = -bounceback * yratio;
                     }
                     else if (dir == 2) //left
                     {
                         framenum = 1 + attackframe;
                         flip = false;
-                        dristx = -bounceback;
-                        dristy = -bounceback * yratio;
+                        driftx = -bounceback;
+                        drifty = -bounceback * yratio;
                     }
                     else if (dir == 4)
                     {
                         framenum = 16 + attackframe;
                         flip = false;
-                        dristx = -bounceback;
-                        dristy = bounceback * yratio;
+                        driftx = -bounceback;
+                        drifty = bounceback * yratio;
                     }
                     else if (dir == 6)
                     {
                         framenum = 16 + attackframe;
                         flip = true;
-                        dristx = bounceback;
-                        dristy = bounceback * yratio;
+                        driftx = bounceback;
+                        drifty = bounceback * yratio;
                     }
                 }
-                MoveX(dristx);
-                MoveY(dristy);
+                MoveX(driftx);
+                MoveY(drifty);
             }
             else if (attacking)
             {
@@ -1274,41 +1274,41 @@ public class KillerHonker : MonoBehaviour
                         attacking = false;
                     }
                 }
-                float dristx = 0;
-                float dristy = 0;
+                float driftx = 0;
+                float drifty = 0;
                 if (attacking)
                 {
                     if (dir == 0) //right
                     {
                         framenum = 1 + attackframe;
                         flip = false;
-                        dristx = bounceback;
-                        dristy = -bounceback * yratio;
+                        driftx = bounceback;
+                        drifty = -bounceback * yratio;
                     }
                     else if (dir == 2) //left
                     {
                         framenum = 1 + attackframe;
                         flip = true;
-                        dristx = -bounceback;
-                        dristy = -bounceback * yratio;
+                        driftx = -bounceback;
+                        drifty = -bounceback * yratio;
                     }
                     else if (dir == 4)
                     {
                         framenum = 12 + attackframe;
                         flip = false;
-                        dristx = -bounceback;
-                        dristy = bounceback * yratio;
+                        driftx = -bounceback;
+                        drifty = bounceback * yratio;
                     }
                     else if (dir == 6)
                     {
                         framenum = 12 + attackframe;
                         flip = true;
-                        dristx = bounceback;
-                        dristy = bounceback * yratio;
+                        driftx = bounceback;
+                        drifty = bounceback * yratio;
                     }
                 }
-                MoveX(dristx);
-                MoveY(dristy);
+                MoveX(driftx);
+                MoveY(drifty);
             }
             else if (turning)
             {
@@ -1409,8 +1409,8 @@ public class KillerHonker : MonoBehaviour
                     bounceback = battlerunspeed;
                 }
                 rundist -= bounceback;
-                float dristx = 0;
-                float dristy = 0;
+                float driftx = 0;
+                float drifty = 0;
                 runcount++;
                 if (runcount > 5)
                 {
@@ -1425,32 +1425,32 @@ public class KillerHonker : MonoBehaviour
                 {
                     framenum = runframe;
                     flip = true;
-                    dristx = bounceback;
-                    dristy = -bounceback * yratio;
+                    driftx = bounceback;
+                    drifty = -bounceback * yratio;
                 }
                 else if (dir == 2)
                 {
                     framenum = runframe;
                     flip = false;
-                    dristx = -bounceback;
-                    dristy = -bounceback * yratio;
+                    driftx = -bounceback;
+                    drifty = -bounceback * yratio;
                 }
                 else if (dir == 4)
                 {
                     framenum = 6 + runframe;
                     flip = false;
-                    dristx = -bounceback;
-                    dristy = bounceback * yratio;
+                    driftx = -bounceback;
+                    drifty = bounceback * yratio;
                 }
                 else if (dir == 6)
                 {
                     framenum = 6 + runframe;
                     flip = true;
-                    dristx = bounceback;
-                    dristy = bounceback * yratio;
+                    driftx = bounceback;
+                    drifty = bounceback * yratio;
                 }
-                MoveX(dristx);
-                MoveY(dristy);
+                MoveX(driftx);
+                MoveY(drifty);
             }
 
 
@@ -1846,52 +1846,52 @@ public class KillerHonker : MonoBehaviour
                 }
                 if (jumpdownframe > 1)
                 {
-                    float dristx = 0;
-                    float dristy = 0;
+                    float driftx = 0;
+                    float drifty = 0;
                     // Each vector is scaled so that covering the rundist of 3.55 roughly travels
                     // from the ledge at spot 8 to the chosen spot. For example, spot 4 lies
                     // straight below, so only y moves.
                     if (jumpdownspot == 0)
                     {
-                        dristy = bounceback * yratio * 1.5f;
+                        drifty = bounceback * yratio * 1.5f;
                     }
                     else if (jumpdownspot == 1)
                     {
-                        dristx = bounceback;
-                        dristy = bounceback * yratio * 0.5f;
+                        driftx = bounceback;
+                        drifty = bounceback * yratio * 0.5f;
                     }
                     else if (jumpdownspot == 2)
                     {
-                        dristx = bounceback * 2;
-                        dristy = -bounceback * yratio * 0.5f;
+                        driftx = bounceback * 2;
+                        drifty = -bounceback * yratio * 0.5f;
                     }
                     else if (jumpdownspot == 3)
                     {
-                        dristx = bounceback * 1;
-                        dristy = -bounceback * yratio * 1.5f;
+                        driftx = bounceback * 1;
+                        drifty = -bounceback * yratio * 1.5f;
                     }
                     else if (jumpdownspot == 4)
                     {
-                        dristx = 0;
-                        dristy = -bounceback * yratio * 2.5f;
+                        driftx = 0;
+                        drifty = -bounceback * yratio * 2.5f;
                     }
                     else if (jumpdownspot == 5)
                     {
-                        dristx = -bounceback * 1;
-                        dristy = -bounceback * yratio * 1.5f;
+                        driftx = -bounceback * 1;
+                        drifty = -bounceback * yratio * 1.5f;
                     }
                     else if (jumpdownspot == 6)
                     {
-                        dristx = -bounceback * 2;
-                        dristy = -bounceback * yratio * 0.5f;
+                        driftx = -bounceback * 2;
+                        drifty = -bounceback * yratio * 0.5f;
                     }
                     else if (jumpdownspot == 7)
                     {
-                        dristx = -bounceback;
-                        dristy = bounceback * yratio * 0.5f;
+                        driftx = -bounceback;
+                        drifty = bounceback * yratio * 0.5f;
                     }
-                    MoveX(dristx);
-                    MoveY(dristy);
+                    MoveX(driftx);
+                    MoveY(drifty);
                 }
             }
         }

@@ -563,11 +563,9 @@ public class LizardMen : MonoBehaviour
                 }
                 else
                 {
-                    // The names are swapped, but the values line up: the x difference is stored in
-                    // ydistance and goes into x.
-                    float ydistance = (nextpos.x - X);
-                    float xdistance = (nextpos.y - Y);
-                    Vector2 totarget = TempV(ydistance, xdistance);
+                    float xdistance = (nextpos.x - X);
+                    float ydistance = (nextpos.y - Y);
+                    Vector2 totarget = TempV(xdistance, ydistance);
                     totarget.Normalize();
                     movex = totarget.x * movespeed;
                     movey = totarget.y * movespeed;

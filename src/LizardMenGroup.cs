@@ -54,13 +54,13 @@ public class LizardMenGroup : MonoBehaviour
         {
             // Stays true only if every lizard is dead. An empty list opens the room on the first
             // step after start.
-            bool im = true;
+            bool alldead = true;
             for (int i = 0; i < lizardmen.Length; i++)
             {
                 if (lizardmen[i].dead == false)
-                    im = false;
+                    alldead = false;
             }
-            if (im == true)
+            if (alldead == true)
             {
                 Global.endsong = true;
                 done = true;

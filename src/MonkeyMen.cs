@@ -210,8 +210,8 @@ public class MonkeyMen : MonoBehaviour
         // and each lives about 4 steps, so 30 is enough.
         for (int i = 0; i < 30; i++)
         {
-            Trigger fx = Instantiate(vinehitprefab) as Trigger;
-            vinehits.Add(fx);
+            Trigger vinehit = Instantiate(vinehitprefab) as Trigger;
+            vinehits.Add(vinehit);
 
         }
 
@@ -368,7 +368,7 @@ public class MonkeyMen : MonoBehaviour
                     jumpfx.gameObject.SetActive(true);
                     jumpfx.Reset();
                     // The dust effect is sorted one step behind the body.
-                    jumpfx.SetPos(X, Y, (int)sr.sortingOrder - 1);
+                    jumpfx.SetPos(X, Y, sr.sortingOrder - 1);
                 }
             }
             framenum = jumpframe;
@@ -463,28 +463,28 @@ public class MonkeyMen : MonoBehaviour
                         // Angle in radians from the player to this enemy. Vines fire only when
                         // this is near one of the four screen diagonals, within ±0.15 rad, and
                         // within Manhattan distance 14.
-                        float degrees = Mathf.Atan2(tempv.y, tempv.x);
+                        float angle = Mathf.Atan2(tempv.y, tempv.x);
 
 
 
                         if (Mathf.Abs(X - turok.X) + Mathf.Abs(Y - turok.Y) < 14)
                         {
-                            if (Mathf.Abs(degrees - (-2.57f)) < .15)
+                            if (Mathf.Abs(angle - (-2.57f)) < .15)
                             {
                                 vineattack = true;
                                 dir = 6;
                             }
-                            else if (Mathf.Abs(degrees - (2.6f)) < .15)
+                            else if (Mathf.Abs(angle - (2.6f)) < .15)
                             {
                                 vineattack = true;
                                 dir = 0;
                             }
-                            else if (Mathf.Abs(degrees - (-.54f)) < .15)
+                            else if (Mathf.Abs(angle - (-.54f)) < .15)
                             {
                                 vineattack = true;
                                 dir = 4;
                             }
-                            else if (Mathf.Abs(degrees - (.47f)) < .15)
+                            else if (Mathf.Abs(angle - (.47f)) < .15)
                             {
                                 vineattack = true;
                                 dir = 2;
@@ -529,7 +529,7 @@ public class MonkeyMen : MonoBehaviour
     /// <summary>
     /// Takes the first inactive pooled trigger. If all 30 are in use, this hit is silently dropped.
     /// </summary>
-    void NewVineHIt(float x, float y)
+    void NewVineHit(float x, float y)
     {
         Trigger newtrigger = null;
         for (int i = 0; i < vinehits.Count; i++)
@@ -585,19 +585,19 @@ public class MonkeyMen : MonoBehaviour
                 {
                     if (dir == 0)
                     {
-                        NewVineHIt(X + i, Y - i * yratio);
+                        NewVineHit(X + i, Y - i * yratio);
                     }
                     else if (dir == 2)
                     {
-                        NewVineHIt(X - i, Y - i * yratio);
+                        NewVineHit(X - i, Y - i * yratio);
                     }
                     else if (dir == 4)
                     {
-                        NewVineHIt(X - i, Y + i * yratio);
+                        NewVineHit(X - i, Y + i * yratio);
                     }
                     else if (dir == 6)
                     {
-                        NewVineHIt(X + i, Y + i * yratio);
+                        NewVineHit(X + i, Y + i * yratio);
                     }
                 }
             }
@@ -729,14 +729,14 @@ public class MonkeyMen : MonoBehaviour
             tempv.x = X - turok.X;
             tempv.y = Y - turok.Y;
             tempv.Normalize();
-            float degrees = Mathf.Atan2(tempv.y, tempv.x);
+            float angle = Mathf.Atan2(tempv.y, tempv.x);
 
             // Random.Range with ints excludes the maximum, so the jitter runs from -10 to 9, times
             // 0.03.
-            degrees += Random.Range(-10, 10) * .03f;
+            angle += Random.Range(-10, 10) * .03f;
 
-            tempv.x = Mathf.Cos(degrees);
-            tempv.y = Mathf.Sin(degrees);
+            tempv.x = Mathf.Cos(angle);
+            tempv.y = Mathf.Sin(angle);
 
             int d = Random.Range(2, 5);
             nextpos.x = turok.X + tempv.x * d;
@@ -1221,7 +1221,7 @@ public class MonkeyMen : MonoBehaviour
                 // enemies.
                 if(attack.hit ==false)
                 {
-                    fxpool.Slashfx(attack.charge, X, Y+1, (int)sr.sortingOrder + 1);
+                    fxpool.Slashfx(attack.charge, X, Y+1, sr.sortingOrder + 1);
                     hittime = 5;
                     hp -= attack.charge;
                     turok.HitEnemy(attack.charge);
