@@ -1059,20 +1059,20 @@ public class Deathless : MonoBehaviour
             {
                 // Starting distance of 100 assumes the player is always within that Manhattan
                 // distance of some spot; if not, spot 0 wins.
-                float closed = 100;
-                int closedspot = 0;
+                float closest = 100;
+                int closestspot = 0;
                 for (int i = 0; i < spots.Length; i++)
                 {
-                    if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closed)
+                    if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closest)
                     {
-                        closed = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
-                        closedspot = i;
+                        closest = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
+                        closestspot = i;
                     }
                 }
                 // Turns the closest spot index into cell coordinates. Example: index 9 gives col
                 // 1, row 2.
-                nextcol = closedspot % 4;
-                nextrow = (int)(closedspot / 4);
+                nextcol = closestspot % 4;
+                nextrow = (int)(closestspot / 4);
             }
             // Keeps running straight when the target lies ahead; otherwise turns toward it. At a
             // wall with the target in line it picks a side at random.
@@ -1344,20 +1344,20 @@ public class Deathless : MonoBehaviour
     /// </summary>
     void BeforeSideJump()
     {
-        float closed = 100;
-        int closedspot = 0;
+        float closest = 100;
+        int closestspot = 0;
         //find what spot player is closest to
         for (int i = 0; i < spots.Length; i++)
         {
-            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closed)
+            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closest)
             {
-                closed = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
-                closedspot = i;
+                closest = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
+                closestspot = i;
             }
         }
 
-        nextrow = (int)(closedspot / 4);
-        nextcol = closedspot % 4;
+        nextrow = (int)(closestspot / 4);
+        nextcol = closestspot % 4;
         //if turok is to the right, will move right
         if (nextcol > col)
         {
@@ -1606,20 +1606,20 @@ public class Deathless : MonoBehaviour
     /// </summary>
     void DirectJump()
     {
-        float closed = 100;
-        int closedspot = 0;
+        float closest = 100;
+        int closestspot = 0;
         //find what spot player is closest to
         for (int i = 0; i < spots.Length; i++)
         {
-            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closed)
+            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closest)
             {
-                closed = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
-                closedspot = i;
+                closest = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
+                closestspot = i;
             }
         }
 
-        nextrow = (int)(closedspot / 4);
-        nextcol = closedspot % 4;
+        nextrow = (int)(closestspot / 4);
+        nextcol = closestspot % 4;
         //if turok is to the right, will move right
         if (nextcol > col)
         {
@@ -1934,20 +1934,20 @@ public class Deathless : MonoBehaviour
                 {
                     if (sidejump && !jumpintoblack)
                     {
-                        float closed = 100;
-                        int closedspot = 0;
+                        float closest = 100;
+                        int closestspot = 0;
                         //find what spot player is closest to
                         for (int i = 0; i < spots.Length; i++)
                         {
-                            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closed)
+                            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closest)
                             {
-                                closed = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
-                                closedspot = i;
+                                closest = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
+                                closestspot = i;
                             }
                         }
 
-                        nextcol = closedspot % 4;
-                        nextrow = (int)(closedspot / 4);
+                        nextcol = closestspot % 4;
+                        nextrow = (int)(closestspot / 4);
 
                         // The empty branches mean the player is already in line with the facing,
                         // so no further side jump is made.
@@ -2319,20 +2319,20 @@ public class Deathless : MonoBehaviour
     /// </summary>
     void TurnHeadSlam()
     {
-        float closed = 100;
-        int closedspot = 0;
+        float closest = 100;
+        int closestspot = 0;
         //find what spot player is closest to
         for (int i = 0; i < spots.Length; i++)
         {
-            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closed)
+            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closest)
             {
-                closed = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
-                closedspot = i;
+                closest = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
+                closestspot = i;
             }
         }
 
-        int newcol = closedspot % 4;
-        int newrow = (int)(closedspot / 4);
+        int newcol = closestspot % 4;
+        int newrow = (int)(closestspot / 4);
 
         // Within the same column, the col comparisons below never match, so only the row tests or
         // facing the current dir apply.
@@ -2397,20 +2397,20 @@ public class Deathless : MonoBehaviour
     void BeforeBigJump()
     {
         bigjump = true;
-        float closed = 100;
-        int closedspot = 0;
+        float closest = 100;
+        int closestspot = 0;
         //find what spot player is closest to
         for (int i = 0; i < spots.Length; i++)
         {
-            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closed)
+            if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < closest)
             {
-                closed = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
-                closedspot = i;
+                closest = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
+                closestspot = i;
             }
         }
 
-        nextrow = (int)(closedspot / 4);
-        nextcol = closedspot % 4;
+        nextrow = (int)(closestspot / 4);
+        nextcol = closestspot % 4;
         int spotnum = nextrow * 4 + nextcol;
         nextX = spots[spotnum].x;
         nextY = spots[spotnum].y;

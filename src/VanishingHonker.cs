@@ -89,14 +89,14 @@ public class VanishingHonker : MonoBehaviour
 		drawsr.color = NColor(r,g,b,1);
 		turok = FindObjectOfType<Turok>();
 		pcol = GetComponent<PolygonCollider2D>();
-		int rows = 5;
-		int cols = 4;
-		// The grid is 4 rows by 5 columns, indexed as row*5 + col. The loop's "rows" is really the
-		// column count, so i % 5 gives the column (0..4) and i / 5 gives the row (0..3).
+		int cols = 5;
+		int rows = 4;
+		// The grid is 4 rows by 5 columns, indexed as row*5 + col, so i % 5 gives the column (0..4)
+		// and i / 5 gives the row (0..3).
 		spots = new Vector2[rows * cols]; 
 		for (int i = 0; i < rows * cols; i++) {
-			int x = i % rows;
-			int y = i / rows;
+			int x = i % cols;
+			int y = i / cols;
 			// Each step in either axis moves along a screen diagonal. x grows by spotdist for both
 			// col and row, and y grows with col and shrinks with row. For example, index 13 is row
 			// 2, col 3: x = X + 3.7*5 = X + 18.5, and y = Y + 3.7*0.598*(3-2) ≈ Y + 2.21.

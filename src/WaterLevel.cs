@@ -82,19 +82,18 @@ public class WaterLevel : MonoBehaviour {
     // 1.333 / 1.778 = 0.75, the viewport height is 0.75 and the top and bottom bars are 0.125
     // each. An exact 16:9 window matches neither branch and keeps the camera rect unchanged.
     if (scaleheight < 1.0f) {
-      var scalewidth = scaleheight;
-      var scaleheight2 = 1.0f - scalewidth;
-      scaleheight2 /= 2.0f;
-      cam.rect = new Rect(0,scaleheight2,1.0f,scalewidth);
+      var diff = 1.0f - scaleheight;
+      diff /= 2.0f;
+      cam.rect = new Rect(0,diff,1.0f,scaleheight);
     }
     else if (1.0f < scaleheight) {
-      var scaleheight2 = 1.0f / scaleheight;
+      var scalewidth = 1.0f / scaleheight;
       // The window is wider than 16:9, so the viewport is pillarboxed. At 21:9 (about 2.333),
       // scaleheight is 1.3125 and the width is 1/1.3125 = 0.762. That leaves an x offset of (1 -
       // 0.762) / 2 = 0.119 on each side.
-      var value = 1.0f - scaleheight2;
-      value /= 2.0f;
-      cam.rect = new Rect(value,0,scaleheight2,1.0f);
+      var diff = 1.0f - scalewidth;
+      diff /= 2.0f;
+      cam.rect = new Rect(diff,0,scalewidth,1.0f);
     }
   }
 
