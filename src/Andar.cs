@@ -665,7 +665,7 @@ public class Andar : MonoBehaviour {
             if (!dontattack)
             {
                 GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
-                int goodenmey = -1;
+                int shootdir = -1;
                 for (int i = 0; i < enemies.Length; i++)
                 {
                     if (Mathf.Abs(enemies[i].transform.position.x - X) + Mathf.Abs(enemies[i].transform.position.y - Y) < 10)
@@ -683,27 +683,27 @@ public class Andar : MonoBehaviour {
                             float ang = Mathf.Atan2(tempv.y, tempv.x);
                             if (Mathf.Abs(ang - -2.57f) < 0.15)
                             {
-                                goodenmey = 3;
+                                shootdir = 3;
                             }
                             else if (Mathf.Abs(ang - 2.6f) < 0.15)
                             {
-                                goodenmey = 0;
+                                shootdir = 0;
                             }
                             else if (Mathf.Abs(ang - -0.54f) < 0.15)
                             {
-                                goodenmey = 2;
+                                shootdir = 2;
                             }
                             else if (Mathf.Abs(ang - 0.47f) < 0.15)
                             {
-                                goodenmey = 1;
+                                shootdir = 1;
                             }
                         }
                     }
                 }
-                if (goodenmey != -1)
+                if (shootdir != -1)
                 {
                     shootbow = true;
-                    dir = goodenmey;
+                    dir = shootdir;
                 }
             }
         }
@@ -785,7 +785,7 @@ public class Andar : MonoBehaviour {
         if (!dontattack && UnityEngine.Random.Range(0, 100) > 90)
         {
             GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
-            int goodenmey = -1;
+            int shootdir = -1;
             for (int i = 0; i < enemies.Length; i++)
             {
                 if (Mathf.Abs(enemies[i].transform.position.x - X) + Mathf.Abs(enemies[i].transform.position.y - Y) < 12)
@@ -796,26 +796,26 @@ public class Andar : MonoBehaviour {
                     float ang = Mathf.Atan2(tempv.y, tempv.x);
                     if (Mathf.Abs(ang - -2.57f) < 0.15)
                     {
-                        goodenmey = 3;
+                        shootdir = 3;
                     }
                     else if (Mathf.Abs(ang - 2.6f) < 0.15)
                     {
-                        goodenmey = 0;
+                        shootdir = 0;
                     }
                     else if (Mathf.Abs(ang - -0.54f) < 0.15)
                     {
-                        goodenmey = 2;
+                        shootdir = 2;
                     }
                     else if (Mathf.Abs(ang - 0.47f) < 0.15)
                     {
-                        goodenmey = 1;
+                        shootdir = 1;
                     }
                 }
             }
-            if (goodenmey != -1)
+            if (shootdir != -1)
             {
                 shootbow = true;
-                dir = goodenmey;
+                dir = shootdir;
             }
         }
     }
@@ -1086,27 +1086,27 @@ public class Andar : MonoBehaviour {
     /// </summary>
     private void Hit()
     {
-        float jgoodjump = 0.01f;
+        float hitspeed = 0.01f;
         float hitx = 0;
         float hity = 0;
         if (dir == 0)
         {
-            hitx = -jgoodjump;
-            hity = jgoodjump * yratio;
+            hitx = -hitspeed;
+            hity = hitspeed * yratio;
         }
         else if (dir == 1)
         {
             hitx = 0;
-            hity = jgoodjump * yratio;
+            hity = hitspeed * yratio;
         }
         else if (dir == 2)
         {
-            hitx = jgoodjump;
-            hity = jgoodjump * yratio;
+            hitx = hitspeed;
+            hity = hitspeed * yratio;
         }
         else if (dir == 3)
         {
-            hitx = jgoodjump;
+            hitx = hitspeed;
             hity = 0 * yratio;
         }
         MoveX(hitx);

@@ -1337,14 +1337,14 @@ public class Bear : MonoBehaviour
         }
 
         // Keeping the same direction skips the turn and goes straight to the hop.
-        bool yes = false;
+        bool samedir = false;
         if (rund == dr)
-            yes = true;
+            samedir = true;
         rund = dr;
         // A far decision with no change in cell leaves the bear standing in place.
         if (run)
         {
-            if (!yes)
+            if (!samedir)
                 turn = true;
             movedist = spotdist;
         }

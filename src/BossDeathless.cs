@@ -31,7 +31,7 @@ public class BossDeathless : MonoBehaviour
     public Trigger endtrigger;
     private Vector2 tempv;
     private string gamestate = "wait";
-    private int lastgeysernam = -1;
+    private int lastgeysergroup = -1;
 
     /// <summary>
     /// The bubble is created once and hidden here, so every state reuses it through Add, SetPerson
@@ -246,7 +246,7 @@ public class BossDeathless : MonoBehaviour
                     // A repeat of the last group is bumped to the next one, wrapping 3 to 0, so
                     // the same group never fires twice in a row. Groups 0 and 1 therefore come up
                     // more often.
-                    if (group == lastgeysernam)
+                    if (group == lastgeysergroup)
                     {
                         group++;
                     }
@@ -254,7 +254,7 @@ public class BossDeathless : MonoBehaviour
                     {
                         group = 0;
                     }
-                    lastgeysernam = group;
+                    lastgeysergroup = group;
                     // Each group is 4 consecutive holes starting at group*4. With 16 holes, group
                     // 2 fires holes 8 to 11. With fewer holes, the run wraps to 0, and a start
                     // past the end falls back to hole 0.

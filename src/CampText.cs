@@ -17,10 +17,10 @@ public class CampText : MonoBehaviour
 	Color color;
 	int depth;
 	float size = 1;
-	Color grey;
+	Color invisible;
 	void Awake()
 	{
-		grey = Global.invisible;
+		invisible = Global.invisible;
 		// Sorting depth comes from height, so lower objects draw in front: y = 1 gives -60.
 		depth = (int)(transform.position.y * -60);
 		fontpool = new Font[30];
@@ -106,7 +106,7 @@ public class CampText : MonoBehaviour
     }
 
 	/// <summary>
-	/// 0 is small white and 2 is grey at the current size; any other value is larger red.
+	/// 0 is small white and 2 is invisible at the current size; any other value is larger red.
 	/// </summary>
 	public void SetColor(int colornum)
 	{
@@ -117,7 +117,7 @@ public class CampText : MonoBehaviour
 		}
 		else if(colornum == 2)
         {
-			color = grey;
+			color = invisible;
         }
 		else
 		{

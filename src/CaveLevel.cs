@@ -174,11 +174,11 @@ public class CaveLevel : MonoBehaviour {
 
 			// A positive value from SlowTime starts slow motion at 0.2 speed for two physics steps
 			// and shakes the camera by that amount.
-			int os = turok.SlowTime();
-			if(os>0) {
+			int slowtime = turok.SlowTime();
+			if(slowtime>0) {
 				Time.timeScale=0.2f;
 				slowcount = 2;
-				camerac.Shake(os);
+				camerac.Shake(slowtime);
 			} else if(turok.shakecamera>0) {
 				camerac.Shake(turok.shakecamera);
 				turok.shakecamera = 0;

@@ -525,7 +525,7 @@ public class GiantFlyingHonker : MonoBehaviour
         }
     }
 
-    void NewFlyByPodDir()
+    void NewFlyByPosDir()
     {
         doneflyby = false;
         flydistance = 0;
@@ -715,7 +715,7 @@ public class GiantFlyingHonker : MonoBehaviour
             }
             else if (gamestate == "newflybyposdir")
             {
-                NewFlyByPodDir();
+                NewFlyByPosDir();
             }
 
             Draw();

@@ -6,7 +6,7 @@ using UnityEngine;
 public class LevelSelect : MonoBehaviour
 {
     public int selected;
-    private bool pdown, pup;
+    private bool pright, pleft;
     public bool done;
     private bool pselect=true, titlescreen=true;
     private int controldevice;
@@ -36,31 +36,31 @@ public class LevelSelect : MonoBehaviour
         else
         {
 
-            // pdown latches so holding the stick or button moves only one step; selected is
+            // pright latches so holding the stick or button moves only one step; selected is
             // clamped to 0..2.
             if (Input.GetAxis(Jstring("lsh")) > 0.2f||Input.GetButton(Jstring("pr")))
             {
-                if (pdown == false)
+                if (pright == false)
                 {
                     if (selected < 2)
                         selected++;
                 }
-                pdown = true;
+                pright = true;
             }
             else
-                pdown = false;
+                pright = false;
 
             if (Input.GetAxis(Jstring("lsh")) < -0.2f || Input.GetButton(Jstring("pl")))
             {
-                if (pup == false)
+                if (pleft == false)
                 {
                     if (selected > 0)
                         selected--;
                 }
-                pup = true;
+                pleft = true;
             }
             else
-                pup = false;
+                pleft = false;
 
 
             chapterselect.SetFrame(selected);

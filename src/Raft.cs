@@ -117,22 +117,22 @@ public class Raft : MonoBehaviour {
 
 	public void Splash1 ()
 	{
-		float yratio = 1.25f;
+		float spacing = 1.25f;
 		for(int i = 0; i<3; i++)
 		{
-			splash[i].SetPos (X-3+i*yratio, Y+0.4f+i*yratio*0.625f, (int)((Y+0.4f+i*yratio*0.625f)*-60));
+			splash[i].SetPos (X-3+i*spacing, Y+0.4f+i*spacing*0.625f, (int)((Y+0.4f+i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<3; i++)
 		{
-			splash[i+3].SetPos (X+0.7f+i*yratio, Y-1.9f+i*yratio*0.625f, (int)((Y-1.9f+i*yratio*0.625f)*-60));
+			splash[i+3].SetPos (X+0.7f+i*spacing, Y-1.9f+i*spacing*0.625f, (int)((Y-1.9f+i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<3; i++)
 		{
-			splash[i+6].SetPos (X-3.3f+i*yratio, Y-0.3f-i*yratio*0.625f, (int)((Y-0.3f-i*yratio*0.625f)*-60));
+			splash[i+6].SetPos (X-3.3f+i*spacing, Y-0.3f-i*spacing*0.625f, (int)((Y-0.3f-i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<3; i++)
 		{
-			splash[i+9].SetPos (X+0.6f+i*yratio, Y+2-i*yratio*0.625f, (int)((Y-2-i*yratio*0.625f)*-60));
+			splash[i+9].SetPos (X+0.6f+i*spacing, Y+2-i*spacing*0.625f, (int)((Y-2-i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<splash.Length; i++)
 		{
@@ -147,22 +147,22 @@ public class Raft : MonoBehaviour {
 	
 	public void Splash2 ()
 	{
-		float yratio = 1.25f;
+		float spacing = 1.25f;
 		for(int i = 0; i<3; i++)
 		{
-			splash[i].SetPos (X-3+i*yratio, Y+0.4f+i*yratio*0.625f, (int)((Y+0.4f+i*yratio*0.625f)*-60));
+			splash[i].SetPos (X-3+i*spacing, Y+0.4f+i*spacing*0.625f, (int)((Y+0.4f+i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<3; i++)
 		{
-			splash[i+3].SetPos (X+0.7f+i*yratio, Y-1.9f+i*yratio*0.625f, (int)((Y-1.9f+i*yratio*0.625f)*-60));
+			splash[i+3].SetPos (X+0.7f+i*spacing, Y-1.9f+i*spacing*0.625f, (int)((Y-1.9f+i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<3; i++)
 		{
-			splash[i+6].SetPos (X-3.3f+i*yratio, Y-0.3f-i*yratio*0.625f, (int)((Y-0.3f-i*yratio*0.625f)*-60));
+			splash[i+6].SetPos (X-3.3f+i*spacing, Y-0.3f-i*spacing*0.625f, (int)((Y-0.3f-i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<3; i++)
 		{
-			splash[i+9].SetPos (X+0.6f+i*yratio, Y+2-i*yratio*0.625f, (int)((Y-2-i*yratio*0.625f)*-60));
+			splash[i+9].SetPos (X+0.6f+i*spacing, Y+2-i*spacing*0.625f, (int)((Y-2-i*spacing*0.625f)*-60));
 		}
 		for(int i = 0; i<splash.Length; i++)
 		{

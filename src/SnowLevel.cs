@@ -62,43 +62,44 @@ public class SnowLevel : MonoBehaviour
     }
 
     /// <summary>
-    /// Fits the camera viewport to a centred 16:9 frame. On a 1024x768 screen, ar = 1.333 and r =
-    /// 0.75, so bars of 0.125 go at top and bottom. On 2560x1080, ar = 2.370 and r = 0.75, so bars
-    /// of 0.125 go left and right. An exact 16:9 screen leaves the rect unchanged.
+    /// Fits the camera viewport to a centred 16:9 frame. On a 1024x768 screen, windowaspect is
+    /// 1.333 and the height 0.75, so bars of 0.125 go at top and bottom. On 2560x1080, windowaspect
+    /// is 2.370 and the width 0.75, so bars of 0.125 go left and right. An exact 16:9 screen leaves
+    /// the rect unchanged.
     /// </summary>
     private void Aspect()
     {
         cam = FindObjectOfType<Camera>();
-        float w = (float)Screen.width;
-        float h = (float)Screen.height;
-        float t = 16.0f / 9.0f;
-        float ar = w / h;
+        float w = Screen.width;
+        float h = Screen.height;
+        float targetaspect = 16.0f / 9.0f;
+        float windowaspect = w / h;
 
-        if (ar < t)
+        if (windowaspect < targetaspect)
         {
-            // Narrower than 16:9: keep the full width and shrink the height to r, split evenly top
-            // and bottom.
-            float r = ar / t;
-            float subr = 1.0f - r;
-            subr /= 2.0f;
+            // Narrower than 16:9: keep the full width and shrink the height to scaleheight, split
+            // evenly top and bottom.
+            float scaleheight = windowaspect / targetaspect;
+            float diff = 1.0f - scaleheight;
+            diff /= 2.0f;
             cam.rect = new Rect(
                 0.0f,
-                subr,
+                diff,
                 1.0f,
-                r
+                scaleheight
             );
         }
-        else if (t < ar)
+        else if (targetaspect < windowaspect)
         {
-            // Wider than 16:9: keep the full height and shrink the width to r, split evenly left
-            // and right.
-            float r = t / ar;
-            float subr = 1.0f - r;
-            subr /= 2.0f;
+            // Wider than 16:9: keep the full height and shrink the width to scalewidth, split evenly
+            // left and right.
+            float scalewidth = targetaspect / windowaspect;
+            float diff = 1.0f - scalewidth;
+            diff /= 2.0f;
             cam.rect = new Rect(
-                subr,
+                diff,
                 0.0f,
-                r,
+                scalewidth,
                 1.0f
             );
         }
