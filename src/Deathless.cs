@@ -111,7 +111,7 @@ public class Deathless : MonoBehaviour
     private int decidewait;
     private int decidetime = 5;
     /// <summary>
-    /// Assigned 1800 on regaining the cover but never read in the shown code.
+    /// Assigned 1800 on regaining the cover but never read.
     /// </summary>
     private int cleantime = 300;
 

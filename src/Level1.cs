@@ -31,7 +31,7 @@ public class Level1 : MonoBehaviour
 
 
     /// <summary>
-    /// Never read in the shown code.
+    /// Never read.
     /// </summary>
     float yratio = 0.625f;
 
