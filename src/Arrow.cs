@@ -743,8 +743,8 @@ public class Arrow : MonoBehaviour
     public void AddFire()
     {
         firecircle.gameObject.SetActive(true);
-        firescale.x = 18 ;
-        firescale.y = 25 ;
+        firescale.x = lightwidth;
+        firescale.y = lightheight;
         firescale.z = 1;
         firecircle.transform.localScale = firescale;
         firecircle.transform.position = transform.position;

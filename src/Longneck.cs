@@ -376,11 +376,11 @@ public class Longneck : MonoBehaviour {
 				if(attackframe<8){
 					// The trigger sweeps along the 0.625 diagonal, speeding up over the frames. At
 					// frame 11 it sits 6*0.65 = 3.9 units right and 2.4375 down.
-					attacktrigger.Setpos(X + (attackframe-5)*0.1f, Y - (attackframe - 5)*0.1f * 0.625f);
+					attacktrigger.Setpos(X + (attackframe-5)*0.1f, Y - (attackframe - 5)*0.1f * xratio);
 				}else if(attackframe>9){
-					attacktrigger.Setpos(X + (attackframe-5)*0.65f, Y - (attackframe - 5)*0.65f * 0.625f);
+					attacktrigger.Setpos(X + (attackframe-5)*0.65f, Y - (attackframe - 5)*0.65f * xratio);
 				}else{
-					attacktrigger.Setpos(X + (attackframe-5)*0.45f, Y - (attackframe - 5)*0.45f * 0.625f);
+					attacktrigger.Setpos(X + (attackframe-5)*0.45f, Y - (attackframe - 5)*0.45f * xratio);
 				}
       }
       else if (attackframe == 12)
@@ -423,11 +423,11 @@ public class Longneck : MonoBehaviour {
           hitturokthisattack = true;
         }
 				if(attackframe<8){
-					attacktrigger.Setpos(X - (attackframe-5)*0.1f, Y + (attackframe - 5)*0.1f * 0.625f);
+					attacktrigger.Setpos(X - (attackframe-5)*0.1f, Y + (attackframe - 5)*0.1f * xratio);
 				}else if(attackframe>9){
-					attacktrigger.Setpos(X - (attackframe-5)*0.65f, Y + (attackframe - 5)*0.65f * 0.625f);
+					attacktrigger.Setpos(X - (attackframe-5)*0.65f, Y + (attackframe - 5)*0.65f * xratio);
 				}else{
-					attacktrigger.Setpos(X - (attackframe-5)*0.45f, Y + (attackframe - 5)*0.45f * 0.625f);
+					attacktrigger.Setpos(X - (attackframe-5)*0.45f, Y + (attackframe - 5)*0.45f * xratio);
 				}
       }
       else if (attackframe == 12)

@@ -806,13 +806,13 @@ public class SawTooth : MonoBehaviour
         if (attackdir == 0)
         {
             movex = attackspeed;
-            movey = -attackspeed * .625f;
+            movey = -attackspeed * yratio;
             flip = false;
         }
         else if (attackdir == 2)
         {
             movex = -attackspeed;
-            movey = -attackspeed * .625f;
+            movey = -attackspeed * yratio;
             flip = true;
             if (!attacking)
             {
@@ -822,7 +822,7 @@ public class SawTooth : MonoBehaviour
         else if (attackdir == 6)
         {
             movex = attackspeed;
-            movey = attackspeed * .625f;
+            movey = attackspeed * yratio;
             flip = true;
             if (!attacking)
             {
@@ -832,7 +832,7 @@ public class SawTooth : MonoBehaviour
         else if (attackdir == 4)
         {
             movex = -attackspeed;
-            movey = attackspeed * .625f;
+            movey = attackspeed * yratio;
             flip = false;
             if (!attacking)
             {

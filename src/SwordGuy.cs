@@ -163,7 +163,7 @@ public class SwordGuy : MonoBehaviour
 
 
         // Frame index as a fraction of the 72 frames; framenum 21 gives 21/72 ≈ 0.29.
-        anim.Play(animationstring, 0, framenum / 72f);
+        anim.Play(animationstring, 0, framenum / numframes);
     }
     void Move(float x, float y, float z)
     {
