@@ -297,8 +297,8 @@ public class Caveman : MonoBehaviour
         // draw sprite can be restored to it after red or faded tints.
         sr.color = Global.invisible;
 
-        shade = (GameObject)Instantiate(shadow);
-        draw = (GameObject)Instantiate(drawer);
+        shade = Instantiate(shadow);
+        draw = Instantiate(drawer);
 
         drawsr = draw.GetComponent<SpriteRenderer>();
 
@@ -330,23 +330,23 @@ public class Caveman : MonoBehaviour
 
         // Needs at least four entries in triggerprefabs. GroupMode moves all of them with the
         // caveman every tick.
-        triggers.Add((Trigger)Instantiate(triggerprefabs[0]));
-        triggers.Add((Trigger)Instantiate(triggerprefabs[1]));
-        triggers.Add((Trigger)Instantiate(triggerprefabs[2]));
-        triggers.Add((Trigger)Instantiate(triggerprefabs[3]));
+        triggers.Add(Instantiate(triggerprefabs[0]));
+        triggers.Add(Instantiate(triggerprefabs[1]));
+        triggers.Add(Instantiate(triggerprefabs[2]));
+        triggers.Add(Instantiate(triggerprefabs[3]));
 
-        attacktrigger = (Trigger)Instantiate(attacktriggerprefab);
+        attacktrigger = Instantiate(attacktriggerprefab);
 
         //fx
 
-        attackfx = (fx)Instantiate(attackfxprefab);
-        attackfx2 = (fx)Instantiate(attackfxprefab);
-        attackfx3 = (fx)Instantiate(attackfxprefab);
+        attackfx = Instantiate(attackfxprefab);
+        attackfx2 = Instantiate(attackfxprefab);
+        attackfx3 = Instantiate(attackfxprefab);
 
-        jumpfx1 = (fx)Instantiate(jumpfx1prefab);
+        jumpfx1 = Instantiate(jumpfx1prefab);
         // Effects are instantiated once and switched on and off for reuse rather than spawned per
         // attack.
-        jumpfx2 = (fx)Instantiate(jumpfx2prefab);
+        jumpfx2 = Instantiate(jumpfx2prefab);
 
         attackfx.gameObject.SetActive(false);
         attackfx2.gameObject.SetActive(false);
@@ -355,7 +355,7 @@ public class Caveman : MonoBehaviour
         jumpfx2.gameObject.SetActive(false);
 
         //battle mode attack trigger
-        dinoattack = (DinoAttack)Instantiate(attackprefab);
+        dinoattack = Instantiate(attackprefab);
         // A single DinoAttack is reused by NewBattleMode. The other modes instantiate a new one
         // for each hit.
         dinoattack.gameObject.SetActive(false);
@@ -1032,7 +1032,7 @@ public class Caveman : MonoBehaviour
                     attackframe += 1;     
                     // Spawns a new DinoAttack each time, instead of using the pooled one as
                     // NewBattleMode does.
-                    DinoAttack a = (DinoAttack)Instantiate(attackprefab);
+                    DinoAttack a = Instantiate(attackprefab);
                     a.SetPos(X, Y, 0);
                 }
                 else
@@ -2374,7 +2374,7 @@ public class Caveman : MonoBehaviour
                 {
                     attackframe += 1;
                     // Spawns a new DinoAttack per hit, 0.8 units out on the facing diagonal.
-                    DinoAttack a = (DinoAttack)Instantiate(attackprefab);
+                    DinoAttack a = Instantiate(attackprefab);
                     if (up)
                     {
                         if (dir == 0)

@@ -47,22 +47,22 @@ public class CavemanGroup : MonoBehaviour
 		cavemen = new List<Caveman>();
 		// Spawns four cave dwellers at fixed offsets from this object; later code indexes them 0
 		// to 3, so the count and order must stay.
-		var cm = (Caveman)Instantiate(cavemanprefab);
+		var cm = Instantiate(cavemanprefab);
 		cm.transform.position = TPos(transform.position.x + 8, transform.position.y - 2, 0);
 		cm.SetNextPos(TempV(cm.transform.position.x, cm.transform.position.y));
 		cm.drawaftermove();
 		cavemen.Add(cm);
-		cm = (Caveman)Instantiate(cavemanprefab);
+		cm = Instantiate(cavemanprefab);
 		cm.transform.position = TPos(transform.position.x + 7, transform.position.y, 0);
 		cm.SetNextPos(TempV(cm.transform.position.x, cm.transform.position.y));
 		cm.drawaftermove();
 		cavemen.Add(cm);
-		cm = (Caveman)Instantiate(cavemanprefab);
+		cm = Instantiate(cavemanprefab);
 		cm.transform.position = TPos(transform.position.x + 5.5f, transform.position.y - 1.5f, 0);
 		cm.SetNextPos(TempV(cm.transform.position.x, cm.transform.position.y));
 		cm.drawaftermove();
 		cavemen.Add(cm);
-		cm = (Caveman)Instantiate(cavemanprefab);
+		cm = Instantiate(cavemanprefab);
 		cm.transform.position = TPos(transform.position.x + 10, transform.position.y, 0);
 		cm.SetNextPos(TempV(cm.transform.position.x, cm.transform.position.y));
 		cm.drawaftermove();
@@ -116,7 +116,7 @@ public class CavemanGroup : MonoBehaviour
 			exitdoor.GetComponent<PolygonCollider2D>().isTrigger = true;
 		}
 
-		bubble = (SpeechBubble)Instantiate(bubbleprefab);
+		bubble = Instantiate(bubbleprefab);
 		bubble.gameObject.SetActive(false);
 	}
 
@@ -126,10 +126,10 @@ public class CavemanGroup : MonoBehaviour
 	{
 		// Scene lookups happen in Start, after every Awake, so the hero and companion already
 		// exist.
-		hud = (HUD)FindObjectOfType<HUD>();
+		hud = FindObjectOfType<HUD>();
 		andar =FindObjectOfType<Andar>();
-		turok = (Turok)FindObjectOfType<Turok>();
-		camerac = (CameraControl)FindObjectOfType<CameraControl>();
+		turok = FindObjectOfType<Turok>();
+		camerac = FindObjectOfType<CameraControl>();
 		this.points = new List<Vector2>();
 		pcol = GetComponent<PolygonCollider2D>();
 		X = transform.position.x;

@@ -16,7 +16,7 @@ public class ClimbBlocker : MonoBehaviour
 		brokensticks = new List<ObjectFall>();
 		for (int i = 0; i < 6; i++)
 		{
-			brokensticks.Add((ObjectFall)Instantiate(brokenprefab));
+			brokensticks.Add(Instantiate(brokenprefab));
 		}
 		for (int i = 0; i < brokensticks.Count; i++)
 		{
@@ -35,7 +35,7 @@ public class ClimbBlocker : MonoBehaviour
 
 		// Climbing stays blocked, and the wall solid, until UnBlock runs.
 		climbtrigger.blocked = true;
-		turok = (Turok)FindObjectOfType<Turok>();
+		turok = FindObjectOfType<Turok>();
 		wall.GetComponent<PolygonCollider2D>().isTrigger = false;
 		pcol = GetComponent<PolygonCollider2D>();
 	}
@@ -64,7 +64,7 @@ public class ClimbBlocker : MonoBehaviour
 			// weaker one bounces Turok back.
 			if (turok.Y > transform.position.y)//hit from under
 			{
-				TurokAttack ta = (TurokAttack)collision.gameObject.GetComponent<TurokAttack>();
+				TurokAttack ta = collision.gameObject.GetComponent<TurokAttack>();
 				if (ta.charge > 2)
 				{
 					UnBlock();

@@ -11,7 +11,7 @@ public class ClimbLevelTrigger : MonoBehaviour
     {
 		if (collision.tag == "Turok")
 		{
-			Turok turok = (Turok)collision.gameObject.GetComponent<Turok>();
+			Turok turok = collision.gameObject.GetComponent<Turok>();
 			turok.climblevel = climblevel;
 			turok.startclimb = true;
 		}

@@ -25,14 +25,14 @@ public class ClimbTrigger : MonoBehaviour
 		{
 			if (collision.tag == "Turok")
 			{
-				Turok turok = (Turok)collision.gameObject.GetComponent<Turok>();
+				Turok turok = collision.gameObject.GetComponent<Turok>();
 				turok.touchingclimb = true;
 				turok.climbdir = dir;
 				turok.climblevel = climblevel;
 			}
 			else if (collision.tag == "Andar")
 			{
-				Andar andar = (Andar)collision.gameObject.GetComponent<Andar>();
+				Andar andar = collision.gameObject.GetComponent<Andar>();
 				andar.touchingclimb = true;
 				andar.climbdir = dir;
 			}
@@ -43,14 +43,14 @@ public class ClimbTrigger : MonoBehaviour
 	{
 		if (collision.tag == "Turok")
 		{
-			Turok turok = (Turok)collision.gameObject.GetComponent<Turok>();
+			Turok turok = collision.gameObject.GetComponent<Turok>();
 			turok.touchingclimb = false;
 			// A climbdir of -1 means no climb direction.
 			turok.climbdir = -1;
 		}
 		else if (collision.tag == "Andar")
 		{
-			Andar andar = (Andar)collision.gameObject.GetComponent<Andar>();
+			Andar andar = collision.gameObject.GetComponent<Andar>();
 			andar.touchingclimb = false;
 			andar.climbdir = -1;
 		}	

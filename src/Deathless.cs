@@ -1072,7 +1072,7 @@ public class Deathless : MonoBehaviour
                 // Turns the closest spot index into cell coordinates. Example: index 9 gives col
                 // 1, row 2.
                 nextcol = closestspot % 4;
-                nextrow = (int)(closestspot / 4);
+                nextrow = closestspot / 4;
             }
             // Keeps running straight when the target lies ahead; otherwise turns toward it. At a
             // wall with the target in line it picks a side at random.
@@ -1356,7 +1356,7 @@ public class Deathless : MonoBehaviour
             }
         }
 
-        nextrow = (int)(closestspot / 4);
+        nextrow = closestspot / 4;
         nextcol = closestspot % 4;
         //if turok is to the right, will move right
         if (nextcol > col)
@@ -1618,7 +1618,7 @@ public class Deathless : MonoBehaviour
             }
         }
 
-        nextrow = (int)(closestspot / 4);
+        nextrow = closestspot / 4;
         nextcol = closestspot % 4;
         //if turok is to the right, will move right
         if (nextcol > col)
@@ -1947,7 +1947,7 @@ public class Deathless : MonoBehaviour
                         }
 
                         nextcol = closestspot % 4;
-                        nextrow = (int)(closestspot / 4);
+                        nextrow = closestspot / 4;
 
                         // The empty branches mean the player is already in line with the facing,
                         // so no further side jump is made.
@@ -2332,7 +2332,7 @@ public class Deathless : MonoBehaviour
         }
 
         int newcol = closestspot % 4;
-        int newrow = (int)(closestspot / 4);
+        int newrow = closestspot / 4;
 
         // Within the same column, the col comparisons below never match, so only the row tests or
         // facing the current dir apply.
@@ -2409,7 +2409,7 @@ public class Deathless : MonoBehaviour
             }
         }
 
-        nextrow = (int)(closestspot / 4);
+        nextrow = closestspot / 4;
         nextcol = closestspot % 4;
         int spotnum = nextrow * 4 + nextcol;
         nextX = spots[spotnum].x;

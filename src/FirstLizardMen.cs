@@ -38,7 +38,7 @@ public class FirstLizardMen : MonoBehaviour {
 	}
 
 	void Awake () {
-		bubble = Instantiate (bubbleprefab) as SpeechBubble;
+		bubble = Instantiate (bubbleprefab);
 		bubble.gameObject.SetActive (false);
 	}
 	

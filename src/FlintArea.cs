@@ -17,7 +17,7 @@ public class FlintArea : MonoBehaviour {
 	HUD hud;
 
 	void Awake () {
-		bubble = Instantiate (bubbleprefab) as SpeechBubble;
+		bubble = Instantiate (bubbleprefab);
 		bubble.Remove ();
 	}
 

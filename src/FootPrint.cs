@@ -31,7 +31,7 @@ public class FootPrint : MonoBehaviour {
 			// The last 120 ticks fade alpha linearly from the set alpha to zero; at 60 ticks left
 			// with alpha 1 it is 0.5.
 			if (livetime < 120) {
-				float newalpha = ((float)livetime/120f);
+				float newalpha = (livetime/120f);
 				newalpha *= alpha;
 				sr.color = NColor(1f, 1f, 1f, newalpha);
 			}

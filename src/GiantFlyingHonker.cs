@@ -1017,7 +1017,7 @@ public class GiantFlyingHonker : MonoBehaviour
                     rumbletime = 0;
                     // Rumble grows as the boss comes closer, starting from distance 25: at
                     // distance 8 it is (18 - 8) * 0.02 + 0.5 = 0.7.
-                    Global.Rumble((18f - (float)(Mathf.Abs(X - turok.X) + Mathf.Abs(Y - turok.Y))) * 0.02f + 0.5f, 5);
+                    Global.Rumble((18f - (Mathf.Abs(X - turok.X) + Mathf.Abs(Y - turok.Y))) * 0.02f + 0.5f, 5);
                 }
             }
         }
@@ -1033,7 +1033,7 @@ public class GiantFlyingHonker : MonoBehaviour
                 if (rumbletime > 5)
                 {
                     rumbletime = 0;
-                    Global.Rumble((18f - (float)( Mathf.Abs(X - turok.X) + Mathf.Abs(Y - turok.Y)) ) * 0.02f + 0.2f, 5);
+                    Global.Rumble((18f - ( Mathf.Abs(X - turok.X) + Mathf.Abs(Y - turok.Y)) ) * 0.02f + 0.2f, 5);
                 }
             }
         }

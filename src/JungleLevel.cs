@@ -92,9 +92,9 @@ public class JungleLevel : MonoBehaviour
 	void Awake()
 	{
 		// The bubbles are made once here and reused for every line of dialogue.
-		bubble = (SpeechBubble) Instantiate(bubbleprefab);
+		bubble = Instantiate(bubbleprefab);
 		bubble.gameObject.SetActive(false);
-		infobubble = (SpeechBubble) Instantiate(infobubbleprefab);
+		infobubble = Instantiate(infobubbleprefab);
 		infobubble.Remove();
 
 		mazestring = "111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111111";
@@ -132,7 +132,7 @@ public class JungleLevel : MonoBehaviour
 				float ysep = 0.8f;
 				if (mazemap[y,x] == 1)
 				{
-					ThornBarrier tb = (ThornBarrier) Instantiate(thornbushprefab);
+					ThornBarrier tb = Instantiate(thornbushprefab);
 					// Rows and columns are laid out on a skewed grid from mazestart. The berry
 					// bush uses the same formula, so it lines up with the thorns.
 					tb.transform.position = TPos(mazestart.transform.position.x + y * xsep + x * ysep * 1.675f, mazestart.transform.position.y - ysep * x + y * xsep * 0.6f, 0);

@@ -33,7 +33,7 @@ public class Mist : MonoBehaviour {
       dir = 1;
     }
     // Speed is 0.002 to 0.008 per step; Random.Range with ints excludes 5.
-    floatspeed = (float)Random.Range(1, 5) * 0.002f;
+    floatspeed = Random.Range(1, 5) * 0.002f;
 
     Y = transform.position.y;
 

@@ -175,8 +175,8 @@ public class MonkeyMen : MonoBehaviour
         // The root sprite is hidden. Shade and draw become visible only when InTrees, SetStand or
         // the hit flash assign colours.
         sr.color = Global.invisible;
-        shade = Instantiate(shadow) as GameObject;
-        draw = Instantiate(drawer) as GameObject;
+        shade = Instantiate(shadow);
+        draw = Instantiate(drawer);
 
         drawsr = draw.GetComponent<SpriteRenderer>();
         shadesr = shade.GetComponent<SpriteRenderer>();
@@ -198,19 +198,19 @@ public class MonkeyMen : MonoBehaviour
         // Stays a trigger while up in the trees so it doesn't push the player. It turns solid on
         // landing.
         pcol.isTrigger = true;
-        dinoattack = Instantiate(attackprefab) as DinoAttack;
+        dinoattack = Instantiate(attackprefab);
 
         dinoattack.gameObject.SetActive(false);
         standframe = Random.Range(1, 6);
 
-        jumpfx = Instantiate(jumpfxprefab) as fx;
+        jumpfx = Instantiate(jumpfxprefab);
         jumpfx.transform.localScale = TPos(.7f, .7f, 1);
         jumpfx.gameObject.SetActive(false);
         // Fixed pool of 30 vine hit areas. A full lash uses 0+1+...+5 = 15 across frames 3 to 8,
         // and each lives about 4 steps, so 30 is enough.
         for (int i = 0; i < 30; i++)
         {
-            Trigger vinehit = Instantiate(vinehitprefab) as Trigger;
+            Trigger vinehit = Instantiate(vinehitprefab);
             vinehits.Add(vinehit);
 
         }

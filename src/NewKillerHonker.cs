@@ -599,7 +599,7 @@ public class NewKillerHonker : MonoBehaviour
                 }
             }
             nextcol = closestnum % 4;
-            nextrow = (int)(closestnum / 4);
+            nextrow = closestnum / 4;
             // For each facing, the boss prefers to keep going straight while the target still lies
             // ahead. Otherwise it turns toward the target's row or column. At an edge with the
             // target in the same line, it picks a side at random.
@@ -843,7 +843,7 @@ public class NewKillerHonker : MonoBehaviour
             }
         }
         nextcol = closestnum % 4;
-        nextrow = (int)(closestnum / 4);
+        nextrow = closestnum / 4;
 
         if (nextcol > col)
         {
@@ -1099,7 +1099,7 @@ public class NewKillerHonker : MonoBehaviour
             }
         }
         nextcol = closestnum % 4;
-        nextrow = (int)(closestnum / 4);
+        nextrow = closestnum / 4;
 
         if (nextcol > col)
         {
@@ -1305,7 +1305,7 @@ public class NewKillerHonker : MonoBehaviour
                         }
                     }
                     nextcol = closestnum % 4;
-                    nextrow = (int)(closestnum / 4);
+                    nextrow = closestnum / 4;
 
                     // The player is in line with the facing, so there is no need to jump again;
                     // the normal attack follows.

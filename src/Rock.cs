@@ -74,9 +74,9 @@ public class Rock : MonoBehaviour {
 		// Sort by y: y=1.5 gives -90. The drawn sprite sits one above, the shadow ten below.
 		GetComponent<SpriteRenderer>().sortingOrder = (int)(transform.position.y*-60);
 		sr.color = Global.invisible;
-		shade = Instantiate(shadow) as GameObject;
+		shade = Instantiate(shadow);
 		shadesr = shade.GetComponent<SpriteRenderer>();
-		draw = Instantiate(drawer) as GameObject;
+		draw = Instantiate(drawer);
 		drawsr = draw.GetComponent<SpriteRenderer>();
 		shade.transform.position = transform.position;
 		draw.transform.position = transform.position;

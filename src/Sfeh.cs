@@ -149,9 +149,9 @@ public class Sfeh : MonoBehaviour {
 		Y = form.position.y;
 		drawcolor = sr.color;
 		sr.color = Global.invisible;
-		shade = Instantiate (shadow) as GameObject;
+		shade = Instantiate (shadow);
 		shadesr = shade.GetComponent<SpriteRenderer>();
-		draw = Instantiate (drawer) as GameObject;
+		draw = Instantiate (drawer);
 		drawsr = draw.GetComponent<SpriteRenderer>();
 		drawsr = draw.GetComponent<SpriteRenderer>();
 

@@ -172,10 +172,10 @@ public class ThreeHorn : MonoBehaviour {
     void Awake()
     {
         triggers = new List<Trigger>();
-        Trigger trig = (Trigger)Instantiate(triggersprefab[0]);
-        Trigger trigb = (Trigger)Instantiate(triggersprefab[1]);
-        Trigger trigc = (Trigger)Instantiate(triggersprefab[2]);
-        Trigger trigd = (Trigger)Instantiate(triggersprefab[3]);
+        Trigger trig = Instantiate(triggersprefab[0]);
+        Trigger trigb = Instantiate(triggersprefab[1]);
+        Trigger trigc = Instantiate(triggersprefab[2]);
+        Trigger trigd = Instantiate(triggersprefab[3]);
         triggers.Add(trig);
         triggers.Add(trigb);
         triggers.Add(trigc);
@@ -185,46 +185,46 @@ public class ThreeHorn : MonoBehaviour {
 
         for (int i = 0; i < 5; i++)
         {
-            dinoattack[i] = (DinoAttack)Instantiate(attackprefab[i]);
+            dinoattack[i] = Instantiate(attackprefab[i]);
             dinoattack[i].gameObject.SetActive(false);
         }
         runfxs = new fx[6];
         for (int i = 0; i < runfxs.Length; i++)
         {
-            runfxs[i] = (fx)Instantiate(runfxprefab);
+            runfxs[i] = Instantiate(runfxprefab);
             runfxs[i].gameObject.SetActive(false);
         }
         runbackfxs = new fx[6];
         for (int i = 0; i < runbackfxs.Length; i++)
         {
-            runbackfxs[i] = (fx)Instantiate(runbackfxprefab);
+            runbackfxs[i] = Instantiate(runbackfxprefab);
             runbackfxs[i].gameObject.SetActive(false);
         }
-        chargefx = (fx)Instantiate(chargefxprefab);
+        chargefx = Instantiate(chargefxprefab);
         chargefx.gameObject.SetActive(false);
-        chargebackfx = (fx)Instantiate(chargebackfxprefab);
+        chargebackfx = Instantiate(chargebackfxprefab);
         chargebackfx.gameObject.SetActive(false);
 
         turnfxs = new fx[3];
         for (int i = 0; i < turnfxs.Length; i++)
         {
-            turnfxs[i] = (fx)Instantiate(turnfxprefab);
+            turnfxs[i] = Instantiate(turnfxprefab);
             turnfxs[i].gameObject.SetActive(false);
         }
         turnbackfxs = new fx[3];
         for (int i = 0; i < turnbackfxs.Length; i++)
         {
-            turnbackfxs[i] = (fx)Instantiate(turnbackfxprefab);
+            turnbackfxs[i] = Instantiate(turnbackfxprefab);
             turnbackfxs[i].gameObject.SetActive(false);
         }
-        deathfx = (fx)Instantiate(deathfxprefab);
+        deathfx = Instantiate(deathfxprefab);
         deathfx.gameObject.SetActive(false);
-        wallhit = (fx)Instantiate(wallhitfxprefab);
-        wallhitb = (fx)Instantiate(wallhitfxprefab);
-        wallhit2 = (fx)Instantiate(wallhit2fxprefab);
-        wallhit3 = (fx)Instantiate(wallhit3fxprefab);
-        wallhit3b = (fx)Instantiate(wallhit3fxprefab);
-        wallhit4 = (fx)Instantiate(wallhit4fxprefab);
+        wallhit = Instantiate(wallhitfxprefab);
+        wallhitb = Instantiate(wallhitfxprefab);
+        wallhit2 = Instantiate(wallhit2fxprefab);
+        wallhit3 = Instantiate(wallhit3fxprefab);
+        wallhit3b = Instantiate(wallhit3fxprefab);
+        wallhit4 = Instantiate(wallhit4fxprefab);
         wallhit.gameObject.SetActive(false);
         wallhitb.gameObject.SetActive(false);
         wallhit2.gameObject.SetActive(false);
@@ -250,8 +250,8 @@ public class ThreeHorn : MonoBehaviour {
         // This renderer is hidden; the drawn sprite is the "draw" instance and this one only
         // provides position and sorting order.
         sr.color = Global.invisible;
-        shade = (GameObject)Instantiate(shadow);
-        draw = (GameObject)Instantiate(drawer);
+        shade = Instantiate(shadow);
+        draw = Instantiate(drawer);
         drawsr = draw.GetComponent<SpriteRenderer>();
         shadesr = shade.GetComponent<SpriteRenderer>();
         sr.sortingOrder = (int)(form.position.y * (-60));

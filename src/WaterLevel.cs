@@ -105,17 +105,17 @@ public class WaterLevel : MonoBehaviour {
     // directly, so 10 turtle people and 13 sawtooths are the fixed sizes it relies on.
     turtlepeople = new TurtlePerson[10];
     for(int v=0;v<10;v++) {
-      turtlepeople[v] = (TurtlePerson)Instantiate(turtlepersonprefab);
+      turtlepeople[v] = Instantiate(turtlepersonprefab);
       turtlepeople[v].gameObject.SetActive(false);
     }
     sawtooths = new SawTooth[13];
     for(int v=0;v<13;v++) {
-      sawtooths[v] = (SawTooth)Instantiate(sawtoothprefab);
+      sawtooths[v] = Instantiate(sawtoothprefab);
       sawtooths[v].Remove();
     }
-    bubble = (SpeechBubble)Instantiate(bubbleprefab);
+    bubble = Instantiate(bubbleprefab);
     bubble.gameObject.SetActive(false);
-    infobubble = (SpeechBubble)Instantiate(infobubbleprefab);
+    infobubble = Instantiate(infobubbleprefab);
     infobubble.gameObject.SetActive(false);
 	}
 
@@ -761,7 +761,7 @@ public class WaterLevel : MonoBehaviour {
         case "mosasaur":
           if (mosasaur.dead) {
             gamestate = "boss";
-            longneck = (Longneck)Instantiate(longneckprefab);
+            longneck = Instantiate(longneckprefab);
             longneck.SetPos(raft.X + 10,raft.Y + 10,raft.X + 1.3f,raft.Y + 2.8f);
           }
           break;
@@ -892,7 +892,7 @@ public class WaterLevel : MonoBehaviour {
             bubble.Remove();
             gamestate = "bosswait";
             andarfalltime = 0;
-            longneck = (Longneck)Instantiate(longneckprefab);
+            longneck = Instantiate(longneckprefab);
             longneck.SetPos(raft.X + 10,raft.Y + 10,raft.X + 1.3f,raft.Y + 2.8f);
           }
           break;
