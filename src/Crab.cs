@@ -243,8 +243,8 @@ public class Crab : MonoBehaviour
 
 	private void RandomMode()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float movex = 0f;
+		float movey = 0f;
 		if (stand)
 		{
 		}
@@ -274,30 +274,29 @@ public class Crab : MonoBehaviour
 				{
 					dinoattack.gameObject.SetActive(value: true);
 					dinoattack.Reset();
-					DinoAttack dinoAttack = dinoattack;
 					int direction = 0;
 					if (up)
 					{
 						if (dir == 0)
 						{
 							direction = 6;
-							dinoAttack.SetPos(X + 0.5f, Y + 0.5f, direction);
+							dinoattack.SetPos(X + 0.5f, Y + 0.5f, direction);
 						}
 						else
 						{
 							direction = 4;
-							dinoAttack.SetPos(X - 0.5f, Y + 0.5f, direction);
+							dinoattack.SetPos(X - 0.5f, Y + 0.5f, direction);
 						}
 					}
 					else if (dir == 1)
 					{
 						direction = 2;
-						dinoAttack.SetPos(X - 0.5f, Y - 0.5f, direction);
+						dinoattack.SetPos(X - 0.5f, Y - 0.5f, direction);
 					}
 					else
 					{
 						direction = 0;
-						dinoAttack.SetPos(X + 0.5f, Y - 0.5f, direction);
+						dinoattack.SetPos(X + 0.5f, Y - 0.5f, direction);
 					}
 				}
 				if (attackframe > 7f)
@@ -321,10 +320,10 @@ public class Crab : MonoBehaviour
 			{
 				justattck--;
 			}
-			num = lastmovex;
-			num2 = lastmovey;
+			movex = lastmovex;
+			movey = lastmovey;
 			turntime++;
-			if (num != 0f && num2 != 0f)
+			if (movex != 0f && movey != 0f)
 			{
 				count++;
 				if (count > 4)
@@ -353,25 +352,25 @@ public class Crab : MonoBehaviour
 			tempv.x = X - turok.X;
 			tempv.y = Y - turok.Y;
 			tempv.Normalize();
-			float num3 = Mathf.Atan2(tempv.y, tempv.x);
-			bool flag = false;
-			if (Mathf.Abs(num3 - -2.57f) < 0.15f)
+			float ang = Mathf.Atan2(tempv.y, tempv.x);
+			bool online = false;
+			if (Mathf.Abs(ang - -2.57f) < 0.15f)
 			{
-				flag = true;
+				online = true;
 			}
-			else if (Mathf.Abs(num3 - 2.6f) < 0.15f)
+			else if (Mathf.Abs(ang - 2.6f) < 0.15f)
 			{
-				flag = true;
+				online = true;
 			}
-			else if (Mathf.Abs(num3 - -0.54f) < 0.15f)
+			else if (Mathf.Abs(ang - -0.54f) < 0.15f)
 			{
-				flag = true;
+				online = true;
 			}
-			else if (Mathf.Abs(num3 - 0.47f) < 0.15f)
+			else if (Mathf.Abs(ang - 0.47f) < 0.15f)
 			{
-				flag = true;
+				online = true;
 			}
-			if (flag && Mathf.Abs(turok.X - X) + Mathf.Abs(turok.Y - Y) < 2.7f && justattck <= 0)
+			if (online && Mathf.Abs(turok.X - X) + Mathf.Abs(turok.Y - Y) < 2.7f && justattck <= 0)
 			{
 				attack = true;
 				if (UnityEngine.Random.Range(0, 100) > 50)
@@ -397,43 +396,43 @@ public class Crab : MonoBehaviour
 					dir = 1;
 				}
 			}
-			else if (flag && UnityEngine.Random.Range(0, 100) > 96)
+			else if (online && UnityEngine.Random.Range(0, 100) > 96)
 			{
-				Vector2 vector = TempV(turok.X - X, turok.Y - Y);
-				vector.Normalize();
-				num = vector.x * movespeed;
-				num2 = vector.y * movespeed;
+				Vector2 tohero = TempV(turok.X - X, turok.Y - Y);
+				tohero.Normalize();
+				movex = tohero.x * movespeed;
+				movey = tohero.y * movespeed;
 				// Collapse any heading to one of four diagonals of 0.5 per axis, then scale by
 				// speed. Example: at speed 0.03 that gives 0.015 per axis per tick.
-				if (num > 0f)
+				if (movex > 0f)
 				{
-					if (num2 > 0f)
+					if (movey > 0f)
 					{
-						num = 0.5f;
-						num2 = 0.5f;
+						movex = 0.5f;
+						movey = 0.5f;
 					}
 					else
 					{
-						num2 = -0.5f;
-						num = 0.5f;
+						movey = -0.5f;
+						movex = 0.5f;
 					}
 				}
-				else if (num2 > 0f)
+				else if (movey > 0f)
 				{
-					num = -0.5f;
-					num2 = 0.5f;
+					movex = -0.5f;
+					movey = 0.5f;
 				}
 				else
 				{
-					num2 = -0.5f;
-					num = -0.5f;
+					movey = -0.5f;
+					movex = -0.5f;
 				}
-				num *= movespeed;
-				num2 *= movespeed;
+				movex *= movespeed;
+				movey *= movespeed;
 			}
 			if (hitsomething > 5)
 			{
-				if (flag && Mathf.Abs(turok.X - X) + Mathf.Abs(turok.Y - Y) < 3f && justattck <= 0)
+				if (online && Mathf.Abs(turok.X - X) + Mathf.Abs(turok.Y - Y) < 3f && justattck <= 0)
 				{
 					attack = true;
 					if (UnityEngine.Random.Range(0, 100) > 50)
@@ -461,41 +460,41 @@ public class Crab : MonoBehaviour
 				}
 				else
 				{
-					float num4 = UnityEngine.Random.Range(-50, 50);
-					float num5 = UnityEngine.Random.Range(-50, 50);
-					Vector2 vector2 = TempV(num4, num5);
-					vector2.Normalize();
-					num = vector2.x * movespeed;
-					num2 = vector2.y * movespeed;
-					if (num > 0f)
+					float dirx = UnityEngine.Random.Range(-50, 50);
+					float diry = UnityEngine.Random.Range(-50, 50);
+					Vector2 heading = TempV(dirx, diry);
+					heading.Normalize();
+					movex = heading.x * movespeed;
+					movey = heading.y * movespeed;
+					if (movex > 0f)
 					{
-						if (num2 > 0f)
+						if (movey > 0f)
 						{
-							num = 0.5f;
-							num2 = 0.5f;
+							movex = 0.5f;
+							movey = 0.5f;
 						}
 						else
 						{
-							num2 = -0.5f;
-							num = 0.5f;
+							movey = -0.5f;
+							movex = 0.5f;
 						}
 					}
-					else if (num2 > 0f)
+					else if (movey > 0f)
 					{
-						num = -0.5f;
-						num2 = 0.5f;
+						movex = -0.5f;
+						movey = 0.5f;
 					}
 					else
 					{
-						num2 = -0.5f;
-						num = -0.5f;
+						movey = -0.5f;
+						movex = -0.5f;
 					}
-					num *= movespeed;
-					num2 *= movespeed;
+					movex *= movespeed;
+					movey *= movespeed;
 				}
-				if (num != 0f && num2 != 0f && num > 0f)
+				if (movex != 0f && movey != 0f && movex > 0f)
 				{
-					if (num2 > 0f)
+					if (movey > 0f)
 					{
 						if (turok.X > X)
 						{
@@ -519,9 +518,9 @@ public class Crab : MonoBehaviour
 						dir = 1;
 					}
 				}
-				else if (num != 0f && num2 != 0f && num <= 0f)
+				else if (movex != 0f && movey != 0f && movex <= 0f)
 				{
-					if (num2 > 0f)
+					if (movey > 0f)
 					{
 						if (turok.X > X)
 						{
@@ -548,9 +547,9 @@ public class Crab : MonoBehaviour
 			}
 			hitsomething--;
 		}
-		lastmovex = num;
-		lastmovey = num2;
-		if (num != 0f || num2 != 0f)
+		lastmovex = movex;
+		lastmovey = movey;
+		if (movex != 0f || movey != 0f)
 		{
 			walking = true;
 		}
@@ -569,19 +568,19 @@ public class Crab : MonoBehaviour
 			{
 				hitsomething = 6;
 			}
-			num = 0f - num;
-			num2 = 0f - num2;
+			movex = 0f - movex;
+			movey = 0f - movey;
 		}
-		MoveX(num);
-		// Vertical moves are scaled by 0.625, the same ratio as xratio, to keep the isometric
+		MoveX(movex);
+		// Vertical moves are scaled by xratio (0.625) to keep the isometric
 		// foreshortening.
-		MoveY(num2 * 0.625f);
+		MoveY(movey * xratio);
 	}
 
 	private void PointmMode()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float movex = 0f;
+		float movey = 0f;
 		if (dead)
 		{
 			if (up)
@@ -602,30 +601,30 @@ public class Crab : MonoBehaviour
 				attackframe += 1f;
 				if (attackframe == 5f)
 				{
-					DinoAttack dinoAttack = UnityEngine.Object.Instantiate(attackprefab);
+					DinoAttack newattack = UnityEngine.Object.Instantiate(attackprefab);
 					int direction = 0;
 					if (up)
 					{
 						if (dir == 0)
 						{
 							direction = 6;
-							dinoAttack.SetPos(X + 0.5f, Y + 0.5f, direction);
+							newattack.SetPos(X + 0.5f, Y + 0.5f, direction);
 						}
 						else
 						{
 							direction = 4;
-							dinoAttack.SetPos(X - 0.5f, Y + 0.5f, direction);
+							newattack.SetPos(X - 0.5f, Y + 0.5f, direction);
 						}
 					}
 					else if (dir == 1)
 					{
 						direction = 2;
-						dinoAttack.SetPos(X - 0.5f, Y - 0.5f, direction);
+						newattack.SetPos(X - 0.5f, Y - 0.5f, direction);
 					}
 					else
 					{
 						direction = 0;
-						dinoAttack.SetPos(X + 0.5f, Y - 0.5f, direction);
+						newattack.SetPos(X + 0.5f, Y - 0.5f, direction);
 					}
 				}
 				if (attackframe > 7f)
@@ -648,14 +647,14 @@ public class Crab : MonoBehaviour
 		}
 		else
 		{
-			num = lastmovex;
-			num2 = lastmovey;
+			movex = lastmovex;
+			movey = lastmovey;
 			turntime++;
-			if (num != 0f && num2 != 0f)
+			if (movex != 0f && movey != 0f)
 			{
 				if (up)
 				{
-					if (num > 0f)
+					if (movex > 0f)
 					{
 						if (framenum < 12f || framenum > 16f)
 						{
@@ -690,7 +689,7 @@ public class Crab : MonoBehaviour
 						}
 					}
 				}
-				else if (num > 0f)
+				else if (movex > 0f)
 				{
 					if (framenum < 2f || framenum > 6f)
 					{
@@ -750,70 +749,70 @@ public class Crab : MonoBehaviour
 			else if (Mathf.Abs(nextpos.x - X) + Mathf.Abs(nextpos.y - Y) < 0.3f || walktime > 100 || hitsomething > 5)
 			{
 				walktime = 0;
-				Vector2 vector = CurrentPoint();
-				int num3 = 0;
-				int num4 = 0;
+				Vector2 nearest = CurrentPoint();
+				int col = 0;
+				int row = 0;
 				if (UnityEngine.Random.Range(0, 100) > 50)
 				{
-					num3 = UnityEngine.Random.Range(0, pw);
-					num4 = (int)vector.y;
+					col = UnityEngine.Random.Range(0, pw);
+					row = (int)nearest.y;
 				}
 				else
 				{
-					num3 = (int)vector.x;
-					num4 = UnityEngine.Random.Range(0, ph);
+					col = (int)nearest.x;
+					row = UnityEngine.Random.Range(0, ph);
 				}
 				// points is row-major with pw columns. The target shares either the current row or
 				// the current column, so the path stays on a grid line.
-				nextpos.x = points[num4 * pw + num3].x;
-				nextpos.y = points[num4 * pw + num3].y;
-				vector = points[(int)vector.y * pw + (int)vector.x];
+				nextpos.x = points[row * pw + col].x;
+				nextpos.y = points[row * pw + col].y;
+				nearest = points[(int)nearest.y * pw + (int)nearest.x];
 				// If the crab is off its nearest point, it first snaps there in one move and
 				// forces a new pick next tick with walktime 101.
-				if (Mathf.Abs(X - vector.x) + Mathf.Abs(Y - vector.y) > 0.1f)
+				if (Mathf.Abs(X - nearest.x) + Mathf.Abs(Y - nearest.y) > 0.1f)
 				{
-					num = vector.x - X;
-					num2 = vector.y - Y;
+					movex = nearest.x - X;
+					movey = nearest.y - Y;
 					walktime = 101;
 				}
 				else
 				{
-					float num5 = nextpos.x - X;
-					float num6 = nextpos.y - Y;
-					Vector2 vector2 = TempV(num5, num6);
-					vector2.Normalize();
-					num = vector2.x * movespeed;
-					num2 = vector2.y * movespeed;
-					if (num > 0f)
+					float diffx = nextpos.x - X;
+					float diffy = nextpos.y - Y;
+					Vector2 heading = TempV(diffx, diffy);
+					heading.Normalize();
+					movex = heading.x * movespeed;
+					movey = heading.y * movespeed;
+					if (movex > 0f)
 					{
-						if (num2 > 0f)
+						if (movey > 0f)
 						{
-							num = 0.5f;
-							num2 = 0.5f;
+							movex = 0.5f;
+							movey = 0.5f;
 						}
 						else
 						{
-							num2 = -0.5f;
-							num = 0.5f;
+							movey = -0.5f;
+							movex = 0.5f;
 						}
 					}
-					else if (num2 > 0f)
+					else if (movey > 0f)
 					{
-						num = -0.5f;
-						num2 = 0.5f;
+						movex = -0.5f;
+						movey = 0.5f;
 					}
 					else
 					{
-						num2 = -0.5f;
-						num = -0.5f;
+						movey = -0.5f;
+						movex = -0.5f;
 					}
-					num *= movespeed;
-					num2 *= movespeed;
-					if (num != 0f && num2 != 0f)
+					movex *= movespeed;
+					movey *= movespeed;
+					if (movex != 0f && movey != 0f)
 					{
-						if (num > 0f)
+						if (movex > 0f)
 						{
-							if (num2 > 0f)
+							if (movey > 0f)
 							{
 								if (turok.X > X)
 								{
@@ -837,7 +836,7 @@ public class Crab : MonoBehaviour
 								dir = 1;
 							}
 						}
-						else if (num2 > 0f)
+						else if (movey > 0f)
 						{
 							if (turok.X > X)
 							{
@@ -883,12 +882,12 @@ public class Crab : MonoBehaviour
 				hitsomething--;
 			}
 		}
-		lastmovex = num;
-		lastmovey = num2;
+		lastmovex = movex;
+		lastmovey = movey;
 		if (!dead)
 		{
-			MoveX(num);
-			MoveY(num2 * 0.625f);
+			MoveX(movex);
+			MoveY(movey * xratio);
 		}
 		if ((dir == 1 && up) || (dir == 0 && !up))
 		{
@@ -968,23 +967,23 @@ public class Crab : MonoBehaviour
 
 	private void NextTurn()
 	{
-		int num = UnityEngine.Random.Range(0, 100);
-		int num2 = 0;
-		if (num < 25)
+		int roll = UnityEngine.Random.Range(0, 100);
+		int trydir = 0;
+		if (roll < 25)
 		{
-			num2 = 0;
+			trydir = 0;
 		}
-		else if (num < 50)
+		else if (roll < 50)
 		{
-			num2 = 1;
+			trydir = 1;
 		}
-		else if (num < 75)
+		else if (roll < 75)
 		{
-			num2 = 2;
+			trydir = 2;
 		}
 		else
 		{
-			num2 = 3;
+			trydir = 3;
 		}
 		// While attacktime runs, the random direction is replaced by one that heads for the grid
 		// cell nearest the hero. A coin flip decides whether to close the x gap or the y gap
@@ -993,55 +992,55 @@ public class Crab : MonoBehaviour
 		if (attacktime > 0)
 		{
 			// 99 is only a start value larger than any Manhattan distance expected on the grid. If
-			// the grid is empty, num4 stays 0.
-			float num3 = 99f;
-			int num4 = 0;
+			// the grid is empty, cell stays 0.
+			float closest = 99f;
+			int cell = 0;
 			for (int i = 0; i < grid.Length; i++)
 			{
-				if (Mathf.Abs(turok.X - grid[i].x) + Mathf.Abs(turok.Y - grid[i].y) < num3)
+				if (Mathf.Abs(turok.X - grid[i].x) + Mathf.Abs(turok.Y - grid[i].y) < closest)
 				{
-					num3 = Mathf.Abs(turok.X - grid[i].x) + Mathf.Abs(turok.Y - grid[i].y);
-					num4 = i;
+					closest = Mathf.Abs(turok.X - grid[i].x) + Mathf.Abs(turok.Y - grid[i].y);
+					cell = i;
 				}
 			}
 			// Turn the flat index into column and row. Example: with gw 5, index 12 is column 2,
 			// row 2.
-			int num5 = num4 % gw;
-			int num6 = num4 / gw;
+			int col = cell % gw;
+			int row = cell / gw;
 			if (UnityEngine.Random.Range(0, 100) < 50)
 			{
-				if (gx < num5 - 1)
+				if (gx < col - 1)
 				{
-					num2 = 3;
+					trydir = 3;
 				}
-				else if (gx > num5 + 1)
+				else if (gx > col + 1)
 				{
-					num2 = 1;
+					trydir = 1;
 				}
-				else if (gy < num6)
+				else if (gy < row)
 				{
-					num2 = 0;
+					trydir = 0;
 				}
-				else if (gy > num6)
+				else if (gy > row)
 				{
-					num2 = 2;
+					trydir = 2;
 				}
 			}
-			else if (gy < num6 - 1)
+			else if (gy < row - 1)
 			{
-				num2 = 0;
+				trydir = 0;
 			}
-			else if (gy > num6 + 1)
+			else if (gy > row + 1)
 			{
-				num2 = 2;
+				trydir = 2;
 			}
-			else if (gx < num5)
+			else if (gx < col)
 			{
-				num2 = 3;
+				trydir = 3;
 			}
-			else if (gx > num5)
+			else if (gx > col)
 			{
-				num2 = 1;
+				trydir = 1;
 			}
 		}
 		// dir -1 marks "no free neighbour". The loop below tries the chosen direction first and
@@ -1050,7 +1049,7 @@ public class Crab : MonoBehaviour
 		dir = -1;
 		for (int j = 0; j < 4; j++)
 		{
-			switch (num2)
+			switch (trydir)
 			{
 			case 0:
 				if (gy < gh - 1 && taken[(gy + 1) * gw + gx] == 0)
@@ -1096,10 +1095,10 @@ public class Crab : MonoBehaviour
 				}
 				break;
 			}
-			num2++;
-			if (num2 > 3)
+			trydir++;
+			if (trydir > 3)
 			{
-				num2 = 0;
+				trydir = 0;
 			}
 		}
 		// Boxed in on all four sides, so the crab goes back to standing and tries again after the
@@ -1271,32 +1270,32 @@ public class Crab : MonoBehaviour
 
 	private void CheckAttack()
 	{
-		Vector2 vector = TempV(X - turok.X, Y - turok.Y);
-		vector.Normalize();
-		float num = Mathf.Atan2(vector.y, vector.x);
-		bool flag = false;
+		Vector2 fromhero = TempV(X - turok.X, Y - turok.Y);
+		fromhero.Normalize();
+		float ang = Mathf.Atan2(fromhero.y, fromhero.x);
+		bool online = false;
 		// The vector runs from the hero to the crab, so these angles describe where the crab sits
 		// relative to the hero.
-		if (Mathf.Abs(num - -2.57f) < 0.15f)
+		if (Mathf.Abs(ang - -2.57f) < 0.15f)
 		{
-			flag = true;
+			online = true;
 		}
-		else if (Mathf.Abs(num - 2.6f) < 0.15f)
+		else if (Mathf.Abs(ang - 2.6f) < 0.15f)
 		{
-			flag = true;
+			online = true;
 		}
-		else if (Mathf.Abs(num - -0.54f) < 0.15f)
+		else if (Mathf.Abs(ang - -0.54f) < 0.15f)
 		{
-			flag = true;
+			online = true;
 		}
-		else if (Mathf.Abs(num - 0.47f) < 0.15f)
+		else if (Mathf.Abs(ang - 0.47f) < 0.15f)
 		{
-			flag = true;
+			online = true;
 		}
 		// Attacks need the hero near one of four angles (about ±0.5 and ±2.6 radians, with 0.15
 		// tolerance) and within Manhattan distance 2.5. justattck blocks another lunge, but only
 		// after a 50% roll sets it to 50.
-		if (flag && Mathf.Abs(turok.X - X) + Mathf.Abs(turok.Y - Y) < 2.5f && justattck <= 0)
+		if (online && Mathf.Abs(turok.X - X) + Mathf.Abs(turok.Y - Y) < 2.5f && justattck <= 0)
 		{
 			attack = true;
 			if (UnityEngine.Random.Range(0, 100) > 50)
@@ -1501,8 +1500,8 @@ public class Crab : MonoBehaviour
 			}
 			return;
 		}
-		float num = 0f;
-		float num2 = 0f;
+		float movex = 0f;
+		float movey = 0f;
 		if (dead)
 		{
 			if (up)
@@ -1523,30 +1522,30 @@ public class Crab : MonoBehaviour
 				attackframe += 1f;
 				if (attackframe == 5f)
 				{
-					DinoAttack dinoAttack = UnityEngine.Object.Instantiate(attackprefab);
+					DinoAttack newattack = UnityEngine.Object.Instantiate(attackprefab);
 					int direction = 0;
 					if (up)
 					{
 						if (dir == 0)
 						{
 							direction = 6;
-							dinoAttack.SetPos(X + 0.5f, Y + 0.5f, direction);
+							newattack.SetPos(X + 0.5f, Y + 0.5f, direction);
 						}
 						else
 						{
 							direction = 4;
-							dinoAttack.SetPos(X - 0.5f, Y + 0.5f, direction);
+							newattack.SetPos(X - 0.5f, Y + 0.5f, direction);
 						}
 					}
 					else if (dir == 1)
 					{
 						direction = 2;
-						dinoAttack.SetPos(X - 0.5f, Y - 0.5f, direction);
+						newattack.SetPos(X - 0.5f, Y - 0.5f, direction);
 					}
 					else
 					{
 						direction = 0;
-						dinoAttack.SetPos(X + 0.5f, Y - 0.5f, direction);
+						newattack.SetPos(X + 0.5f, Y - 0.5f, direction);
 					}
 				}
 				if (attackframe > 7f)
@@ -1585,14 +1584,14 @@ public class Crab : MonoBehaviour
 			}
 			if (inrange)
 			{
-				num = lastmovex;
-				num2 = lastmovey;
+				movex = lastmovex;
+				movey = lastmovey;
 				turntime++;
-				if (num != 0f && num2 != 0f)
+				if (movex != 0f && movey != 0f)
 				{
 					if (up)
 					{
-						if (num > 0f)
+						if (movex > 0f)
 						{
 							if (framenum < 12f || framenum > 16f)
 							{
@@ -1627,7 +1626,7 @@ public class Crab : MonoBehaviour
 							}
 						}
 					}
-					else if (num > 0f)
+					else if (movex > 0f)
 					{
 						if (framenum < 2f || framenum > 6f)
 						{
@@ -1713,43 +1712,43 @@ public class Crab : MonoBehaviour
 					}
 					else
 					{
-						float num3 = nextpos.x - X;
-						float num4 = nextpos.y - Y;
-						Vector2 vector = TempV(num3, num4);
-						vector.Normalize();
-						num = vector.x * movespeed;
-						num2 = vector.y * movespeed;
-						if (num > 0f)
+						float diffx = nextpos.x - X;
+						float diffy = nextpos.y - Y;
+						Vector2 heading = TempV(diffx, diffy);
+						heading.Normalize();
+						movex = heading.x * movespeed;
+						movey = heading.y * movespeed;
+						if (movex > 0f)
 						{
-							if (num2 > 0f)
+							if (movey > 0f)
 							{
-								num = 0.5f;
-								num2 = 0.5f;
+								movex = 0.5f;
+								movey = 0.5f;
 							}
 							else
 							{
-								num2 = -0.5f;
-								num = 0.5f;
+								movey = -0.5f;
+								movex = 0.5f;
 							}
 						}
-						else if (num2 > 0f)
+						else if (movey > 0f)
 						{
-							num = -0.5f;
-							num2 = 0.5f;
+							movex = -0.5f;
+							movey = 0.5f;
 						}
 						else
 						{
-							num2 = -0.5f;
-							num = -0.5f;
+							movey = -0.5f;
+							movex = -0.5f;
 						}
-						num *= movespeed;
-						num2 *= movespeed;
+						movex *= movespeed;
+						movey *= movespeed;
 					}
-					if (num != 0f && num2 != 0f)
+					if (movex != 0f && movey != 0f)
 					{
-						if (num > 0f)
+						if (movex > 0f)
 						{
-							if (num2 > 0f)
+							if (movey > 0f)
 							{
 								if (turok.X > X)
 								{
@@ -1773,7 +1772,7 @@ public class Crab : MonoBehaviour
 								dir = 1;
 							}
 						}
-						else if (num2 > 0f)
+						else if (movey > 0f)
 						{
 							if (turok.X > X)
 							{
@@ -1812,14 +1811,14 @@ public class Crab : MonoBehaviour
 			}
 			else
 			{
-				num = lastmovex;
-				num2 = lastmovey;
+				movex = lastmovex;
+				movey = lastmovey;
 				turntime++;
-				if (num != 0f && num2 != 0f)
+				if (movex != 0f && movey != 0f)
 				{
 					if (up)
 					{
-						if (num > 0f)
+						if (movex > 0f)
 						{
 							if (framenum < 12f || framenum > 16f)
 							{
@@ -1854,7 +1853,7 @@ public class Crab : MonoBehaviour
 							}
 						}
 					}
-					else if (num > 0f)
+					else if (movex > 0f)
 					{
 						if (framenum < 2f || framenum > 6f)
 						{
@@ -1897,37 +1896,37 @@ public class Crab : MonoBehaviour
 						nextpos.x = X + (float)UnityEngine.Random.Range(-3, 3);
 						nextpos.y = Y + (float)UnityEngine.Random.Range(-3, 3);
 					}
-					if (num > 0f)
+					if (movex > 0f)
 					{
-						if (num2 > 0f)
+						if (movey > 0f)
 						{
-							num = 0.5f;
-							num2 = 0.5f;
+							movex = 0.5f;
+							movey = 0.5f;
 						}
 						else
 						{
-							num2 = -0.5f;
-							num = 0.5f;
+							movey = -0.5f;
+							movex = 0.5f;
 						}
 					}
-					else if (num2 > 0f)
+					else if (movey > 0f)
 					{
-						num = -0.5f;
-						num2 = 0.5f;
+						movex = -0.5f;
+						movey = 0.5f;
 					}
 					else
 					{
-						num2 = -0.5f;
-						num = -0.5f;
+						movey = -0.5f;
+						movex = -0.5f;
 					}
 					// Idle wandering out of range runs at a third of normal speed.
-					num = num * movespeed / 3f;
-					num2 = num2 * movespeed / 3f;
-					if (num != 0f && num2 != 0f)
+					movex = movex * movespeed / 3f;
+					movey = movey * movespeed / 3f;
+					if (movex != 0f && movey != 0f)
 					{
-						if (num > 0f)
+						if (movex > 0f)
 						{
-							if (num2 > 0f)
+							if (movey > 0f)
 							{
 								if (turok.X > X)
 								{
@@ -1951,7 +1950,7 @@ public class Crab : MonoBehaviour
 								dir = 1;
 							}
 						}
-						else if (num2 > 0f)
+						else if (movey > 0f)
 						{
 							if (turok.X > X)
 							{
@@ -1989,12 +1988,12 @@ public class Crab : MonoBehaviour
 				}
 			}
 		}
-		lastmovex = num;
-		lastmovey = num2;
+		lastmovex = movex;
+		lastmovey = movey;
 		if (!dead)
 		{
-			MoveX(num);
-			MoveY(num2 * 0.625f);
+			MoveX(movex);
+			MoveY(movey * xratio);
 		}
 		if ((dir == 1 && up) || (dir == 0 && !up))
 		{
@@ -2135,20 +2134,20 @@ public class Crab : MonoBehaviour
 		}
 		if (collision.gameObject.tag == "TurokAttack")
 		{
-			TurokAttack component = collision.gameObject.GetComponent<TurokAttack>();
-			if (!component.hit)
+			TurokAttack ta = collision.gameObject.GetComponent<TurokAttack>();
+			if (!ta.hit)
 			{
 				turok.AttackBounce();
-				component.hit = true;
+				ta.hit = true;
 			}
 		}
 		else if (collision.gameObject.tag == "Arrow")
 		{
-			Arrow component2 = collision.gameObject.GetComponent<Arrow>();
-			if (!component2.destroy && !component2.hit)
+			Arrow arrow = collision.gameObject.GetComponent<Arrow>();
+			if (!arrow.destroy && !arrow.hit)
 			{
-				component2.broken = true;
-				component2.destroy = true;
+				arrow.broken = true;
+				arrow.destroy = true;
 			}
 		}
 		else if (collision.gameObject.tag == "CrabArea")
@@ -2159,11 +2158,11 @@ public class Crab : MonoBehaviour
 		}
 		else if (collision.gameObject.tag == "Rock")
 		{
-			Rock component3 = collision.gameObject.GetComponent<Rock>();
+			Rock rock = collision.gameObject.GetComponent<Rock>();
 			// Only a thrown rock low enough (height at most 0.4) kills the crab. A rock passing
 			// overhead does not. The !dead check stops repeated deaths while the rock keeps
 			// overlapping.
-			if (component3.thrown && !(component3.height > 0.4f) && !dead)
+			if (rock.thrown && !(rock.height > 0.4f) && !dead)
 			{
 				gamestate = "dead";
 				dead = true;
@@ -2182,8 +2181,8 @@ public class Crab : MonoBehaviour
 	{
 		if (collision.gameObject.tag == "Rock")
 		{
-			Rock component = collision.gameObject.GetComponent<Rock>();
-			if (component.thrown && !(component.height > 0.4f) && !dead)
+			Rock rock = collision.gameObject.GetComponent<Rock>();
+			if (rock.thrown && !(rock.height > 0.4f) && !dead)
 			{
 				gamestate = "dead";
 				dead = true;
@@ -2204,17 +2203,17 @@ public class Crab : MonoBehaviour
 		}
 		if (coll.gameObject.tag == "Arrow")
 		{
-			Arrow component = coll.gameObject.GetComponent<Arrow>();
-			if (!component.destroy && !component.hit)
+			Arrow arrow = coll.gameObject.GetComponent<Arrow>();
+			if (!arrow.destroy && !arrow.hit)
 			{
-				component.broken = true;
-				component.destroy = true;
+				arrow.broken = true;
+				arrow.destroy = true;
 			}
 		}
 		else if (coll.gameObject.tag == "Rock")
 		{
-			Rock component2 = coll.gameObject.GetComponent<Rock>();
-			if (component2.thrown && !(component2.height > 0.4f) && !dead)
+			Rock rock = coll.gameObject.GetComponent<Rock>();
+			if (rock.thrown && !(rock.height > 0.4f) && !dead)
 			{
 				gamestate = "dead";
 				dead = true;
@@ -2239,8 +2238,8 @@ public class Crab : MonoBehaviour
 		}
 		if (coll.gameObject.tag == "Rock")
 		{
-			Rock component = coll.gameObject.GetComponent<Rock>();
-			if (component.thrown && !(component.height > 0.4f) && !dead)
+			Rock rock = coll.gameObject.GetComponent<Rock>();
+			if (rock.thrown && !(rock.height > 0.4f) && !dead)
 			{
 				dead = true;
 				gamestate = "dead";
@@ -2269,16 +2268,16 @@ public class Crab : MonoBehaviour
 	private Vector2 CurrentPoint()
 	{
 		Vector2 result = TempV(0f, 0f);
-		float num = 10f;
+		float closest = 10f;
 		for (int i = 0; i < ph; i++)
 		{
 			for (int j = 0; j < pw; j++)
 			{
-				Vector2 vector = points[i * pw + j];
-				float num2 = Mathf.Abs(X - vector.x) + Mathf.Abs(Y - vector.y);
-				if (num2 < num)
+				Vector2 pt = points[i * pw + j];
+				float dist = Mathf.Abs(X - pt.x) + Mathf.Abs(Y - pt.y);
+				if (dist < closest)
 				{
-					num = num2;
+					closest = dist;
 					result.x = j;
 					result.y = i;
 				}
