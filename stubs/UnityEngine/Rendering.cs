@@ -48,7 +48,6 @@ namespace UnityEngine
 	{
 		public float startWidth, endWidth;
 		public Color startColor = Color.white, endColor = Color.white;
-		public int positionCount;
 		readonly List<Vector3> points = new List<Vector3>();
 
 		public void SetPosition(int index, Vector3 position)
@@ -61,7 +60,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public float orthographicSize = 5f;
 		public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
 	}
 
@@ -103,8 +101,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool playOnAwake;
-		public float pitch = 1f;
 		internal float played = -1f;
 		[System.NonSerialized] internal float shotLeft;
 		public readonly List<KeyValuePair<AudioClip, float>> oneShots = new List<KeyValuePair<AudioClip, float>>();
@@ -169,7 +165,6 @@ namespace UnityEngine.Rendering.PostProcessing
 	public class ParameterOverride<T>
 	{
 		public T value;
-		public bool overrideState;
 	}
 
 	public class FloatParameter : ParameterOverride<float> { }
@@ -178,7 +173,6 @@ namespace UnityEngine.Rendering.PostProcessing
 
 	public class Bloom : PostProcessEffectSettings
 	{
-		public FloatParameter intensity = new FloatParameter { value = 1f };
 		public FloatParameter softKnee = new FloatParameter { value = 0.5f };
 	}
 

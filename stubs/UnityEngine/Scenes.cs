@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public bool isDone;
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
 	}
 }
 
