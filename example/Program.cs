@@ -14,7 +14,7 @@ public static class Program
 	{
 		Host.Reset();
 		Console.WriteLine("save folder: " + Application.persistentDataPath);
-		Global global = Host.Boot();
+		Host.Boot();
 		string scene = "";
 		Action report = () =>
 		{

@@ -121,7 +121,7 @@ public class BossTests : BossHost
 		Global.difficultylevel = 2;
 		Hero(-20, 0, true);
 		Camera();
-		SnowmanGroup group = Host.Make<SnowmanGroup>("SnowmanGroup", 0, 0, g =>
+		Host.Make<SnowmanGroup>("SnowmanGroup", 0, 0, g =>
 		{
 			g.snowmanprefab = Engine.Prefab<Snowman>("snowman");
 			g.entrance = Host.Wall("entrance", 0, -8);
@@ -415,7 +415,7 @@ public class BossTests : BossHost
 		LavaBlock[] blocks = new[] { 20f, 21.5f, 23f, 27f }.Select(x => Host.Make<LavaBlock>("block" + x, x, 0)).ToArray();
 		LavaFall[] falls = new[] { 20f, 25f }.Select(x => Host.Make<LavaFall>("fall" + x, x, 0)).ToArray();
 		GameObject camp2 = Host.Thing("camp2", 40, 0, false);
-		LavaArea area = Host.Make<LavaArea>("LavaArea", 10, 0, a =>
+		Host.Make<LavaArea>("LavaArea", 10, 0, a =>
 		{
 			a.andarrunpos = Host.Thing("andarrunpos", 30, 0);
 			a.yellpos = Host.Thing("yellpos", 30, 1);
@@ -529,7 +529,7 @@ public class BossTests : BossHost
 	public void HazardsSprayArmAndPushTurokBack()
 	{
 		Hero(0, 0);
-		Geyser geyser = Host.Make<Geyser>("Geyser", 0, 0, g => g.waterprefab = Engine.Prefab<GeyserWater>("water"));
+		Host.Make<Geyser>("Geyser", 0, 0, g => g.waterprefab = Engine.Prefab<GeyserWater>("water"));
 		Func<int> drops = () => Object.FindObjectsOfType<GeyserWater>().Length;
 		int made = Time.frameCount;
 		Host.Until(() => drops() > 0, "the geyser sprays");

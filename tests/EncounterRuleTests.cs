@@ -106,7 +106,7 @@ public partial class EncounterTests
 	{
 		Global.beatlevel1bear = false;
 		Cast(0, 5);
-		BearCave cave = Cave();
+		Cave();
 		turok.transform.position = new Vector3(0, 2, 0);
 		Host.Until(() => hud.inboss2, "the bear fight starts", 3000);
 		Slash(At(bear).x, At(bear).y, 3);

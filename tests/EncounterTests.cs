@@ -10,7 +10,6 @@ public partial class EncounterTests : HostTest
 	Turok turok;
 	Andar andar;
 	HUD hud;
-	CameraControl camerac;
 
 	/// <summary>The level's standing cast: Turok, Andar, the camera, the effects pool, the HUD and the VS sounds.</summary>
 	void Cast(float x = 0, float y = 0, int difficulty = 2)
@@ -28,7 +27,7 @@ public partial class EncounterTests : HostTest
 			t.arrowprefab.gameObject.tag = "Arrow";
 		});
 		Host.Make<Camera>("Main Camera");
-		camerac = Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
+		Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
 		andar = Host.Make<Andar>("Andar", x - 1, y, a => a.gameObject.tag = "Andar");
 		hud = Host.Make<HUD>("HUD", 0, 0, h =>
 		{

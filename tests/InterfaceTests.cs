@@ -375,7 +375,7 @@ public class InterfaceTests : HostTest
 	static ArmorMaker Maker(int level, int armor)
 	{
 		Global.levelnum = level;
-		Turok turok = Stage.Player(0, 0, armor);
+		Stage.Player(0, 0, armor);
 		SpeechBubble sb = Host.Make<SpeechBubble>("bubble");
 		return Host.Make<ArmorMaker>("ArmorMaker", 2, 1, a => { a.levelnum = level; a.sb = sb; });
 	}

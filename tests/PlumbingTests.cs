@@ -37,7 +37,7 @@ public class PlumbingTests : HostTest
 	[Fact]
 	public void TuroksSwingLandsOnAnEnemyTriggerForTwoSteps()
 	{
-		Turok turok = Stage.Player();
+		Stage.Player();
 		Trigger enemy = Host.Make<Trigger>("enemy", 1.2f, -0.4f);
 		Engine.Step(1);
 		Host.Press("p1normal");
@@ -114,7 +114,7 @@ public class PlumbingTests : HostTest
 	[Fact]
 	public void JumpKicksUpDustAndLandingThatPlayOutAndHide()
 	{
-		Turok turok = Stage.Player(2, 1);
+		Stage.Player(2, 1);
 		Engine.Step(1);
 		Host.Press("p1jump");
 		fx dust = Effects("jumpfx").Single();
@@ -294,7 +294,7 @@ public class PlumbingTests : HostTest
 	public void EnemyHitboxBreaksAnArrowUnlessItLetsArrowsThrough()
 	{
 		Stage.Player(0, 50);
-		DinoAttack bite = Bite(1, 0, 1, 1);
+		Bite(1, 0, 1, 1);
 		Arrow a = Shot(0, 0, 7, 40, 3);
 		Engine.Step(1);
 		Assert.True(a.broken);
@@ -381,7 +381,7 @@ public class PlumbingTests : HostTest
 		andar.knockout = true;
 		Engine.Step(2);
 		Assert.True(andar.dead);
-		TurokAttack swing = Tagged<TurokAttack>("TurokAttack", 0.2f, 0, t => t.SetCharge(2));
+		Tagged<TurokAttack>("TurokAttack", 0.2f, 0, t => t.SetCharge(2));
 		Engine.Step(1);
 		Assert.Equal(5, turok.shakecamera);
 		Assert.Equal(6, turok.SlowTime());
@@ -565,7 +565,7 @@ public class PlumbingTests : HostTest
 		block b1 = Host.Make<block>("block", 0, 1);
 		cactus c1 = Host.Make<cactus>("cactus", 0, -1);
 		groundblock g1 = Host.Make<groundblock>("ground", 0, 1);
-		LizardWalls open = Host.Make<LizardWalls>("walls", 0, 1, w => w.type = 1);
+		Host.Make<LizardWalls>("walls", 0, 1, w => w.type = 1);
 		LizardWalls high = Host.Make<LizardWalls>("walls2", 5, 1, w => w.type = 2);
 		Engine.Step(1);
 		Assert.Equal((-60, 60, -1060), (b1.GetComponent<SpriteRenderer>().sortingOrder, c1.GetComponent<SpriteRenderer>().sortingOrder, g1.GetComponent<SpriteRenderer>().sortingOrder));
@@ -637,7 +637,7 @@ public class PlumbingTests : HostTest
 	public void WaterDripFallsSplashesAndRepeatsUnlessTheCameraIsFarAbove()
 	{
 		Turok turok = Stage.Player(0, 0);
-		CameraControl cam = Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
+		Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = turok);
 		WaterDrip drip = Host.Make<WaterDrip>("drip", 0, 2, d => d.waittime = 10);
 		AudioSource source = drip.GetComponent<AudioSource>();
 		Engine.Step(43);

@@ -435,9 +435,9 @@ public class ShellTests : HostTest
 
 	// ---- job 9: pause screen ----------------------------------------------------------------
 
-	PauseScreen Pause(Global g = null)
+	PauseScreen Pause()
 	{
-		g = g ?? Host.Boot();
+		Host.Boot();
 		Turok t = Host.Make<Turok>("Turok", 0, 0);
 		Host.Make<CameraControl>("CameraControl", 0, 0, c => c.turok = t);
 		PauseScreen p = Host.Make<PauseScreen>("PauseScreen", 0, 0, s =>
