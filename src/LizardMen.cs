@@ -205,36 +205,36 @@ public class LizardMen : MonoBehaviour
         {
             // 99 acts as "no spot yet"; if every spot is 99 or more away, index 0 is used.
             float distance = 99;
-            int num = 0;
+            int closest = 0;
             firstspot = true;
             for (int i = 0; i < spots.Length; i++)
             {
                 if(Mathf.Abs(X - spots[i].x) + Mathf.Abs(Y - spots[i].y) < distance)
                 {
                     distance = Mathf.Abs(X - spots[i].x) + Mathf.Abs(Y - spots[i].y);
-                    num = i;
+                    closest = i;
                 }
             }
-            nextpos.x = spots[num].x;
-            nextpos.y = spots[num].y;
-            row = num / 5;
-            col = num % 5;
+            nextpos.x = spots[closest].x;
+            nextpos.y = spots[closest].y;
+            row = closest / 5;
+            col = closest % 5;
         }
         else
         {
             float distance = 99;
-            int num = 0;
+            int closest = 0;
             for (int i = 0; i < spots.Length; i++)
             {
                 if (Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y) < distance)
                 {
                     distance = Mathf.Abs(turok.X - spots[i].x) + Mathf.Abs(turok.Y - spots[i].y);
-                    num = i;
+                    closest = i;
                 }
             }
 
-            int row2 = num / 5;
-            int col2 = num % 5;
+            int row2 = closest / 5;
+            int col2 = closest % 5;
 
             if (col > col2)
                 col--;
@@ -861,33 +861,33 @@ public class LizardMen : MonoBehaviour
                     else
                     {
                         Global.PlaySound(source, sounds[3], 0.3f);
-                        int num = atk.dir;
+                        int hitdir = atk.dir;
                         // The attack's direction code 0..7 decides facing and knockback. Codes 3
                         // and 7 leave up unchanged, and 1 leaves dir unchanged.
-                        if (num >= 4 && num <= 6)
+                        if (hitdir >= 4 && hitdir <= 6)
                             up = false;
-                        else if (num >= 0 && num <= 2)
+                        else if (hitdir >= 0 && hitdir <= 2)
                             up = true;
-                        if (num == 0 || num > 5)
+                        if (hitdir == 0 || hitdir > 5)
                             dir = 0;
-                        else if (num >= 2 && num <= 4)
+                        else if (hitdir >= 2 && hitdir <= 4)
                             dir = 1;
 
-                        if (num == 0)
+                        if (hitdir == 0)
                             hitv = TempV(0.5f, -0.5f);
-                        else if (num == 1)
+                        else if (hitdir == 1)
                             hitv = TempV(0, -1);
-                        else if (num == 2)
+                        else if (hitdir == 2)
                             hitv = TempV(-0.5f, -0.5f);
-                        else if (num == 3)
+                        else if (hitdir == 3)
                             hitv = TempV(-1, 0);
-                        else if (num == 4)
+                        else if (hitdir == 4)
                             hitv = TempV(-0.5f, 0.5f);
-                        else if (num == 5)
+                        else if (hitdir == 5)
                             hitv = TempV(0, 1);
-                        else if (num == 6)
+                        else if (hitdir == 6)
                             hitv = TempV(0.5f, 0.5f);
-                        else if (num == 7)
+                        else if (hitdir == 7)
                             hitv = TempV(1, 0);
                         hitvel = hitspeed;
                     }
@@ -916,31 +916,31 @@ public class LizardMen : MonoBehaviour
                     else
                     {
                         Global.PlaySound(source, sounds[3], 0.3f);
-                        int num = arr.direction;
-                        if (num >= 4 && num <= 6)
+                        int hitdir = arr.direction;
+                        if (hitdir >= 4 && hitdir <= 6)
                             up = false;
-                        else if (num >= 0 && num <= 2)
+                        else if (hitdir >= 0 && hitdir <= 2)
                             up = true;
-                        if (num == 0 || num > 5)
+                        if (hitdir == 0 || hitdir > 5)
                             dir = 0;
-                        else if (num >= 2 && num <= 4)
+                        else if (hitdir >= 2 && hitdir <= 4)
                             dir = 1;
 
-                        if (num == 0)
+                        if (hitdir == 0)
                             hitv = TempV(0.5f, -0.5f);
-                        else if (num == 1)
+                        else if (hitdir == 1)
                             hitv = TempV(0, -1);
-                        else if (num == 2)
+                        else if (hitdir == 2)
                             hitv = TempV(-0.5f, -0.5f);
-                        else if (num == 3)
+                        else if (hitdir == 3)
                             hitv = TempV(-1, 0);
-                        else if (num == 4)
+                        else if (hitdir == 4)
                             hitv = TempV(-0.5f, 0.5f);
-                        else if (num == 5)
+                        else if (hitdir == 5)
                             hitv = TempV(0, 1);
-                        else if (num == 6)
+                        else if (hitdir == 6)
                             hitv = TempV(0.5f, 0.5f);
-                        else if (num == 7)
+                        else if (hitdir == 7)
                             hitv = TempV(1, 0);
                         hitvel = hitspeed;
 

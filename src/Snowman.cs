@@ -1199,55 +1199,55 @@ public class Snowman : MonoBehaviour
                             Global.PlaySound(source, sounds[4], 0.4f);
                             hit = true;
                             //move back
-                            int num = ta.dir;
+                            int hitdir = ta.dir;
                             // Direction 0 to 7 steps around the compass. The knockback vector
                             // pushes the snowman along the strike, and facing turns toward where
                             // it came from.
-                            if (num >= 4 && num <= 6)
+                            if (hitdir >= 4 && hitdir <= 6)
                             {
                                 up = false;
                             }
-                            else if (num >= 0 && num <= 2)
+                            else if (hitdir >= 0 && hitdir <= 2)
                             {
                                 up = true;
                             }
-                            if (num == 0 || num > 5)
+                            if (hitdir == 0 || hitdir > 5)
                             {
                                 dir = 0;
                             }
-                            else if (num >= 2 && num <= 4)
+                            else if (hitdir >= 2 && hitdir <= 4)
                             {
                                 dir = 1;
                             }
-                            if (num == 0)
+                            if (hitdir == 0)
                             {
                                 hitv = TempV(0.5f, -0.5f);
                             }
-                            else if (num == 1)
+                            else if (hitdir == 1)
                             {
                                 hitv = TempV(0, -1f);
                             }
-                            else if (num == 2)
+                            else if (hitdir == 2)
                             {
                                 hitv = TempV(-0.5f, -0.5f);
                             }
-                            else if (num == 3)
+                            else if (hitdir == 3)
                             {
                                 hitv = TempV(-1f, 0f);
                             }
-                            else if (num == 4)
+                            else if (hitdir == 4)
                             {
                                 hitv = TempV(-0.5f, 0.5f);
                             }
-                            else if (num == 5)
+                            else if (hitdir == 5)
                             {
                                 hitv = TempV(0f, 1f);
                             }
-                            else if (num == 6)
+                            else if (hitdir == 6)
                             {
                                 hitv = TempV(0.5f, 0.5f);
                             }
-                            else if (num == 7)
+                            else if (hitdir == 7)
                             {
                                 hitv = TempV(1f, 0f);
                             }
@@ -1296,52 +1296,52 @@ public class Snowman : MonoBehaviour
                                 Global.PlaySound(source, sounds[4], 0.4f);
                                 hit = true;
                                 //move back
-                                int num = arrow.direction;
-                                if (num >= 4 && num <= 6)
+                                int hitdir = arrow.direction;
+                                if (hitdir >= 4 && hitdir <= 6)
                                 {
                                     up = false;
                                 }
-                                else if (num >= 0 && num <= 2)
+                                else if (hitdir >= 0 && hitdir <= 2)
                                 {
                                     up = true;
                                 }
-                                if (num == 0 || num > 5)
+                                if (hitdir == 0 || hitdir > 5)
                                 {
                                     dir = 0;
                                 }
-                                else if (num >= 2 && num <= 4)
+                                else if (hitdir >= 2 && hitdir <= 4)
                                 {
                                     dir = 1;
                                 }
-                                if (num == 0)
+                                if (hitdir == 0)
                                 {
                                     hitv = TempV(0.5f, -0.5f);
                                 }
-                                else if (num == 1)
+                                else if (hitdir == 1)
                                 {
                                     hitv = TempV(0, -1f);
                                 }
-                                else if (num == 2)
+                                else if (hitdir == 2)
                                 {
                                     hitv = TempV(-0.5f, -0.5f);
                                 }
-                                else if (num == 3)
+                                else if (hitdir == 3)
                                 {
                                     hitv = TempV(-1f, 0f);
                                 }
-                                else if (num == 4)
+                                else if (hitdir == 4)
                                 {
                                     hitv = TempV(-0.5f, 0.5f);
                                 }
-                                else if (num == 5)
+                                else if (hitdir == 5)
                                 {
                                     hitv = TempV(0f, 1f);
                                 }
-                                else if (num == 6)
+                                else if (hitdir == 6)
                                 {
                                     hitv = TempV(0.5f, 0.5f);
                                 }
-                                else if (num == 7)
+                                else if (hitdir == 7)
                                 {
                                     hitv = TempV(1f, 0f);
                                 }

@@ -383,7 +383,7 @@ public class WaterLevel : MonoBehaviour {
             }
             // The rock hint is shown at most once per level load, because touchrock is never
             // reset.
-            if (!!turok.touchingrock && !touchrock) {
+            if (turok.touchingrock && !touchrock) {
               touchrock = true;
               infobubble.Add();
               infobubble.SetPerson(infopos.gameObject);
